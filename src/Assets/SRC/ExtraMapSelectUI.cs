@@ -1,0 +1,9 @@
+using IxraTor.Core;
+using UnityEngine;
+
+public class ExtraMapSelectUI : ModUI
+{
+    [ChildComponentBind("MapGruop")]
+    Transform _mapItemGroup;
+
+}

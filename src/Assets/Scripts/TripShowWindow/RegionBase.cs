@@ -1,0 +1,7 @@
+using IxraTor.Core;
+using UnityEngine;
+
+public class RegionBase
+{
+    [SerializeField] public int IncidenceOfInfection;  //感染率
+}

@@ -1,0 +1,4 @@
+[EditorName("Runner区域")]
+public class TriggerRunnerMono : TypeMono<MapRunner>
+{
+}

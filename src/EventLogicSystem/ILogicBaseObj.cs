@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace EventLogicSystem
+{
+    public interface ILogicBaseObj
+    {
+        string GetExpression();
+
+        string GetDescription();
+    }
+}

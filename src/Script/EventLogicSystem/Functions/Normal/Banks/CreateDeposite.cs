@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace EventLogicSystem
+{
+    public class CreateDeposite : BaseFunc
+    {
+        /// <summary>
+        /// 获得条目名
+        /// </summary>
+        /// <returns></returns>
+        public override string GetItemName()
+        {
+            return "次要功能/银行/存款";
+        }
+
+        /// <summary>
+        /// 获得参数定义
+        /// </summary>
+        /// <param name="list"></param>
+        /// <returns></returns>
+        protected override int GetParams(out List<ParamDefinition> list)
+        {
+            list = new List<ParamDefinition>();
+            list.Add(new ParamDefinition("数额", typeof(int), 0));
+            return ERROR_NONE;
+        }
+
+        /// <summary>
+        /// 功能具体处理部分
+        /// </summary>
+        /// <param name="list"></param>
+        /// <returns>是否运行结果为真</returns>
+        public override bool Run(EventContext context, List<ParamInfo> list)
+        {
+            GameMgr.Get<IBankManager>().CreateAnDeposite((int)list[0].Value);
+            return true;
+        }
+
+        /// <summary>
+        /// 获得描述
+        /// </summary>
+        /// <param name="list"></param>
+        /// <returns></returns>
+        public override string GetDescription(EventContext context, List<ParamInfo> list)
+        {
+            System.Text.StringBuilder builder = new System.Text.StringBuilder();
+            builder.Append(string.Format("存入{0}零件", (int)list[0].Value));
+            return builder.ToString();
+        }
+    }
+}

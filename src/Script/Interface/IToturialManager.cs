@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IToturialManager
+{
+    void UpdateCheckTheHint();
+    ToturialData GetHintData();
+}

@@ -1,0 +1,13 @@
+public enum SideState
+{
+    None,
+    From,
+    To,
+    Both
+}
+
+public enum RoadRegionMessageType
+{
+    Enter,
+    Exit
+}

@@ -1,0 +1,5 @@
+public enum MapTypeEnum
+{
+    Ground,
+    Underground,
+}

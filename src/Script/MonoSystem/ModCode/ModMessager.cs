@@ -1,0 +1,7 @@
+public enum ModMsg
+{
+    No,
+    ReceiveModDetails,
+    StartUpload,
+    UploadFinish
+}

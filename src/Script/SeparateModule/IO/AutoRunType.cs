@@ -1,0 +1,9 @@
+namespace EventLogicSystem
+{
+    public enum AutoRunType
+    {
+        Non,
+        Random,
+        ConditionIsTrue
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using XLua;
+
+namespace EventLogicSystem
+{
+    [CSharpCallLua]
+    public delegate bool BoolFunc();
+}

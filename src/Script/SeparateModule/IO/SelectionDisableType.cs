@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace EventLogicSystem
+{
+    public enum SelectionDisableType
+    {
+        CantClick,
+        Hide,
+        HideComdition
+    }
+}

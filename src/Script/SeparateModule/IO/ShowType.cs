@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace EventLogicSystem
+{
+    public enum ShowType
+    {
+        Hide, Hint, Dialog
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using XLua;
+
+namespace EventLogicSystem{
+    [CSharpCallLua]
+    public delegate string StringFunc();
+}

@@ -1,0 +1,12 @@
+public enum StateSceneMsg
+{
+    Non,
+    CommandState,
+    EnterCity,
+    ExitCity
+}
+
+public enum TargetType
+{
+    City, Trigger
+}

@@ -1,0 +1,2 @@
+public delegate void TimerStart();
+public delegate void TimerEnd();

@@ -1,0 +1,5 @@
+using UnityEngine;
+using XLua;
+
+[CSharpCallLua]
+public delegate bool TimeUpdate(GameDateTime time);

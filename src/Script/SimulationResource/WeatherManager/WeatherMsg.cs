@@ -1,0 +1,5 @@
+internal enum WeatherMsg
+{
+    Non,
+    ChangeWeather
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace IxraTor.Core
+{
+    public enum CourseUI
+    {
+        CloseUI,
+    }
+}

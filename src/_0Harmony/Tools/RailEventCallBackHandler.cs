@@ -1,0 +1,3 @@
+using rail;
+
+public delegate void RailEventCallBackHandler(RAILEventID event_id, EventBase data);
