@@ -1,7 +1,6 @@
 using App.Common;
 using CombatSystem.Cache;
 using IxraTor.Core;
-using IxraTor.Core.Localization;
 using IxraTor.Utilities;
 using System;
 using System.Collections.Generic;

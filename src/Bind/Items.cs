@@ -509,22 +509,22 @@ public class Food : Items
             var plus = this.Characteristic["Plus"];
             if (0f.Equals(plus))
             {
-                fullName.Append(IxraTor.Utilities.Singleton<IxraTor.Core.Localization>.Instance.Format("ItemManager_Average", Name));
+                fullName.Append(IxraTor.Utilities.Singleton<Localization>.Instance.Format("ItemManager_Average", Name));
 
             }
             else if (1f.Equals(plus))
             {
 
-                fullName.Append(IxraTor.Utilities.Singleton<IxraTor.Core.Localization>.Instance.Format("ItemManager_Great", Name));
+                fullName.Append(IxraTor.Utilities.Singleton<Localization>.Instance.Format("ItemManager_Great", Name));
 
             }
             else if (2f.Equals(plus))
             {
-                fullName.Append(IxraTor.Utilities.Singleton<IxraTor.Core.Localization>.Instance.Format("ItemManager_Legend", Name));
+                fullName.Append(IxraTor.Utilities.Singleton<Localization>.Instance.Format("ItemManager_Legend", Name));
             }
             else
             {
-                fullName.Append(IxraTor.Utilities.Singleton<IxraTor.Core.Localization>.Instance.Format("ItemManager_Average", Name));
+                fullName.Append(IxraTor.Utilities.Singleton<Localization>.Instance.Format("ItemManager_Average", Name));
             }
 
             return fullName.ToString();
@@ -538,10 +538,10 @@ public class Food : Items
         {
             if(ID == 16000)
             {
-                return Utilities.MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Food", ID.ToString(), "Description") + " " + string.Format( Utilities.Singleton<IxraTor.Core.Localization>.Instance.GetText("ItemManager_UnknownFood"), HungryReduce, MoodReduce);
+                return Utilities.MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Food", ID.ToString(), "Description") + " " + string.Format( Utilities.Singleton<Localization>.Instance.GetText("ItemManager_UnknownFood"), HungryReduce, MoodReduce);
             }
 
-            return Utilities.MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Food", ID.ToString(), "Description") + " " + string.Format( Utilities.Singleton<IxraTor.Core.Localization>.Instance.GetText("ItemManager_Food"), HungryReduce, MoodReduce);
+            return Utilities.MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Food", ID.ToString(), "Description") + " " + string.Format( Utilities.Singleton<Localization>.Instance.GetText("ItemManager_Food"), HungryReduce, MoodReduce);
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TMPro;
-using Utilities;
 using IxraTor.Core;
 using IxraTor.Defines;
 

@@ -3,7 +3,6 @@ using IxraTor.Defines;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utilities;
 
 /// <summary>
 /// 主地图面板 - 管理当前活动地图的视图渲染

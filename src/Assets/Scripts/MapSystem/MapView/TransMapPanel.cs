@@ -4,7 +4,6 @@ using IxraTor.Defines;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utilities;
 
 /// <summary>
 /// 传送目标地图面板 - 用于地图传送时预览目标地图

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using App.Common;
 using Core;
 using DG.Tweening;
-using Logic;
+using static Logic;
 using IxraTor.Core;
 using IxraTor.Utilities;
 using UnityEngine;

@@ -12,7 +12,6 @@ using Application = UnityEngine.Application;
 using SmartCrane;
 using TaskSystem;
 using UnityEngine.AI;
-using Common.Audio;
 
 public class BaseSystem
 {

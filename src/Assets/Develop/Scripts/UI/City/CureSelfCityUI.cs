@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using IxraTor.Utilities;
 using System.Collections.Generic;
 using App.Common;
-using Logic;
+using static Logic;
 using UnityEngine;
 
 public class CureSelfCityUI : UIBase

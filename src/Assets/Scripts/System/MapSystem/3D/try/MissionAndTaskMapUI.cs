@@ -1,11 +1,10 @@
 using App.Common;
 using AttitudeState;
-using MapSystem;
+using static MapSystem;
 using IxraTor.Core;
 using IxraTor.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
-using Action = TimeLine.Action;
 using Random = UnityEngine.Random;
 
 // 一、目标：无论当前场景在哪，地图都能找到目标的位置进行定位
