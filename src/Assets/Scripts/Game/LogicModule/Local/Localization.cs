@@ -63,6 +63,10 @@ public class Localization : Singleton<Localization>,ISystemModule
         return string.Format(GetText(key), par);
     }
 
+    public void Initialize()
+    {
+    }
+
     public void Dispose()
     {
     }
