@@ -73,7 +73,6 @@ public struct GameDateTime
     public int Hours
     {
         get { return _totalMinutes % MinutesPerDay / MinutesPerHour; }
-        set { _totalMinutes = Days * MinutesPerDay + value * MinutesPerHour + Minutes; }
     }
 
     /// <summary>
@@ -83,7 +82,6 @@ public struct GameDateTime
     public int Minutes
     {
         get { return _totalMinutes % MinutesPerHour; }
-        set { _totalMinutes = Days * MinutesPerDay + Hours * MinutesPerHour + value; }
     }
 
     #endregion
