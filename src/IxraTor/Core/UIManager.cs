@@ -83,6 +83,13 @@ namespace IxraTor.Core
 
         public UIBase Open(string name, int layer = 0, string tag = "", object args = null)
         {
+            // 钩子：处理者设置willReturn时不打开
+            var hook = new HookArg(HookType.OpenUI, name, args);
+            Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, hook);
+            if (hook.willReturn)
+            {
+                return null;
+            }
             UIBase ui = _opened.FirstOrDefault(u => u.UIName == name && u.UITag == (tag ?? ""));
             if (ui == null)
             {
@@ -104,6 +111,7 @@ namespace IxraTor.Core
             ui.transform.SetAsLastSibling();
             ui.gameObject.SetActive(true);
             ui.OnDisplay(args);
+            Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, new HookArg(HookType.PostOpenUI, name, ui, args));
             return ui;
         }
 
@@ -131,6 +139,7 @@ namespace IxraTor.Core
                 return;
             }
             ui.Closed();
+            Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, new HookArg(HookType.CloseUI, ui.UIName, ui));
             ui.gameObject.SetActive(false);
             Destroy(ui.gameObject);
         }
