@@ -12,9 +12,9 @@ using UnityEngine.UI;
 
 public class AllEventList
 {
-  public List<Event> PeopleEventList = new List<Event>();
-  public List<Event> FixEventList = new List<Event>();
-  public List<Event> AutoEventList = new List<Event>();
+  public List<AAEvent> PeopleEventList = new List<AAEvent>();
+  public List<AAEvent> FixEventList = new List<AAEvent>();
+  public List<AAEvent> AutoEventList = new List<AAEvent>();
   public List<List<int>> PeopleChange = new List<List<int>>();
   public List<StateChange> AutoBurden = new List<StateChange>();
 }

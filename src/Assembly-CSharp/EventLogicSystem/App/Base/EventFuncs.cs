@@ -355,7 +355,7 @@ namespace EventLogicSystem
                         isGet = true;
                         sb.Append("获得");
                     }
-                    sb.Append($" {context.Table.GetString("Objects", id.ToString(), "Name") + 
+                    sb.Append($@" {context.Table.GetString("Objects", id.ToString(), "Name") + 
                         "×" + value} ");
                     AudioControl.Instance.PlaySound("Event/EffectEarn");
                 }
@@ -371,7 +371,7 @@ namespace EventLogicSystem
                         isLose = true;
                         sb.Append("失去");
                     }
-                    sb.Append($" {context.Table.GetString("Objects", id.ToString(), "Name") +
+                    sb.Append($@" {context.Table.GetString("Objects", id.ToString(), "Name") +
                         "×" + (-value)} ");
                     AudioControl.Instance.PlaySound("Event/EffectLose");
                 }
@@ -446,7 +446,7 @@ namespace EventLogicSystem
                         isGet = true;
                         sb.Append("获得");
                     }
-                    sb.Append($" {context.Table.GetString("Objects", id.ToString(), "Name") +
+                    sb.Append($@" {context.Table.GetString("Objects", id.ToString(), "Name") +
                         "×" + value* GameMgr.Get<IPeopleManager>().Getpeople().NowPeople.Count} ");
                     AudioControl.Instance.PlaySound("Event/EffectEarn");
                 }
@@ -462,7 +462,7 @@ namespace EventLogicSystem
                         isLose = true;
                         sb.Append("失去");
                     }
-                    sb.Append($" {context.Table.GetString("Objects", id.ToString(), "Name") +
+                    sb.Append($@" {context.Table.GetString("Objects", id.ToString(), "Name") +
                         "×" + (-value) * GameMgr.Get<IPeopleManager>().Getpeople().NowPeople.Count} ");
                     AudioControl.Instance.PlaySound("Event/EffectLose");
                 }
@@ -696,7 +696,7 @@ namespace EventLogicSystem
             {
                 int chance = (int)list[i].Value;
                 bool isLike = (bool)list[i + 1].Value;
-                GameMgr.Get<IPeopleManager>().TryLikeEvent(GameMgr.Get<IEventManager>().GetEventContext(), isLike, chance);
+                GameMgr.Get<IPeopleManager>().TryLikeEvent(GameMgr.Get<IEventManager>().GetEventContext().TemplateId, isLike, chance);
             }
             return true;
         }

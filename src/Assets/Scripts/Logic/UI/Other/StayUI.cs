@@ -111,7 +111,7 @@ public class StayUI : UIBase
             (object)new DialogWindowUI.DialogWindowUIArg("Common_Inform", "花费" + time + "h,获取水:" + water, null,"是","否",
             new System.Action(() =>
             {
-                Event @event=Logic.InitializationEvent(68, "睡觉事件",0, null, 0);
+                AAEvent @event=Logic.InitializationEvent(68, "睡觉事件",0, (System.Collections.Generic.List<string>)null, 0);
                 Logic.CreatEvent(@event);
             })));
     }
