@@ -26,6 +26,7 @@ namespace App.Tool { }
 namespace App.UI { }
 namespace App.WindowInterface.PanelHUD { }
 namespace App.World.AI { }
+namespace Attribute { }
 namespace AttitudeState { }
 namespace BH.Action.Draw { }
 namespace Bifrost.Asset { }

@@ -218,7 +218,7 @@ namespace App.Common
             GameMgr.StartGame();
             foreach (MapTrigger trigger in GameMgr.Get<IMapSystem>().GetCurrentMap().TriggerList)
             {
-                if (trigger is TriggerCity city && GameMgr.Get<ICityManager>().TryGetCityModule(city.CityId, targetMap, out MapTransferModule module)
+                if (trigger.TriggerController is TriggerCity city && GameMgr.Get<ICityManager>().TryGetCityModule(city.CityId, targetMap, out MapTransferModule module)
                     && module.pairUniqueLable == pairUniqueLable)
                 {
                     StartTrigger = trigger.Id;

@@ -55,6 +55,7 @@ public class TriggerRoad : TriggerRegion
     }
     public enum BuildingState
     {
+        Planning,
         NotBuild,
         UnderBuilding,
         Built

@@ -568,7 +568,7 @@ public class EditRoadState : NewMapUIState
         foreach (var all in GameMgr.Get<IMapSystem>().GetAllRoads(MonoSingleton<App.Common.Data>.Instance.CurrentMap))
         {
             TriggerRoad building = all.TriggerController as TriggerRoad;
-            if (building is { buildingState: TriggerRoad_Building.BuildingState.PreLaunch })
+            if (building is { buildingState: TriggerRoad.BuildingState.Planning })
             {
                 totalCost += GameMgr.Get<IMapSystem>()
                     .CalRoadPoliticsCost(MonoSingleton<App.Common.Data>.Instance.CurrentMap, all.Id);

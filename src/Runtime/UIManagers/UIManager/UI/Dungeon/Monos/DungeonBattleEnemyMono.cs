@@ -26,7 +26,7 @@ public class DungeonBattleEnemyMono : MonoBehaviour,IPointerEnterHandler,IPointe
         {
            if(isReactable && GameMgr.Get<IDungeonBattleManager>().TryGetCurrentMember(out var member))
             {
-                if(member.currentAttackMode != Attribute.AttackModeEnum.None && GameMgr.Get<IDungeonBattleManager>().TryMemberAttack(member.thisPersonal.PeopleID, UID))
+                if(member.currentAttackMode != AttackMode.None && GameMgr.Get<IDungeonBattleManager>().TryMemberAttack(member.thisPersonal.PeopleID, UID))
                 {
                     Singleton<MessageManager>.Instance.Get<DungeonMsg>(true).DispatchMessage(DungeonMsg.UpdateBattleUI, this, null);
                 }

@@ -1,0 +1,4 @@
+[EditorName("圆形")]
+public class CircleCollideMono : TypeMono<CircleCollide>
+{
+}
