@@ -335,7 +335,7 @@ public class ModUI : UIBase
 
     void LoadModInfos(string path,string backupName = "",bool isLocal = false)
     {
-        var idFilePath = path + "\\" + ModInfo.IdFile;
+        var idFilePath = Path.Combine(path, ModInfo.IdFile);
 
         bool findId = false;
         ModInfo info = null;
@@ -463,7 +463,7 @@ public class ModUI : UIBase
                         MonoSingleton<App.Common.Data>.Instance.PreLoadAllUGCItem(()=>
                         {
                             MonoSingleton<App.Common.Data>.Instance.ModMapPath = fileInfo.FullName;
-                            MonoSingleton<Launcher>.Instance.StartCoroutine(StartGame(i));
+                            MonoSingleton<Luncher>.Instance.StartCoroutine(StartGame(i));
                         });
                         MonoSingleton<UIManager>.Instance.Close(this, "");
                     }
