@@ -29,6 +29,10 @@ namespace IxraTor.Core
             { "Start_UI", "StartUI" },
             { "Main_UI", "MainUI" },
             { "SplashScript", "Splash" },
+            { "DialogPeopleWindowUI", "DialogWindowUI" },
+            { "DialogPeople2WindowUI", "DialogWindowUI" },
+            { "DialogVerWindowUI", "DialogWindowUI" },
+            { "PlotUI2", "PlotUI" },
         };
 
         private static Dictionary<string, Type> _uiTypes;
@@ -110,6 +114,19 @@ namespace IxraTor.Core
         public T Open<T>(int layer = 0, string tag = "", object arg = null) where T : UIBase
         {
             return (T)Open(typeof(T).Name, layer, tag, arg);
+        }
+
+        /// <summary>
+        /// 在默认层打开，只给参数
+        /// </summary>
+        public UIBase Open(string name, object args)
+        {
+            return Open(name, 0, "", args);
+        }
+
+        public T Open<T>(object args) where T : UIBase
+        {
+            return (T)Open(typeof(T).Name, 0, "", args);
         }
 
         /// <summary>

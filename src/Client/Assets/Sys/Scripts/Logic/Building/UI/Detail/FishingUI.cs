@@ -35,7 +35,7 @@ public class FishingUI : UIBase
                 GameMgr.Get<IAreaItemManager>().UseRod();
             else
                 MonoSingleton<UIManager>.Instance.Open<DialogWindowUI>(
-                    UILayer.Pop,
+                    IxraTor.Core.UILayer.Pop,
                     arg: new DialogWindowUI.DialogWindowUIArg(
                         "Common_Inform",
                         Localization.Instance.GetText("FishingUIScript_Note"),
@@ -57,7 +57,7 @@ public class FishingUI : UIBase
         Utils.SetListener(this.Get<Button>("Help").onClick, () =>
         {
             MonoSingleton<UIManager>.Instance.Open<DialogWindowUI>(
-                UILayer.Pop,
+                IxraTor.Core.UILayer.Pop,
                 arg: new DialogWindowUI.DialogWindowUIArg(
                     "Common_Inform",
                     Localization.Instance.GetText("FishingUIScript_Help"),
