@@ -1,0 +1,6 @@
+/// <summary>
+/// 任务基类
+/// </summary>
+public abstract class AllMission
+{
+}
