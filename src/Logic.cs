@@ -222,7 +222,7 @@ public static class Logic
     return stringList;
   }
 
-  public static AAEvent InitializationEvent(int EventID, string Type, int ID, AutoMain auto = null, int flag = 0, int value = 0)
+  public static AAEvent InitializationEvent(int EventID, string Type, int ID = 0, AutoMain auto = null, int flag = 0, int value = 0)
   {
     for (int index = Logic.alleventlist.Count - 1; index >= 0; --index)
     {

@@ -900,7 +900,7 @@ public class SystemEvent : MonoSingleton<SystemEvent>
     /// </summary>
     /// <param name="a"></param>
     /// <returns></returns>
-    public int RandomMaterialLost(List<int> a, List<int> par)
+    public int RandomMaterialLost(List<int> a = null, List<int> par = null)
     {
         List<Items> goods = new List<Items>();
         foreach (var item in App.Common.Data.Instance.Get<ItemData>("Default").items)
@@ -953,7 +953,7 @@ public class SystemEvent : MonoSingleton<SystemEvent>
     /// </summary>
     /// <param name="a"></param>
     /// <returns></returns>
-    public int RandomPeopleInjurd(List<int> a, List<int> par)
+    public int RandomPeopleInjurd(List<int> a = null, List<int> par = null)
     {
         int temp = Random.Range(0, App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.Count);
 

@@ -15,7 +15,7 @@ public interface IPeopleUpgradeManager
 {
     void Init();
 
-    void GetExp(Personal p, int value,bool needDialog,string text);
+    void GetExp(Personal p, int value,bool needDialog = true,string text = "");
 
     void GetExpAll(int value);
 

@@ -1,0 +1,4 @@
+public interface IDailyRecordManager
+{
+    string GetLog();
+}

@@ -1,0 +1,6 @@
+public interface ISearchCityManager
+{
+    bool CityCanSearch(int cityId, out int grade);
+    void UpdateCityMatrial();
+    void ShowSearch(int cityId, float mult);
+}

@@ -1,0 +1,5 @@
+public interface IArchivementManager
+{
+    ArchivementRoundData GetArchivementRoundData();
+    bool TryUnlockArchive(string id);
+}
