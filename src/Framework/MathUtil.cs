@@ -57,17 +57,18 @@ public static class MathUtil
     }
 
     /// <summary>
-    /// 点到线段的距离
+    /// 点到直线的距离，foot为垂足
     /// </summary>
-    public static float PointToLineDistance(Vector2 point, Vector2 lineStart, Vector2 lineEnd)
+    public static float PointToLineDistance(Vector2 point, Vector2 lineStart, Vector2 lineEnd, out Vector2 foot)
     {
         Vector2 line = lineEnd - lineStart;
-        float t = line.sqrMagnitude == 0f ? 0f : Mathf.Clamp01(Vector2.Dot(point - lineStart, line) / line.sqrMagnitude);
-        return Vector2.Distance(point, lineStart + line * t);
+        float t = line.sqrMagnitude == 0f ? 0f : Vector2.Dot(point - lineStart, line) / line.sqrMagnitude;
+        foot = lineStart + line * t;
+        return Vector2.Distance(point, foot);
     }
 
     /// <summary>
-    /// 点的垂足是否落在线段上
+    /// 直线上的点是否在两端点之间
     /// </summary>
     public static bool PointOnLine(Vector2 point, Vector2 lineStart, Vector2 lineEnd)
     {

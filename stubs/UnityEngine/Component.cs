@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Component and UnityEngine.Behaviour: what is attached to a GameObject.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -56,6 +57,11 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return gameObject.GetComponentInChildren<T>(includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type)
+        {
+            return gameObject.GetComponentsInChildren<Component>().FirstOrDefault(type.IsInstanceOfType) ?? (gameObject.grows ? gameObject.GetComponent(type) : null);
         }
 
         public T[] GetComponentsInChildren<T>()

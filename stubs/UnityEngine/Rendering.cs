@@ -74,6 +74,8 @@ namespace UnityEngine
             }
         }
 
+        public void SetPosition(int index, Vector3 position) => _positions[index] = position;
+
         public Vector3 GetPosition(int index) => _positions[index];
     }
 

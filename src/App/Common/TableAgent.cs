@@ -56,7 +56,7 @@ namespace App.Common
                 : "";
         }
 
-        public int GetInt(string tableName, string key, string valueKey)
+        public int GetInt(string tableName, string key, string valueKey = "Value")
         {
             string value = GetString(tableName, key, valueKey);
             if (int.TryParse(value, out int result))

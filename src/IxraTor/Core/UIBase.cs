@@ -128,12 +128,24 @@ namespace IxraTor.Core
         }
 
         /// <summary>
-        /// 按数据生成列表：第一个子物体为模板，数量不够时复制，多余的隐藏
+        /// 按数据生成列表：第一个子物体（except中的除外）为模板，数量不够时复制，多余的隐藏
         /// </summary>
-        public void BuildMultipleItem<T>(Transform parent, IEnumerable<T> items, Action<GameObject, T> onItem)
+        public void BuildMultipleItem<T>(Transform parent, IEnumerable<T> items, Action<GameObject, T> onItem, string[] except = null)
         {
-            List<T> list = items.ToList();
-            Utils.IteratorChild(parent, list.Count, (i, child) => onItem(child.gameObject, list[i]));
+            List<Transform> children = parent.Cast<Transform>().Where(c => except == null || !except.Contains(c.name)).ToList();
+            Transform template = children.Count > 0 ? children[0] : parent.Find("Item");
+            int index = 0;
+            foreach (T item in items)
+            {
+                Transform child = index < children.Count ? children[index] : Instantiate(template.gameObject, parent).transform;
+                child.gameObject.SetActive(true);
+                onItem(child.gameObject, item);
+                index++;
+            }
+            for (; index < children.Count; index++)
+            {
+                children[index].gameObject.SetActive(false);
+            }
         }
 
         #endregion

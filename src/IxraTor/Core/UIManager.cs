@@ -85,10 +85,10 @@ namespace IxraTor.Core
 
         #region 打开
 
-        public UIBase Open(string name, int layer = 0, string tag = "", object args = null)
+        public UIBase Open(string name, int layer = 0, string tag = "", object arg = null)
         {
             // 钩子：处理者设置willReturn时不打开
-            var hook = new HookArg(HookType.OpenUI, name, args);
+            var hook = new HookArg(HookType.OpenUI, name, arg);
             Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, hook);
             if (hook.willReturn)
             {
@@ -114,8 +114,8 @@ namespace IxraTor.Core
             }
             ui.transform.SetAsLastSibling();
             ui.gameObject.SetActive(true);
-            ui.OnDisplay(args);
-            Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, new HookArg(HookType.PostOpenUI, name, ui, args));
+            ui.OnDisplay(arg);
+            Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, new HookArg(HookType.PostOpenUI, name, ui, arg));
             return ui;
         }
 
@@ -161,12 +161,17 @@ namespace IxraTor.Core
             Destroy(ui.gameObject);
         }
 
-        public void Close(string name, string tag = "")
+        /// <summary>
+        /// 关闭该名字的界面，返回是否有界面被关闭
+        /// </summary>
+        public bool Close(string name, string tag = "")
         {
-            foreach (UIBase ui in Find(name, tag).ToList())
+            List<UIBase> uis = Find(name, tag).ToList();
+            foreach (UIBase ui in uis)
             {
                 Close(ui);
             }
+            return uis.Count > 0;
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using IxraTor.Const;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using App.Common;
+using IxraTor.Utilities;
 
 public class SeasonDisplay : MonoBehaviour
 {

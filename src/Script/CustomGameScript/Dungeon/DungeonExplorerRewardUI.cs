@@ -7,6 +7,7 @@ using IxraTor.Core;
 using IxraTor.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
+using App.Common;
 
 
 public class DungeonExplorerRewardUI : UIBase

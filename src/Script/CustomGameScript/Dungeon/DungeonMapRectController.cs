@@ -1,6 +1,8 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using App.Common;
+using IxraTor.Utilities;
 
 public class DungeonMapRectController : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 {

@@ -9,6 +9,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static DialogListWindowUI;
+using Utilities = IxraTor.Utilities;
 //人物信息界面
 public class HeroWindow : UIBase
 {

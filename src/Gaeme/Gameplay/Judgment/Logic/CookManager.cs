@@ -8,6 +8,8 @@ using UnityEngine.UI;
 using CookingManager;
 using IxraTor.Extensions;
 using LuaExternCalls;
+using App.Common;
+using IxraTor.Utilities;
 
 public class CookManager : LogicModuleBase, ICookManager
 {

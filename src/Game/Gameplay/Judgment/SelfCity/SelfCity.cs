@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using App.Common;
+using IxraTor.Utilities;
 /// <summary>
 /// 自己的城市
 /// </summary>

@@ -44,7 +44,7 @@ public class Team
         CaptainId = members.Count > 0 ? members[0].PeopleID : 0;
         positionId = position;
         //初始行动力：最高注意力/10+1，加上最低体魄（受伤减半）
-        int attentionValue = members.Count > 0 ? members.Max(member => member.Attention) / 10 + 1 : 0;
+        int attentionValue = members.Count > 0 ? members.Select(member => member.Attention).Max() / 10 + 1 : 0;
         int bodyValue = members.Count > 0 ? members.Min(member => member.Body / (member.PeopleState == 0 ? 1 : 2)) : 0;
         MaxMovement = attentionValue + bodyValue;
         CurrentMovement = MaxMovement;
@@ -71,7 +71,7 @@ public class Team
         get
         {
             var members = Members.ToList();
-            return members.Count > 0 ? members.Max(member => member.Attention) / 10 + 1 : 0;
+            return members.Count > 0 ? members.Select(member => member.Attention).Max() / 10 + 1 : 0;
         }
     }
 
@@ -83,7 +83,7 @@ public class Team
         get
         {
             var members = Members.ToList();
-            return members.Count > 0 ? Mathf.Min(members.Max(member => member.Intelligence) * 4, 100) : 0;
+            return members.Count > 0 ? Mathf.Min(members.Select(member => member.Intelligence).Max() * 4, 100) : 0;
         }
     }
 }

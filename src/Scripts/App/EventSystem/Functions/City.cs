@@ -184,7 +184,7 @@ public class CurrentCityCanTransferToUnderground : BaseFunc
     public override bool Run(EventContext context, List<ParamInfo> list)
     {
         int id = GameMgr.Get<ICityManager>().GetCityId();
-        if (id != 0 && GameMgr.Get<IMapSystem>().GetCurrentMap().mapType == MapTypeEnum.Normal)
+        if (id != 0 && GameMgr.Get<IMapSystem>().GetCurrentMap().mapType == MapTypeEnum.Ground)
         {
             if (GameMgr.Get<ICityManager>().TryGetCityModule<MapTransferModule>(id, Data.Instance.CurrentMap, out _))
             {
@@ -221,7 +221,7 @@ public class TransferToUnderground : BaseFunc
     public override bool Run(EventContext context, List<ParamInfo> list)
     {
         int id = GameMgr.Get<ICityManager>().GetCityId();
-        if (id != 0 && GameMgr.Get<IMapSystem>().GetCurrentMap().mapType == MapTypeEnum.Normal)
+        if (id != 0 && GameMgr.Get<IMapSystem>().GetCurrentMap().mapType == MapTypeEnum.Ground)
         {
             if (GameMgr.Get<ICityManager>().TryGetCityModule<MapTransferModule>(id, Data.Instance.CurrentMap, out MapTransferModule module))
             {

@@ -27,6 +27,8 @@ public class BuffEffect
     public int TireToolEffect;
     /// <summary>扎营工具加成（百分比）</summary>
     public int CampToolsEffect;
+    /// <summary>雨天接水加成（百分比）</summary>
+    public int RainUpEffect;
     /// <summary>睡眠恢复倍率（百分比，100为正常）</summary>
     public int SleepCoverEffect = 100;
     /// <summary>进食恢复疲劳</summary>

@@ -6,6 +6,7 @@ using IxraTor.Res;
 using IxraTor.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
+using App.Common;
 
 public class SavedataPanelUI : UIBase
 {

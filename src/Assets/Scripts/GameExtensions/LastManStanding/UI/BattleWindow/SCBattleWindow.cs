@@ -550,7 +550,7 @@ public class SCBattleWindow : UIBase
 
         var personalList = GameMgr.Get<ISelfCityManager>().GetCityData(int.Parse(currentBattle.SelfCity.Split('_')[1]),int.Parse(currentBattle.SelfCity.Split('_')[0])).GetCityPeople("Defence");
 
-        for (int i = 0; i < personalList.Length; i++)
+        for (int i = 0; i < personalList.Count; i++)
         {
             if(personalList[i].PeopleState==1)//如果有治疗中的人员，则弹出治疗界面
             {

@@ -133,7 +133,7 @@ public class MissionAndTaskState : NewMapUIState
         MissionAndTaskMapUI _mapUI = mapUI as MissionAndTaskMapUI;
 
         _mapUI.MapCameraController.SetMapId(_mapUI.MapId);
-        FindObjectOfType<MapCameraController>().InMapPosition = _mapUI.LocatePos;
+        UnityEngine.Object.FindObjectOfType<MapCameraController>().InMapPosition = _mapUI.LocatePos;
     }
 
     public override void OnUpdate(NewMapUIBase mapUI)

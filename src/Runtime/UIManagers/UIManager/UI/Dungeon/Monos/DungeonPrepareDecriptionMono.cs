@@ -3,6 +3,7 @@ using IxraTor.Utilities;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using App.Common;
 public class DungeonPrepareDecriptionMono : MonoBehaviour,IPointerEnterHandler,IPointerExitHandler
 {
     const float XOffset = 5f;
