@@ -63,6 +63,8 @@ namespace Host
         /// <summary>The scene: a main camera, an event system and the game's boot object; then the first frame.</summary>
         public static void Load()
         {
+            GameMgr.StopGame();
+            PlayerLoop.Clear();
             new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameStart", typeof(GameStart));

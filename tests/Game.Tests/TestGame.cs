@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using App.Common;
+using IxraTor.Core;
+using IxraTor.Utilities;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Starts the game as the host does, with saves and settings in a fresh folder.
+    /// </summary>
+    public static class TestGame
+    {
+        public static void Boot()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            UnityEngine.PlayerPrefs.Reload();
+            Host.Scene.Load();
+        }
+
+        public static void Do(string command)
+        {
+            Host.Scene.Command(command);
+        }
+
+        public static UIManager UI => MonoSingleton<UIManager>.Instance;
+
+        public static Data Data => MonoSingleton<Data>.Instance;
+    }
+}
