@@ -21,4 +21,14 @@ public class CityPeopleData : GameDataBase
     /// 各城市已雇佣的人数，键为城市ID
     /// </summary>
     public Dictionary<int, int> HairedCityData = new Dictionary<int, int>();
+
+    /// <summary>
+    /// 各城市酒馆里的人物，键为“地图ID_城市ID”
+    /// </summary>
+    public Dictionary<string, CityPeole> CityPeoples = new Dictionary<string, CityPeole>();
+
+    /// <summary>
+    /// 各城市街上居民的形象，键为“地图ID_城市ID”
+    /// </summary>
+    public Dictionary<string, CityPeopleSeed> CityPeopleSeeds = new Dictionary<string, CityPeopleSeed>();
 }
