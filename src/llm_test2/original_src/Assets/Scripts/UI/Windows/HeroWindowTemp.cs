@@ -139,7 +139,7 @@ public class HeroWindowTemp : UIBase
         _gos["MoralityNumber"].GetComponent<Text>().text = personal.Morality.ToString();
         _gos["CultivationNumber"].GetComponent<Text>().text = personal.Cultivation.ToString();
         _gos["FarmNumber"].GetComponent<Text>().text = personal.Farm.ToString();
-        _gos["ShootNumber"].GetComponent<Text>().text = personal.Shoot.ToString()+ Localization.Instance.GetText("HeroWindow_PerRound");
+        _gos["ShootNumber"].GetComponent<Text>().text = Localization.Instance.Format("HeroWindow_PerRound", personal.Shoot.ToString());
         _gos["AccuracyNumber"].GetComponent<Text>().text = "+"+ personal.Accuracy.ToString()+"%";
         _gos["DefendNumber"].GetComponent<Text>().text = personal.Defence.ToString()+"%";
         _gos["Charm"].GetComponent<Text>().text = personal.Charm.ToString();
