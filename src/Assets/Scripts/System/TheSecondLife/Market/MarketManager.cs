@@ -285,6 +285,10 @@ public class MarketManager : LogicModuleBase, IMarketManager
     {
         Market market = GetMarket(cityId);
         Goods goods = FindGoods(market, goodsId);
+        if (goods == null)
+        {
+            return;
+        }
         IItemManager items = GameMgr.Get<IItemManager>();
         int total = Bargain(Mathf.RoundToInt(Mathf.Abs(singlePrice * count)), isBuy, barginRate, out string hint);
         if (!CheckMarket(market, goods, count, total, isBuy, items.GetGoodsCout(goods.Object.ID), cityId, MonoSingleton<Data>.Instance.CurrentMap))
@@ -318,6 +322,10 @@ public class MarketManager : LogicModuleBase, IMarketManager
     {
         Market market = GetMarket(cityId);
         Goods goods = FindGoods(market, goodsId);
+        if (goods == null)
+        {
+            return;
+        }
         IItemManager items = GameMgr.Get<IItemManager>();
         int total = Mathf.RoundToInt(Mathf.Abs(singlePrice * count));
         if (!CheckMarket(market, goods, count, total, isBuy, items.GetGoodsCout(goods.Object.ID), cityId, MonoSingleton<Data>.Instance.CurrentMap))
@@ -339,6 +347,10 @@ public class MarketManager : LogicModuleBase, IMarketManager
         }
         Market market = GetMarket(tradeCityId, mapId);
         Goods goods = FindGoods(market, goodsId);
+        if (goods == null)
+        {
+            return;
+        }
         int total = Bargain(Mathf.RoundToInt(Mathf.Abs(singlePrice * count)), isBuy, barginRate, out string hint);
         if (!CheckMarket(market, goods, count, total, isBuy, store.storeData.GetItemCount(goods.Object.ID), tradeCityId, mapId))
         {
@@ -408,7 +420,7 @@ public class MarketManager : LogicModuleBase, IMarketManager
     /// <param name="ownGoods">买卖方现有的这种货物</param>
     private bool CheckMarket(Market market, Goods goods, int count, int total, bool isBuy, int ownGoods, int cityId, int mapId)
     {
-        if (goods == null || count < 1)
+        if (count < 1)
         {
             return false;
         }
