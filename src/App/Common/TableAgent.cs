@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -59,16 +60,16 @@ namespace App.Common
         public int GetInt(string tableName, string key, string valueKey = "Value")
         {
             string value = GetString(tableName, key, valueKey);
-            if (int.TryParse(value, out int result))
+            if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int result))
             {
                 return result;
             }
-            return float.TryParse(value, out float f) ? (int)f : 0;
+            return float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? (int)f : 0;
         }
 
         public float GetFloat(string tableName, string key, string valueKey)
         {
-            return float.TryParse(GetString(tableName, key, valueKey), out float result) ? result : 0f;
+            return float.TryParse(GetString(tableName, key, valueKey), NumberStyles.Float, CultureInfo.InvariantCulture, out float result) ? result : 0f;
         }
 
         /// <summary>
