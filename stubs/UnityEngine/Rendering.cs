@@ -53,7 +53,14 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh mesh { get; set; }
+        private Mesh _mesh;
+
+        /// <summary>The filter's mesh, made on first use as Unity does.</summary>
+        public Mesh mesh
+        {
+            get => _mesh ?? (_mesh = new Mesh());
+            set => _mesh = value;
+        }
     }
 
     public class LineRenderer : Renderer
