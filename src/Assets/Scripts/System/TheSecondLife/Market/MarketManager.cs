@@ -220,14 +220,13 @@ public class MarketManager : LogicModuleBase, IMarketManager
     #region 价格
 
     /// <summary>
-    /// 当前城市中的单价（队员的砍价加成计入）
+    /// 当前城市中的单价
     /// </summary>
     /// <param name="goodsCount">市场现有库存</param>
     /// <param name="changeCount">玩家得到的数量（卖出为负）</param>
     public float GetPrice(int goodsId, int goodsCount, int changeCount, bool isBuy)
     {
-        float price = GetPrice(GameMgr.Get<ICityManager>().GetCityId(), MonoSingleton<Data>.Instance.CurrentMap, goodsId, goodsCount, changeCount, isBuy);
-        return isBuy ? price * TeamPriceRate() : price / TeamPriceRate();
+        return GetPrice(GameMgr.Get<ICityManager>().GetCityId(), MonoSingleton<Data>.Instance.CurrentMap, goodsId, goodsCount, changeCount, isBuy);
     }
 
     /// <summary>
@@ -257,19 +256,6 @@ public class MarketManager : LogicModuleBase, IMarketManager
         float rate = Mathf.Clamp(MaxPriceRate - (MaxPriceRate - 1) * stock / goods.Purchase, MinPriceRate, MaxPriceRate);
         float maxPrice = Mathf.Max(goods.Price, MonoSingleton<Data>.Instance.TableAgent.GetInt(nameof(Shop), goods.Id.ToString(), "MaxPrice"));
         return Mathf.Min(goods.Price * rate, maxPrice);
-    }
-
-    /// <summary>
-    /// 队员的购买折扣（SpecialEffect.BarginRate，越大价格越高）合起来对价格的倍数
-    /// </summary>
-    private static float TeamPriceRate()
-    {
-        int rate = 0;
-        foreach (Personal people in GameMgr.Get<IPeopleManager>().Getpeople().NowPeople)
-        {
-            rate += people.characterEffect.SpecialEffect.BarginRate;
-        }
-        return Mathf.Max(0.1f, 1 + rate / 100f);
     }
 
     #endregion
