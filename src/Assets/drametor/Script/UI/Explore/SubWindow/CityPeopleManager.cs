@@ -91,7 +91,7 @@ public class CityPeopleManager : LogicModuleBase, ICityPeopleManager
     }
 
     /// <summary>
-    /// 城里来一批人：人数按城市的规模，类型随机
+    /// 城里来一批人：人数按城市的规模，类型随机（第一张地图的酒馆只显示待业的人，那里只来待业的人）
     /// </summary>
     private void FillCity(CityPeole cityPeople, int cityId, int today)
     {
@@ -99,7 +99,7 @@ public class CityPeopleManager : LogicModuleBase, ICityPeopleManager
         int count = GameMgr.Get<ICityManager>().FindCity(cityId, out CityData city) ? Mathf.Clamp(city.BaseCommand.Count, 1, MaxCityPeople) : 1;
         foreach (Personal people in FreePeople(count))
         {
-            cityPeople.CityPeoplePair.Add(people.PeopleID, RandomType());
+            cityPeople.CityPeoplePair.Add(people.PeopleID, MonoSingleton<Data>.Instance.CurrentMap == 0 ? 0 : RandomType());
         }
     }
 
