@@ -8,12 +8,8 @@ public interface ITaskManager
 
     void DelTask(int tid, bool showDialog = true);
     void DelTaskInAllMap(int tid, bool showDialog = true);
-    List<int> GetTaskList(int MapID);
-    List<int> GetAllTaskList();
     Dictionary<int, List<int>> GetTasksInAllMapDic();
 
-    bool TryGetMapIdByTaskId(int taskId, out List<int> mapIds);
-    
     bool ExistTask(int tid);
     bool ExistTaskInAllMap(int tid);
 
@@ -21,7 +17,6 @@ public interface ITaskManager
     void SetTaskTargetCity(int tid, int mapId, int cityId);
     void SetTaskTargetTrigger(int tid, int triggerID);
     void SetTaskTargetTrigger(int tid, int mapId, int triggerID);
-    bool TryGetTaskTrigger(int tid, out int triggerId);
     bool TryGetTaskTrigger(int tid, int mapId, out int triggerId);
     bool TryGetTaskCity(int tid, out int cityId);
     bool TryGetTaskCity(int taskId, int mapId, out int cityId);
