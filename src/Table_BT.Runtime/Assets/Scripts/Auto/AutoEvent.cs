@@ -31,8 +31,8 @@ public class AutoEvent : LogicModuleBase, IAutoEvent
     {
         base.Init();
         RegisterData(out _data);
+        // 地图状态模块在本模块之后创建，首次计算在第一帧
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(OnMinute, GameDateTime.ByMinutes(1));
-        DataLinkageFormula();
     }
 
     public override void Update()

@@ -30,7 +30,9 @@ public class ToturialManager : LogicModuleBase, IToturialManager
         _pivot = Object.FindObjectOfType<ToturialPivot>();
         if (_pivot == null)
         {
-            _pivot = Singleton<ResourceManager>.Instance.Instantiate("Prefabs/UI/ToturialPivot", null).GetComponent<ToturialPivot>();
+            GameObject go = Singleton<ResourceManager>.Instance.Instantiate("Prefabs/UI/ToturialPivot", null);
+            go.name = "ToturialPivot";
+            _pivot = go.GetComponent<ToturialPivot>();
             _ownPivot = true;
         }
     }
