@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// 车辆数据联动（ModuleEnum.AutoEvent）：由配件与装备的Buff、货物、引擎、轮胎、司机、天气与地图算出车辆的
 /// Buff加成、货物总重、战力、马力与速度。每帧与每过一分钟重算，物品变动的界面也直接调用。
-/// 马力 = (引擎马力×(1-损坏等级×25%)×轮胎数/10 - 超出载重的重量/引擎超重)×(1+司机影响%) + 天气功率 + 地图功率，不小于0；
+/// 马力 = (引擎马力×(1-损坏等级×25%)×轮胎数/10 - 超出载重的重量/引擎超重)×(1+司机影响%) + 天气功率 + 地形减值 + 道路加成/2，不小于0；
 /// 速度(km/h) = 马力×HardCode.PowerToSpeed
 /// </summary>
 public class AutoEvent : LogicModuleBase, IAutoEvent
@@ -126,7 +126,8 @@ public class AutoEvent : LogicModuleBase, IAutoEvent
         {
             power += MonoSingleton<Data>.Instance.Get<WeatherData>().NowWeather.allweather.EffectPower;
         }
-        power += scene.GetMapAffectPower() + scene.GetMapAffectPowerPlus();
+        // 地形的功率只会拖慢（道路的Power为100，压过地形的减值），道路另加PowerPlus的一半
+        power += Mathf.Min(0, scene.GetMapAffectPower()) + scene.GetMapAffectPowerPlus() / 2f;
         return Mathf.Max(0f, power);
     }
 
