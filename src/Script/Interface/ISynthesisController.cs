@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 public interface ISynthesisController
 {
-    List<int> GetInformation(int id);
     int HaveSynsMenu(string goodsID);
     List<SynthesisModel.SynWeightPositon> GetList(List<SynthesisModel.SynWeightPositon> synthesisModel, string Type, bool needWeight = true);
     float JumpTo(Scrollbar scrollbar, int positon, int all);
@@ -13,7 +12,6 @@ public interface ISynthesisController
     bool CraftSynthesis(int id, int cout, float Percentage, out int PlusLevel);
     bool LearnSynthesis(int id, float Percentage, int BookCount);
     void SynthesisCost(int id, int cout);
-    void GetMenu(int ID);
     void GetRandomMenu();
     bool IsAllSynsMenu();
 }

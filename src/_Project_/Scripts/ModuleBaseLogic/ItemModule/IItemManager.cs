@@ -9,6 +9,7 @@ public interface IItemManager
     bool GoodsIsSource(int id);
     bool GoodsIsFood(int id);
     Items GetGoodsFromCsv(int ID);
+    void AddEquip(int ID, int Plus, out int PlusLevel);
     void AddEquip(Equip newequip, int count = 1);
     void AddGoods(int ID, int _count);
     void AddGoods(StockInfo stock);
