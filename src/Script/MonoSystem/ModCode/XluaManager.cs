@@ -53,7 +53,7 @@ public class XluaManager : LogicModuleBase, IXluaManager
         string file = FindScript(path);
         if (file == null)
         {
-            Log("找不到脚本 " + path);
+            Log("Script not found: " + path);
             Debug.LogError("[XluaManager] 找不到脚本 " + path);
             return null;
         }
