@@ -3,7 +3,9 @@
 // C# objects the scripts may use (an object is reached through the members of the type it is set as), and a
 // script's error comes back as a LuaException.
 using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using MoonSharp.Interpreter;
 
 namespace XLua
@@ -64,6 +66,22 @@ namespace XLua
     public class LuaEnv : IDisposable
     {
         private readonly Script _script = new Script(CoreModules.Preset_SoftSandbox);
+
+        static LuaEnv()
+        {
+            // MoonSharp takes the Unity stand-in for Unity and prints that it can't set up its loader of Unity
+            // assets (chunks here are given as source, the loader is not used): keep that out of the output.
+            TextWriter output = Console.Out;
+            Console.SetOut(TextWriter.Null);
+            try
+            {
+                RuntimeHelpers.RunClassConstructor(typeof(Script).TypeHandle);
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+        }
 
         public LuaEnv()
         {

@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// 成就：记录本局统计，按成就表的规则（Func）或事件解锁成就，解锁的成就由ArchivementMono保存，跨局保留
-/// 规则格式 "范围:统计项:数值"：范围Round为本局统计，Total为所有游戏的统计；统计项为PlayerStatus的字段；达到数值时解锁
+/// 规则格式 "范围统计项:数值"（如RoundDistance:15000）：范围Round为本局统计，Total为所有游戏的统计；统计项为PlayerStatus的字段；达到数值时解锁
 /// 规则为空的成就只由事件解锁
 /// </summary>
 public class ArchivementManager : LogicModuleBase, IArchivementManager
@@ -108,14 +108,15 @@ public class ArchivementManager : LogicModuleBase, IArchivementManager
             return false;
         }
         string[] parts = archive.Func.Split(':');
-        FieldInfo field = parts.Length == 3 ? typeof(ArchivementMono.PlayerStatus).GetField(parts[1]) : null;
-        if (field == null || (parts[0] != "Round" && parts[0] != "Total")
-            || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+        bool round = parts[0].StartsWith("Round");
+        bool total = parts[0].StartsWith("Total");
+        FieldInfo field = parts.Length == 2 && (round || total) ? typeof(ArchivementMono.PlayerStatus).GetField(parts[0].Substring(5)) : null;
+        if (field == null || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
         {
             Debug.LogError("[ArchivementManager] 成就规则错误 " + archive.Key + " " + archive.Func);
             return false;
         }
-        rule = new Rule { Archive = archive, Round = parts[0] == "Round", Field = field, Value = value };
+        rule = new Rule { Archive = archive, Round = round, Field = field, Value = value };
         return true;
     }
 }

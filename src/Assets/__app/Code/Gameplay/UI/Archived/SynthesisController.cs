@@ -14,7 +14,7 @@ public class SynthesisController : LogicModuleBase, ISynthesisController
     /// <summary>
     /// 开局就会的配方等级
     /// </summary>
-    private const int InitMenuLevel = 1;
+    private const int InitMenuLevel = 2;
 
     private SynthesisData _data;
 
