@@ -31,5 +31,23 @@ namespace Game.Tests
             Assert.False(tasks.ExistTask(9401));
             Assert.Equal(gas + 10, GameMgr.Get<IItemManager>().GetGoodsCout(1002));
         }
+
+        [Fact]
+        public void TasksAndTheirTargetsSurviveASave()
+        {
+            TestGame.Boot();
+            TestGame.Data.LoadLevel(0);
+            TestGame.Data.InitGameAll();
+            GameMgr.Get<ITaskManager>().AddTask(9401, 11);
+            GameMgr.Get<ITaskManager>().SetTaskTargetCity(9401, 11, 102);
+
+            TestGame.Data.SaveToFile("tasks.json");
+            TestGame.Data.LoadFromFile("tasks.json");
+
+            Assert.True(GameMgr.Get<ITaskManager>().ExistTaskInAllMap(9401));
+            Assert.False(GameMgr.Get<ITaskManager>().ExistTask(9401));
+            Assert.True(GameMgr.Get<ITaskManager>().TryGetTaskCity(9401, 11, out int city));
+            Assert.Equal(102, city);
+        }
     }
 }

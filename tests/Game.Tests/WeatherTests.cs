@@ -31,5 +31,18 @@ namespace Game.Tests
             Assert.NotEqual(0, weather.NowWeather.allweather.EffectPower);
             Assert.NotEqual(WeatherMono.WeatherType.Normal, Object.FindObjectOfType<WeatherMono>().CurrentType);
         }
+
+        [Fact]
+        public void AfterALoadTheCurrentWeatherIsTheForecastsOwn()
+        {
+            TestGame.Boot();
+            TestGame.Data.LoadLevel(0);
+            TestGame.Data.InitGameAll();
+
+            TestGame.Data.SaveToFile("weather.json");
+            TestGame.Data.LoadFromFile("weather.json");
+
+            Assert.Contains(TestGame.Data.Get<WeatherData>().NowWeather, GameMgr.Get<IWeatherManager>().GetWeathers());
+        }
     }
 }
