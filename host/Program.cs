@@ -60,12 +60,17 @@ namespace Host
     /// </summary>
     public static class Scene
     {
-        /// <summary>The scene: a main camera, an event system and the game's boot object; then the first frame.</summary>
+        /// <summary>
+        /// The scene: the main camera with the map camera under it, the weather, an event system and the game's boot
+        /// object; then the first frame.
+        /// </summary>
         public static void Load()
         {
             GameMgr.StopGame();
             PlayerLoop.Clear();
-            new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
+            new GameObject("Map Camera", typeof(MapCameraController)).transform.SetParent(camera.transform, false);
+            new GameObject("Weather", typeof(WeatherMono));
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameStart", typeof(GameStart));
             PlayerLoop.RunFrame();

@@ -6,6 +6,7 @@ public class GameControlModule : Submodule {
     #region 模块初始化
     protected override void OnInit() {
         base.OnInit();
+        OpenUI("Main_UI", "Main_UI");
 
     }
     #endregion

@@ -274,7 +274,7 @@ namespace App.Common
 
         private void StartGame()
         {
-            MonoSingleton<UIManager>.Instance.Close("Start_UI");
+            MonoSingleton<UIManager>.Instance.CloseAll();
             GameMgr.StartGame();
             new GameControlModule().Start();
         }
