@@ -83,7 +83,7 @@ public static class GameMgr
         {
             foreach (LogicModuleBase module in Modules.ToArray())
             {
-                module.Update();
+                Run(module.Update);
             }
         }
 
@@ -91,7 +91,22 @@ public static class GameMgr
         {
             foreach (LogicModuleBase module in Modules.ToArray())
             {
-                module.FixedUpdate();
+                Run(module.FixedUpdate);
+            }
+        }
+
+        /// <summary>
+        /// 一个模块出错不影响其他模块
+        /// </summary>
+        private static void Run(Action step)
+        {
+            try
+            {
+                step();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
     }

@@ -197,7 +197,21 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
 
-        public RectTransform fillRect { get; set; }
+        private RectTransform _fillRect;
+
+        /// <summary>The fill's RectTransform; a placeholder slider grows Unity's default "Fill Area/Fill" for it.</summary>
+        public RectTransform fillRect
+        {
+            get
+            {
+                if (_fillRect == null && gameObject.grows)
+                {
+                    _fillRect = (RectTransform)transform.Find("Fill Area/Fill");
+                }
+                return _fillRect;
+            }
+            set => _fillRect = value;
+        }
 
         public bool wholeNumbers { get; set; }
 

@@ -179,6 +179,7 @@ namespace UnityEngine
                 }
             }
             var component = (Component)Activator.CreateInstance(componentType, true);
+            InitSerializedFields(component);
             AttachComponent(component);
             if (activeInHierarchy && component is MonoBehaviour mb)
             {
@@ -193,6 +194,34 @@ namespace UnityEngine
                 b.BecomeEnabled();
             }
             return component;
+        }
+
+        /// <summary>
+        /// Unity's serializer leaves no serialized field of a script null: strings are empty, arrays and lists empty,
+        /// UnityEvents and [Serializable] classes new.
+        /// </summary>
+        private static void InitSerializedFields(Component component)
+        {
+            foreach (FieldInfo field in SerializedFields(component.GetType()).Where(f => f.DeclaringType.Assembly != typeof(GameObject).Assembly))
+            {
+                Type type = field.FieldType;
+                if (field.GetValue(component) != null || typeof(Object).IsAssignableFrom(type))
+                {
+                    continue;
+                }
+                if (type == typeof(string))
+                {
+                    field.SetValue(component, "");
+                }
+                else if (type.IsArray)
+                {
+                    field.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+                }
+                else if (type.GetConstructor(Type.EmptyTypes) != null && !type.IsAbstract)
+                {
+                    field.SetValue(component, Activator.CreateInstance(type));
+                }
+            }
         }
 
         /// <summary>The component of that type, or, on an object that grows, a new one where the type can be made.</summary>

@@ -182,28 +182,46 @@ namespace UnityEngine
             return clone;
         }
 
-        /// <summary>Copies the fields Unity serializes (all the state of the engine's own components), pointing references
-        /// inside the cloned hierarchy at their copies. Listeners added at run time are not serialized and stay behind.</summary>
-        private static void CopySerializedFields(Component from, Component to, Dictionary<Object, Object> map)
+        /// <summary>The fields of a script that Unity serializes: public or [SerializeField], of a serializable type.</summary>
+        internal static IEnumerable<FieldInfo> SerializedFields(Type scriptType)
         {
-            for (Type type = from.GetType(); type != null && type != typeof(Component); type = type.BaseType)
+            return FieldsOf(scriptType).Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), true));
+        }
+
+        /// <summary>The fields of a type and its bases up to Component that may hold serialized state.</summary>
+        private static IEnumerable<FieldInfo> FieldsOf(Type scriptType)
+        {
+            for (Type type = scriptType; type != null && type != typeof(Component); type = type.BaseType)
             {
-                bool engine = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsInitOnly || !IsSerializable(field.FieldType)
-                        || !(engine || field.IsPublic || field.IsDefined(typeof(SerializeField), true)))
+                    if (!field.IsDefined(typeof(NonSerializedAttribute), false) && !field.IsInitOnly && IsSerializable(field.FieldType))
                     {
-                        continue;
+                        yield return field;
                     }
-                    field.SetValue(to, Remap(field.GetValue(from), map));
                 }
+            }
+        }
+
+        /// <summary>Copies the fields Unity serializes (and all the state of the engine's own components), pointing references
+        /// inside the cloned hierarchy at their copies. UnityEvents start empty: listeners added at run time are not serialized.</summary>
+        private static void CopySerializedFields(Component from, Component to, Dictionary<Object, Object> map)
+        {
+            foreach (FieldInfo field in FieldsOf(from.GetType()))
+            {
+                if (field.DeclaringType.Assembly != typeof(Object).Assembly && !field.IsPublic && !field.IsDefined(typeof(SerializeField), true))
+                {
+                    continue;
+                }
+                field.SetValue(to, typeof(Events.UnityEventBase).IsAssignableFrom(field.FieldType)
+                    ? Activator.CreateInstance(field.FieldType)
+                    : Remap(field.GetValue(from), map));
             }
         }
 
         private static bool IsSerializable(Type type)
         {
-            if (typeof(Events.UnityEventBase).IsAssignableFrom(type) || typeof(Delegate).IsAssignableFrom(type) || type.IsInterface)
+            if (typeof(Delegate).IsAssignableFrom(type) || type.IsInterface)
             {
                 return false;
             }

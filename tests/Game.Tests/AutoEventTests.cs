@@ -33,6 +33,7 @@ namespace Game.Tests
         {
             AutoMain auto = NewGame();
             float full = auto.Speed;
+            TestGame.Do("click Main_UI/AutoTire");
 
             auto.AutoTires.RemoveRange(0, 5);
             auto.engine.EngineDurable = 1;

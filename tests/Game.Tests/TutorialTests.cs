@@ -11,6 +11,8 @@ namespace Game.Tests
             TestGame.Boot();
             TestGame.Data.LoadLevel(0);
             TestGame.Data.InitGameAll();
+            TestGame.Do("wait 0.3");
+            TestGame.Do("click ToturialPivot/ToturialHint/BtnClose");
             TestGame.UI.Open("TaskPanelUI");
             TestGame.Do("wait 0.3");
 

@@ -99,6 +99,9 @@ namespace IxraTor.Core
             }
         }
 
+        /// <summary>
+        /// 设置子物体上某组件的成员；text默认写到Text组件上
+        /// </summary>
         private static void SetMember(GameObject go, string member, object value)
         {
             foreach (Component component in go.GetComponents<Component>())
@@ -109,6 +112,11 @@ namespace IxraTor.Core
                     property.SetValue(component, value);
                     return;
                 }
+            }
+            if (member == "text")
+            {
+                go.GetComponent<Text>().text = (string)value;
+                return;
             }
             throw new MissingMemberException(go.name, member);
         }

@@ -90,6 +90,10 @@ public class MainUI : UIBase
     {
         CollectObject();
         InitAuto();
+        _gos["AutoEat"].GetComponentInChildren<Toggle>().onValueChanged.AddListener(value => HeroAutoEatChangeToggle());
+        _gos["AutoChange"].GetComponentInChildren<Toggle>().onValueChanged.AddListener(value => HeroAutoChangeChangeToggle());
+        _gos["AutoTire"].GetComponentInChildren<Toggle>().onValueChanged.AddListener(value => HeroAutoTireChangeToggle());
+        _gos["AutoWait"].GetComponentInChildren<Toggle>().onValueChanged.AddListener(value => HeroAutoWaitChangeToggle());
 
         _gos["WareHouse"].GetComponent<Button>().onClick.RemoveAllListeners();
         _gos["WareHouse"].GetComponent<Button>().onClick.AddListener(OpenWareHouse);
