@@ -33,6 +33,7 @@ namespace IxraTor.Core
             { "DialogPeople2WindowUI", "DialogWindowUI" },
             { "DialogVerWindowUI", "DialogWindowUI" },
             { "PlotUI2", "PlotUI" },
+            { "BattleWindow", "BattleWindowNew" },
         };
 
         private static Dictionary<string, Type> _uiTypes;
@@ -156,6 +157,8 @@ namespace IxraTor.Core
                 return;
             }
             ui.Closed();
+            // 关闭的界面不再接收消息
+            Singleton<MessageManager>.Instance.RemoveAbout(ui);
             Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, new HookArg(HookType.CloseUI, ui.UIName, ui));
             ui.gameObject.SetActive(false);
             Destroy(ui.gameObject);

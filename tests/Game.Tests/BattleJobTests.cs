@@ -1,0 +1,141 @@
+using System.Linq;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleJobTests
+    {
+        private const int Fuel = 1002, Ammo = 1003, Gear = 1006, BuildingMaterial = 1009;
+
+        private static IItemManager Items => GameMgr.Get<IItemManager>();
+
+        private static PeopleData People => TestGame.Data.Get<PeopleData>();
+
+        /// <summary>
+        /// A click on the active button of that window showing that text, or on its first button (a dialog's buttons are all clones of one item).
+        /// </summary>
+        internal static void Press(string window, string text = null)
+        {
+            Button button = Host.Scene.Find(window).GetComponentsInChildren<Button>()
+                .FirstOrDefault(b => b.gameObject.activeInHierarchy && b.interactable && (text == null || b.GetComponentsInChildren<Text>().Any(t => t.text == text)));
+            Assert.True(button != null, $"no button \"{text}\" in {window}:\n{Host.Scene.Describe()}");
+            button.onClick.Invoke();
+            TestGame.Do("wait 0.02");
+        }
+
+        /// <summary>
+        /// Confirms the queued dialogs up to and including the one with that message.
+        /// </summary>
+        internal static void ConfirmUntil(string message)
+        {
+            bool found;
+            do
+            {
+                found = Host.Scene.Describe().Contains("DialogWindowUI/Message \"" + message + "\"");
+                Press("DialogWindowUI/ButtonList");
+            }
+            while (!found);
+        }
+
+        internal static void NewGame()
+        {
+            TestGame.Boot();
+            TestGame.Data.LoadLevel(0);
+            TestGame.Data.InitGameAll();
+            TestGame.Do("wait 0.1");
+        }
+
+        /// <summary>
+        /// A new game whose crew of three carry hunting rifles, ambushed by the infected (event 9500): the fight is taken to the battle window.
+        /// </summary>
+        private static CurrentBattle Ambushed()
+        {
+            NewGame();
+            People.NowPeople.AddRange(People.AllPeople.Where(p => !People.NowPeople.Contains(p)).Take(2).ToList());
+            foreach (Personal person in People.NowPeople)
+            {
+                Equip rifle = new Equip(9004);
+                person.Equip[rifle.Type] = rifle;
+                GameMgr.Get<IPeopleEvent>().CalPeople(person);
+            }
+            GameMgr.Get<IEventManager>().ForceEvent(9500);
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            TestGame.Do("click UnderAttackUI/FastBattle");
+            return GameMgr.Get<IBattleManager>().GetCurrentBattle();
+        }
+
+        [Fact]
+        public void AnAmbushIsShotDownRoundByRoundAndWonForGears()
+        {
+            CurrentBattle battle = Ambushed();
+            int ammo = Items.GetGoodsCout(Ammo), gears = Items.GetGoodsCout(Gear);
+            Assert.Contains($"BattleWindow/EnemyValue \"Enemy strength: {battle.EnemyBattle}/{battle.EnemyBattleMax}\"", Host.Scene.Describe());
+
+            for (int round = 0; round < 20 && TestGame.UI.FindUI("BattleWindow"); round++)
+            {
+                TestGame.Do("click BattleWindow/BattleBtnShoot");
+                TestGame.Do("wait 0.5");
+                if (TestGame.UI.FindUI("BattleWindow"))
+                {
+                    TestGame.Do(battle.CurDistance > 1 ? "click BattleWindow/BattleBtnNext" : "click BattleWindow/BattleBtnFight");
+                    TestGame.Do("wait 0.5");
+                }
+            }
+
+            Assert.True(battle.BattleWin);
+            Assert.True(Items.GetGoodsCout(Ammo) < ammo);
+            ConfirmUntil("You won the battle!");
+            Assert.True(Items.GetGoodsCout(Gear) > gears);
+        }
+
+        [Fact]
+        public void FallingBackBehindBurningFuelAlwaysEscapesAtItsPrice()
+        {
+            Ambushed();
+            int fuel = Items.GetGoodsCout(Fuel);
+
+            TestGame.Do("click BattleWindow/BattleBtnFlee");
+            Assert.Equal("100%", Host.Scene.Find("FallBackUI/_fireRateText").GetComponent<Text>().text);
+            TestGame.Do("click FallBackUI/FireFallBack");
+            ConfirmUntil("You got away!");
+
+            Assert.False(TestGame.UI.FindUI("BattleWindow"));
+            Assert.Equal(fuel - 20 * 5, Items.GetGoodsCout(Fuel));
+        }
+
+        [Fact]
+        public void ARaidOnTheOwnCityIsFoughtFromTheWallUntilTheCityFalls()
+        {
+            NewGame();
+            SelfCityManager cities = GameMgr.Get<SelfCityManager>();
+            Items.AddGoods(BuildingMaterial, 30);
+            cities.UpgradeBuilding(5, 0, "Defences_0");
+            Press("DialogWindowUI", "I see");
+            SelfCity outpost = cities.GetCityData(5, 0);
+            Personal guard = People.AllPeople.First(p => !People.NowPeople.Contains(p));
+            People.NowPeople.Add(guard);
+            cities.ChangePeople(5, outpost.CityJobs["Defences_1"].First(j => j.jobName == "Defence"), guard);
+
+            GameMgr.Get<IEventManager>().ForceEvent(9501);
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            ConfirmUntil("Outpost is under attack!");
+            CurrentBattle battle = GameMgr.Get<IBattleManager>().GetCurrentBattle();
+            Assert.Contains("SCBattleWindow/CarValue \"Wall: 200/200\"", Host.Scene.Describe());
+            TestGame.Do("click SCBattleWindow/BattleBtnFight");
+            Press("DialogWindowUI", "OK");
+            TestGame.Do("wait 0.5");
+            int enemy = battle.EnemyBattle;
+            TestGame.Do("click SCBattleWindow/BattleBtnFight");
+            TestGame.Do("wait 0.5");
+            Assert.True(battle.EnemyBattle < enemy);
+
+            TestGame.Do("click SCBattleWindow/BattleBtnSurrender");
+            ConfirmUntil("You surrender. The city falls.");
+
+            Assert.False(TestGame.UI.FindUI("SCBattleWindow"));
+            Assert.Empty(outpost.GetCityPeople());
+            Assert.Contains("Lost in battle: " + guard.Name, Host.Scene.Describe());
+        }
+    }
+}
