@@ -18,7 +18,7 @@ namespace Game.Tests
         internal static void Press(string window, string text = null)
         {
             Button button = Host.Scene.Find(window).GetComponentsInChildren<Button>()
-                .FirstOrDefault(b => b.gameObject.activeInHierarchy && b.interactable && (text == null || b.GetComponentsInChildren<Text>().Any(t => t.text == text)));
+                .FirstOrDefault(b => b.gameObject.activeInHierarchy && b.interactable && (text == null || b.GetComponentsInChildren<Text>().Any(t => t.text == text && t.GetComponentInParent<Button>() == b)));
             Assert.True(button != null, $"no button \"{text}\" in {window}:\n{Host.Scene.Describe()}");
             button.onClick.Invoke();
             TestGame.Do("wait 0.02");
