@@ -195,7 +195,7 @@ namespace Steamworks
             punSizeOnDisk = 0;
             pchFolder = null;
             punTimeStamp = 0;
-            if (item == null || !item.Installed)
+            if (item == null || !item.Installed || !Directory.Exists(ItemFolder(item.Id)))
             {
                 return false;
             }

@@ -305,13 +305,13 @@ namespace App.Common
         public string LastVersion => TableAgent.GetString("Base", "LastVersion", "Value");
 
         /// <summary>
-        /// 存档文件名（不含地图与扩展名）：天A小时_队员B..._版本_时间
+        /// 存档文件名（不含地图与扩展名）：天A小时_队员B..._版本_时间（天数如时钟所示，从1起）
         /// </summary>
         public string GetFileName()
         {
             GameDateTime now = GameMgr.Get<IGameTimer>().GetNow();
             string team = string.Concat(Get<PeopleData>().NowPeople.Select(p => p.ImageId + "B"));
-            return $"{now.Days}A{now.Hours}_{team}_{CurrentVersion}_{DateTime.Now:yyyyMMddHHmmss}";
+            return $"{now.Days + 1}A{now.Hours}_{team}_{CurrentVersion}_{DateTime.Now:yyyyMMddHHmmss}";
         }
 
         public List<FileInfo> Files()

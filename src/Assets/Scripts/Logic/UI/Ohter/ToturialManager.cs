@@ -42,6 +42,8 @@ public class ToturialManager : LogicModuleBase, IToturialManager
         base.OnDestroy();
         if (_ownPivot && _pivot != null)
         {
+            // 先隐藏：销毁前它不再每帧检查提示，下一局也不会找到它
+            _pivot.gameObject.SetActive(false);
             Object.Destroy(_pivot.gameObject);
         }
     }

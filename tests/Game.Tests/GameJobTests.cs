@@ -1,0 +1,229 @@
+using System;
+using System.IO;
+using System.Linq;
+using EventLogicSystem;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs of the game as a whole: save and load, settings, mods, achievements, the log, the tutorial, effects.
+    /// </summary>
+    public class GameJobTests
+    {
+        /// <summary>
+        /// Clicks the button of an open window that shows this text (a dialog's buttons share one name).
+        /// </summary>
+        private static void Choose(string window, string text)
+        {
+            TestGame.UI.GetUI(window).GetComponentsInChildren<Button>()
+                .First(b => b.GetComponentsInChildren<Text>().Any(t => t.text == text)).onClick.Invoke();
+            TestGame.Do("wait 0.1");
+        }
+
+        /// <summary>
+        /// The program starts again on the same machine: same save folder, PlayerPrefs read again, a fresh screen.
+        /// </summary>
+        private static void Restart()
+        {
+            PlayerPrefs.Reload();
+            Screen.SetResolution(1920, 1080, FullScreenMode.FullScreenWindow);
+            AudioListener.volume = 1;
+            Host.Scene.Load();
+        }
+
+        private static void NewGame(int map = 0)
+        {
+            TestGame.Data.LoadLevel(map);
+            TestGame.Data.InitGameAll();
+            TestGame.Do("wait 0.3");
+        }
+
+        private static bool Func(string func, params object[] args)
+        {
+            var item = new EventFuncItem { Func = func };
+            item.Params.AddRange(args);
+            return item.Check(null);
+        }
+
+        #region 存档
+
+        [Fact]
+        public void ASavedGameQuitToTheTitleLoadsBackAsItWas()
+        {
+            TestGame.Boot();
+            TestGame.Do("click Start_UI/StartPannel/Start");
+            TestGame.Do("click ScreenUI/Screen_0");
+            Choose("DialogWindowUI", "OK");
+            TestGame.Do("wait 0.3");
+            GameMgr.Get<IItemManager>().GetGoods(1006).GoodsCout = 1234;
+
+            TestGame.Do("click Main_UI/Settings");
+            Choose("DialogVerWindowUI", "Save and quit");
+            Choose("DialogWindowUI", "OK");
+            Assert.True(TestGame.UI.FindUI("Start_UI"));
+            TestGame.Do("click Start_UI/StartPannel/Load");
+            Assert.Contains("SaveDataItem(Clone)/SaveData/Time \"Day 1, 0:00\"", Host.Scene.Describe());
+            TestGame.Do("click SavedataPanelUI/ItemContent/SaveDataItem(Clone)/LoadBtn");
+            Choose("DialogWindowUI", "OK");
+
+            Assert.Contains("Main_UI/Gear \"1234\"", Host.Scene.Describe());
+        }
+
+        [Fact]
+        public void LoadingWithoutASaveShowsTheGamesMessage()
+        {
+            TestGame.Boot();
+            TestGame.Do("click Start_UI/StartPannel/Load");
+            TestGame.Do("click SavedataPanelUI/FastLoadBtn");
+
+            Assert.Contains("DialogWindowUI/Message \"The save could not be loaded.\"", Host.Scene.Describe());
+            Assert.False(TestGame.Data.IsStart());
+        }
+
+        #endregion
+
+        #region 设置
+
+        [Fact]
+        public void ResolutionFullScreenAndVolumesAreKeptAcrossARestart()
+        {
+            TestGame.Boot();
+            TestGame.Do("click Start_UI/StartPannel/Set");
+            TestGame.Do("click SetResolutionWindow/Set_1280_720");
+            TestGame.Do("click SetResolutionWindow/FullScreen");
+            NewGame();
+            TestGame.Do("click Main_UI/Settings");
+            Choose("DialogVerWindowUI", "Volume");
+            TestGame.Do("set SoundPanel/Slider 0.5");
+            TestGame.Do("set SoundPanel/MusicSlider 0.25");
+
+            Restart();
+
+            Assert.Equal((1280, 720, FullScreenMode.Windowed), (Screen.width, Screen.height, Screen.fullScreenMode));
+            Assert.Equal(0.5f, AudioListener.volume);
+            TestGame.Do("click Start_UI/StartPannel/Set");
+            Assert.Contains("SetResolutionWindow/FullScreen [ ]", Host.Scene.Describe());
+            NewGame();
+            TestGame.UI.Open("SoundPanel", 2);
+            TestGame.Do("wait 0.1");
+            Assert.Contains("SoundPanel/MusicAmount \"25%\"", Host.Scene.Describe());
+        }
+
+        #endregion
+
+        #region Mod
+
+        [Fact]
+        public void AModIsListedUploadedAndStartsAGameOnItsMapWithItsScript()
+        {
+            Directory.CreateDirectory("ModsUpload/Coast/Map");
+            Directory.CreateDirectory("ModsUpload/Coast/Script");
+            File.Copy("Resources/Text/MapJson/Map0.json", "ModsUpload/Coast/Map/Map900.json", true);
+            File.WriteAllText("ModsUpload/Coast/Map/StartMap.txt", "900");
+            File.WriteAllText("ModsUpload/Coast/Script/Hello.lua", "XluaManager:Log('hello ' .. args)");
+            try
+            {
+                TestGame.Boot();
+                TestGame.UI.Open("ModUI", 2, "", null);
+                Assert.Contains("ModUI/Gruop/Item0 \"Coast    <color=#666666>(local)</color>\"", Host.Scene.Describe());
+                TestGame.Do("click ModUI/Gruop/Item0");
+                TestGame.Do("type ModUI/NameInputField Coast");
+                TestGame.Do("type ModUI/DescriptionInputField The coast again");
+                TestGame.Do("click ModUI/UploadBtn");
+                TestGame.Do("wait 0.1");
+                string item = File.ReadAllText("ModsUpload/Coast/id.txt");
+
+                TestGame.Do("click ModUI/Gruop/Item0(Clone)");
+                Assert.Contains("ModUI/Description \"Coast\\n\\nThe coast again\"", Host.Scene.Describe());
+                TestGame.Do("click ModUI/StartExtraMapBtn");
+                TestGame.Do("wait 0.3");
+                Assert.Equal(900, TestGame.Data.CurrentMap);
+                Assert.StartsWith(Application.persistentDataPath, TestGame.Data.ModMapPath);
+                Assert.NotEmpty(GameMgr.Get<IMapSystem>().GetCurrentMap().TriggerList);
+                Assert.True(Func("LuaEvent", item + "/Script/Hello.lua", "from the workshop"));
+                TestGame.Do("click Main_UI/Log");
+                Choose("DialogBigWindowUI", "Mod log");
+
+                Assert.Contains("hello from the workshop", Host.Scene.Find("DialogBigWindowUI/Message").GetComponent<Text>().text);
+            }
+            finally
+            {
+                Directory.Delete("ModsUpload", true);
+            }
+        }
+
+        #endregion
+
+        #region 成就
+
+        [Fact]
+        public void AnAchievementAnEventUnlocksShowsAtOnceAndOpensTheCarChoiceInLaterRuns()
+        {
+            TestGame.Boot();
+            NewGame();
+
+            Assert.True(Func("UnlockArchive", "RoundDistance15000"));
+            Assert.Contains("ArchivementMainUI/List/ArchiveItm(Clone)/Title \"Road Veteran\"", Host.Scene.Describe());
+
+            Restart();
+            NewGame(11);
+            Assert.True(Func("HasArchive", "RoundDistance15000"));
+            Assert.True(TestGame.UI.GetUI("ChoosePeopleWindow").transform.Find("ChooseCar").gameObject.activeSelf);
+        }
+
+        #endregion
+
+        #region 日志
+
+        [Fact]
+        public void TheLogShowsWhatHappenedByDay()
+        {
+            TestGame.Boot();
+            NewGame();
+            TestGame.Do("click Main_UI/Settings");
+            Choose("DialogVerWindowUI", "Report a bug");
+            Choose("DialogWindowUI", "OK");
+            GameMgr.Get<IGameTimer>().StepMinute(24 * 60 + 30, GameTimerFuncTag.NoDriveNoBattle);
+            TestGame.Do("click Main_UI/Settings");
+            Choose("DialogVerWindowUI", "Save");
+            Choose("DialogWindowUI", "Cancel");
+
+            TestGame.Do("click Main_UI/Log");
+
+            string log = Host.Scene.Find("DialogBigWindowUI/Message").GetComponent<Text>().text;
+            Assert.Contains("Day 1 00:00\nNotice\nThanks for your report.", log);
+            Assert.Contains("Day 2 00:30\nNotice\nSave the game?", log);
+        }
+
+        #endregion
+
+        #region 教程
+
+        [Fact]
+        public void HintsCanBeTurnedOffOneByOneOrAll()
+        {
+            TestGame.Boot();
+            NewGame();
+            TestGame.Do("click ToturialPivot/ToturialHint/BtnNotThis");
+            TestGame.Data.SaveToFile("hints.json");
+            TestGame.Data.LoadFromFile("hints.json");
+            TestGame.Do("wait 0.3");
+            Assert.DoesNotContain("ToturialHint/Title", Host.Scene.Describe());
+
+            TestGame.Do("click Main_UI/TeamData");
+            TestGame.Do("wait 0.3");
+            Assert.Contains("ToturialPivot/ToturialHint/Title \"Crew\"", Host.Scene.Describe());
+            TestGame.Do("click ToturialPivot/ToturialHint/BtnNotAll");
+            TestGame.UI.Close("TeamWindow", "TeamWindow");
+            TestGame.Do("click Main_UI/TeamData");
+            TestGame.Do("wait 0.3");
+
+            Assert.DoesNotContain("ToturialHint/Title", Host.Scene.Describe());
+        }
+
+        #endregion
+    }
+}
