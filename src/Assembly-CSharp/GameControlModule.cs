@@ -7,6 +7,8 @@ public class GameControlModule : Submodule {
     protected override void OnInit() {
         base.OnInit();
         OpenUI("Main_UI", "Main_UI");
+        //游戏场景的环境音与音乐，随主界面存在
+        Singleton<ResourceManager>.Instance.Instantiate("Prefabs/SoundMain", MonoSingleton<UIManager>.Instance.GetUI("Main_UI").transform).GetComponent<SoundMain>();
 
     }
     #endregion

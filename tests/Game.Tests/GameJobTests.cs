@@ -4,6 +4,7 @@ using System.Linq;
 using EventLogicSystem;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests
@@ -107,6 +108,8 @@ namespace Game.Tests
             TestGame.Do("click Start_UI/StartPannel/Set");
             Assert.Contains("SetResolutionWindow/FullScreen [ ]", Host.Scene.Describe());
             NewGame();
+            TestGame.Do("wait 1");
+            Assert.Equal(0.25f, Object.FindObjectOfType<SoundMain>().transform.Find("MainMusic").GetComponent<AudioSource>().volume);
             TestGame.UI.Open("SoundPanel", 2);
             TestGame.Do("wait 0.1");
             Assert.Contains("SoundPanel/MusicAmount \"25%\"", Host.Scene.Describe());

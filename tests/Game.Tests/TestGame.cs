@@ -13,6 +13,8 @@ namespace Game.Tests
     {
         public static void Boot()
         {
+            // the last test's game ends (and saves what it keeps) in its own folder
+            GameMgr.StopGame();
             string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             UnityEngine.PlayerPrefs.Reload();

@@ -5,7 +5,7 @@ using UnityEngine;
 namespace IxraTor.Core
 {
     /// <summary>
-    /// 音效播放：每个音效一个AudioSource
+    /// 音效播放：每个音效一个AudioSource，音量乘以设置中的音效音量
     /// </summary>
     public class AudioControl : MonoSingleton<AudioControl>
     {
@@ -20,7 +20,7 @@ namespace IxraTor.Core
                 source.clip = Singleton<ResourceManager>.Instance.Load<AudioClip>("Sound/" + name);
                 _sources[name] = source;
             }
-            source.volume = volume;
+            source.volume = volume * PlayerPrefs.GetFloat("soundVolume", 1f);
             source.Play();
         }
 
