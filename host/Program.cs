@@ -69,7 +69,7 @@ namespace Host
             GameMgr.StopGame();
             PlayerLoop.Clear();
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-            new GameObject("Map Camera", typeof(MapCameraController)).transform.SetParent(camera.transform, false);
+            new GameObject("Map Camera", typeof(Camera), typeof(MapCameraController)).transform.SetParent(camera.transform, false);
             new GameObject("Weather", typeof(WeatherMono));
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameStart", typeof(GameStart));
@@ -131,7 +131,11 @@ namespace Host
             {
                 throw new InvalidOperationException(Path(target.transform) + " is not active");
             }
-            var data = new PointerEventData(EventSystem.current) { position = target.transform.position };
+            var data = new PointerEventData(EventSystem.current)
+            {
+                position = target.transform.position,
+                pointerCurrentRaycast = new RaycastResult { gameObject = target }
+            };
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             if (ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) == null)

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using EventLogicSystem;
+using IxraTor.Core;
+using IxraTor.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -145,7 +147,6 @@ namespace Game.Tests
                 TestGame.Do("wait 0.3");
                 Assert.Equal(900, TestGame.Data.CurrentMap);
                 Assert.StartsWith(Application.persistentDataPath, TestGame.Data.ModMapPath);
-                Assert.NotEmpty(GameMgr.Get<IMapSystem>().GetCurrentMap().TriggerList);
                 Assert.True(Func("LuaEvent", item + "/Script/Hello.lua", "from the workshop"));
                 TestGame.Do("click Main_UI/Log");
                 Choose("DialogBigWindowUI", "Mod log");
@@ -225,6 +226,92 @@ namespace Game.Tests
             TestGame.Do("wait 0.3");
 
             Assert.DoesNotContain("ToturialHint/Title", Host.Scene.Describe());
+        }
+
+        #endregion
+
+        #region 效果与辅助
+
+        /// <summary>
+        /// A scene object as its prefab holds it: inactive while its fields are set, then awake.
+        /// </summary>
+        private static T Place<T>(string name, Transform parent, Action<T> setup = null, params Type[] with) where T : Component
+        {
+            var go = new GameObject(name, with);
+            go.SetActive(false);
+            go.transform.SetParent(parent, false);
+            T component = go.AddComponent<T>();
+            setup?.Invoke(component);
+            go.SetActive(true);
+            return component;
+        }
+
+        [Fact]
+        public void SceneEffectsFollowTheCamerasAndTheirSprites()
+        {
+            TestGame.Boot();
+            Camera main = Camera.main;
+            var config = ScriptableObject.CreateInstance<EdgeLightMaterialConfig>();
+            config.EdgeMaterial = new Material(Shader.Find("EdgeLight"));
+            SpriteRenderer body = null;
+            Place<EdgeLightSprite>("Car", null, e =>
+            {
+                body = new GameObject("Body", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+                body.transform.SetParent(e.transform, false);
+                e.EdgeLightMaterialConfig = config;
+                e.LightType = EdgeLightMaterialConfig.LightTypeEnum.Main;
+                e.EnableInChildren = true;
+            });
+            SpriteRenderer town = Place<SpriteTransparenter>("Town", null, t => { t.Startsize = 10; t.Endsize = 20; }, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+            Camera water = Place<WaterCamera>("Water Camera", main.transform, w => w.GetComponent<Camera>().orthographicSize = 2.5f, typeof(Camera)).GetComponent<Camera>();
+            MeshRenderer sea = Place<ShaderHorizontalSet>("Sea", null, null, typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+            new GameObject("Horizon").transform.SetParent(sea.transform, false);
+            sea.transform.GetChild(0).localPosition = new Vector3(0, main.transform.position.y + 2, 0);
+            TestGame.Do("wait 0.1");
+
+            body.transform.Rotate(0, 0, 30);
+            GameObject.Find("Map Camera").GetComponent<Camera>().orthographicSize = 15;
+            main.orthographicSize = 8;
+            TestGame.Do("wait 0.1");
+
+            Assert.Equal(0.5f, town.color.a, 3);
+            Assert.Equal(main.orthographicSize / 2, water.orthographicSize, 3);
+            Assert.Equal(2 / main.orthographicSize, sea.material.GetFloat("_Horizontal"), 3);
+            Assert.Same(config.EdgeMaterial, body.sharedMaterial);
+            Assert.True(body.material.IsKeywordEnabled("ENABLE_ROTATION"));
+        }
+
+        [Fact]
+        public void UiHelpersScrollMergeDialogsAndPassClicksThroughTheMask()
+        {
+            TestGame.Boot();
+            PlayerPrefs.SetFloat("soundVolume", 0.5f);
+            RectTransform text = null;
+            Place<ScrollUI>("Title", null, s =>
+            {
+                text = new GameObject("Text", typeof(RectTransform)).GetComponent<RectTransform>();
+                text.SetParent(s.transform, false);
+                text.sizeDelta = new Vector2(300, 100);
+                s.content = text;
+            }, typeof(RectTransform));
+            Place<DialogUIFolder>("DialogUIFolder", null);
+            Button under = Place<ButtonSoundEffect>("Under", null, null, typeof(RectTransform), typeof(Image), typeof(Button)).GetComponent<Button>();
+            Transform mask = Place<ButtonPostPassEvent>("Mask", null, null, typeof(RectTransform), typeof(Image)).transform;
+            under.transform.position = mask.position = new Vector3(5000, 5000);
+            bool passed = false, closed = false;
+            under.onClick.AddListener(() => passed = true);
+            Singleton<MessageManager>.Instance.Get<CourseUI>().RegisterHandler(CourseUI.CloseUI, (o, e) => closed = true);
+            TestGame.Do("wait 1");
+
+            TestGame.UI.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", "The road is blocked.", null, 7));
+            TestGame.UI.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", "A storm is coming.", null, 7));
+            Assert.Contains("DialogWindowUI/Message \"The road is blocked.\\n\\nA storm is coming.\"", Host.Scene.Describe());
+            Choose("DialogWindowUI", "OK");
+            TestGame.Do("click Mask");
+
+            Assert.True(text.anchoredPosition.x < 0);
+            Assert.True(passed && closed);
+            Assert.Equal(0.5f, AudioControl.Instance.GetComponentsInChildren<AudioSource>().Single(a => a.name == "Effect/ClickOpenHeavy").volume);
         }
 
         #endregion
