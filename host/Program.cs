@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -154,7 +155,7 @@ namespace Host
                 {
                     if (t.name == parts[0])
                     {
-                        Transform found = parts.Length == 1 ? t : t.Find(string.Join("/", parts.Skip(1)));
+                        Transform found = Child(t, parts.Skip(1));
                         if (found != null && found.gameObject.activeInHierarchy)
                         {
                             return found.gameObject;
@@ -165,9 +166,35 @@ namespace Host
             throw new ArgumentException("no active object " + path);
         }
 
+        /// <summary>The child at that path; "Name[i]" is the i-th active child of that name, as the printout names it.</summary>
+        private static Transform Child(Transform t, IEnumerable<string> parts)
+        {
+            foreach (string part in parts)
+            {
+                int open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+                t = open < 0 ? t.Find(part) : Siblings(t, part.Substring(0, open)).ElementAtOrDefault(int.Parse(part.Substring(open + 1, part.Length - open - 2)));
+                if (t == null)
+                {
+                    return null;
+                }
+            }
+            return t;
+        }
+
+        private static List<Transform> Siblings(Transform parent, string name)
+        {
+            return parent.Cast<Transform>().Where(c => c.name == name && c.gameObject.activeSelf).ToList();
+        }
+
+        /// <summary>An object's path; the second and later active children of one name get their index ("Item(Clone)[1]").</summary>
         private static string Path(Transform t)
         {
-            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+            if (t.parent == null)
+            {
+                return t.name;
+            }
+            int index = Siblings(t.parent, t.name).IndexOf(t);
+            return Path(t.parent) + "/" + t.name + (index > 0 ? "[" + index + "]" : "");
         }
 
         /// <summary>The open windows: every active object under the UI root that shows a text or a control.</summary>
