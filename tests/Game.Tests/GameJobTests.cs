@@ -132,7 +132,8 @@ namespace Game.Tests
             try
             {
                 TestGame.Boot();
-                TestGame.UI.Open("ModUI", 2, "", null);
+                TestGame.Do("click Start_UI/StartPannel/Start");
+                TestGame.Do("click ScreenUI/ExtraMapBtn");
                 Assert.Contains("ModUI/Gruop/Item0 \"Coast    <color=#666666>(local)</color>\"", Host.Scene.Describe());
                 TestGame.Do("click ModUI/Gruop/Item0");
                 TestGame.Do("type ModUI/NameInputField Coast");

@@ -31,6 +31,7 @@ public class ScreenUI : UIBase
         _gos["Mask2Text"].GetComponent<Text>().enabled = false;
         _gos["Close"].GetComponent<Button>().onClick.RemoveAllListeners();
         _gos["Close"].GetComponent<Button>().onClick.AddListener(Close);
+        Utils.SetListener(Get<Button>("ExtraMapBtn").onClick, OpenExtraMapSelectUI);
 
 
         for (int i = 2; i < 4; i++)
