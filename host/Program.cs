@@ -140,7 +140,7 @@ namespace Host
             }
         }
 
-        /// <summary>An active object by its path from a scene root, or from an open window ("Start_UI/StartPannel/Start").</summary>
+        /// <summary>An active object by its path from a scene root, or from an open window ("Start_UI/StartPannel/Start"); "Item(Clone)#2" is the second so named.</summary>
         public static GameObject Find(string path)
         {
             string[] parts = path.Trim('/').Split('/');
@@ -148,9 +148,9 @@ namespace Host
             {
                 foreach (Transform t in root.GetComponentsInChildren<Transform>())
                 {
-                    if (t.name == parts[0])
+                    if (t.name + Ordinal(t) == parts[0] || t.name == parts[0])
                     {
-                        Transform found = parts.Length == 1 ? t : t.Find(string.Join("/", parts.Skip(1)));
+                        Transform found = FindPath(t, parts);
                         if (found != null && found.gameObject.activeInHierarchy)
                         {
                             return found.gameObject;
@@ -161,9 +161,33 @@ namespace Host
             throw new ArgumentException("no active object " + path);
         }
 
+        /// <summary>The rest of a path under t; "name#n" is the n-th of the children so named (as Describe prints the second on).</summary>
+        private static Transform FindPath(Transform t, string[] parts)
+        {
+            for (int i = 1; i < parts.Length && t != null; i++)
+            {
+                int hash = parts[i].LastIndexOf('#');
+                if (hash < 0 || !int.TryParse(parts[i].Substring(hash + 1), out int n))
+                {
+                    t = t.Find(parts[i]);
+                    continue;
+                }
+                string name = parts[i].Substring(0, hash);
+                t = t.Cast<Transform>().Where(c => c.name == name).Skip(n - 1).FirstOrDefault();
+            }
+            return t;
+        }
+
         private static string Path(Transform t)
         {
-            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name + Ordinal(t);
+        }
+
+        /// <summary>"#n" for the n-th child of its parent so named, from the second on.</summary>
+        private static string Ordinal(Transform t)
+        {
+            int n = t.parent == null ? 1 : t.parent.Cast<Transform>().TakeWhile(c => c != t).Count(c => c.name == t.name) + 1;
+            return n > 1 ? "#" + n : "";
         }
 
         /// <summary>The open windows: every active object under the UI root that shows a text or a control.</summary>

@@ -110,7 +110,7 @@ namespace UnityEngine
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (parent == this)
+            if (ReferenceEquals(parent, this))
             {
                 return;
             }

@@ -255,12 +255,14 @@ namespace App.Common
 
         #region 游戏流程
 
+        private bool _starting;
+
         /// <summary>
-        /// 游戏是否已开始
+        /// 游戏是否正在开始（创建模块、打开开局界面）：此时进入所在城市不弹抵达提示，城市居民也不表现
         /// </summary>
         public bool IsStart()
         {
-            return GameMgr.Enable;
+            return _starting;
         }
 
         /// <summary>
@@ -274,9 +276,17 @@ namespace App.Common
 
         private void StartGame()
         {
-            MonoSingleton<UIManager>.Instance.CloseAll();
-            GameMgr.StartGame();
-            new GameControlModule().Start();
+            _starting = true;
+            try
+            {
+                MonoSingleton<UIManager>.Instance.CloseAll();
+                GameMgr.StartGame();
+                new GameControlModule().Start();
+            }
+            finally
+            {
+                _starting = false;
+            }
         }
 
         /// <summary>

@@ -33,6 +33,8 @@ namespace IxraTor.Core
             { "DialogPeople2WindowUI", "DialogWindowUI" },
             { "DialogVerWindowUI", "DialogWindowUI" },
             { "PlotUI2", "PlotUI" },
+            { "ShopWindow", "CaravanShopWindow" },
+            { "PubWindow", "BarWindow" },
         };
 
         private static Dictionary<string, Type> _uiTypes;

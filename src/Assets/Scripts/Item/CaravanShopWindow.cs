@@ -11,6 +11,10 @@ public class CaravanShopWindow : ShopWindowBase
 {
     CaravanTradeArgs Args = null;
 
+    // 没有参数时是玩家自己在当前城市的商店
+    int TradeCityId => Args != null ? Args.tradeCity.CityId : GameMgr.Get<ICityManager>().GetCityId();
+    int TradeMapId => Args != null ? Args.mapID : Data.Instance.CurrentMap;
+
     #region Override
     public override void OnDisplay(object args)
     {
@@ -18,9 +22,9 @@ public class CaravanShopWindow : ShopWindowBase
         Args = null;
         Args = argsTemp as CaravanTradeArgs;
         RgstBtn();
-        SetChooseList(Args.tradeCity.CityId, Args.mapID, "All");
-        this.purchaserTxt = Singleton<Localization>.Instance.GetText("Key_City");
-        this.sellerTxt = Singleton<Localization>.Instance.GetText("CaravanShopWindow_Caravan");
+        SetChooseList(TradeCityId, TradeMapId, "All");
+        this.purchaserTxt = Singleton<Localization>.Instance.GetText(Args != null ? "Key_City" : "CaravanShopWindow_Caravan");
+        this.sellerTxt = Singleton<Localization>.Instance.GetText(Args != null ? "CaravanShopWindow_Caravan" : "Key_City");
     }
 
     protected override void Update()
@@ -38,19 +42,19 @@ public class CaravanShopWindow : ShopWindowBase
         this.Get<Button>("AllBtn").onClick.RemoveAllListeners();
         this.Get<Button>("AllBtn").onClick.AddListener(() =>
         {
-            SetChooseList(Args.tradeCity.CityId, Args.mapID, "All");
+            SetChooseList(TradeCityId, TradeMapId, "All");
         });
 
         this.Get<Button>("SpecialBtn").onClick.RemoveAllListeners();
         this.Get<Button>("SpecialBtn").onClick.AddListener(() =>
         {
-            SetChooseList(Args.tradeCity.CityId, Args.mapID, "Special");
+            SetChooseList(TradeCityId, TradeMapId, "Special");
         });
 
         this.Get<Button>("LackBtn").onClick.RemoveAllListeners();
         this.Get<Button>("LackBtn").onClick.AddListener(() =>
         {
-            SetChooseList(Args.tradeCity.CityId, Args.mapID, "Lack");
+            SetChooseList(TradeCityId, TradeMapId, "Lack");
         });
 
         this.Get<Button>("Exchange").onClick.RemoveAllListeners();

@@ -38,7 +38,7 @@ public class WeatherMono : MonoBehaviour
     {
         WeatherType type = WeatherType.Normal;
         //游戏中且不在地下时才表现天气
-        if (MonoSingleton<Data>.Instance.IsStart() && !GameMgr.Get<IStateSceneManager>().ParamsResult.GetIsUnderground())
+        if (GameMgr.Enable && !GameMgr.Get<IStateSceneManager>().ParamsResult.GetIsUnderground())
         {
             type = ToWeatherType(MonoSingleton<Data>.Instance.Get<WeatherData>().NowWeather.allweather.id);
         }

@@ -1,0 +1,195 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Jobs in a city, entered as a new game starts in Ironport and driven through the town's command buttons.
+    /// </summary>
+    public class CityJobTests
+    {
+        private const int Gear = 1006;
+
+        private static IItemManager Items => GameMgr.Get<IItemManager>();
+
+        private static void NewGame()
+        {
+            TestGame.Boot();
+            TestGame.Data.LoadLevel(0);
+            TestGame.Data.InitGameAll();
+            TestGame.Do("wait 0.1");
+        }
+
+        /// <summary>Clicks the button of the row whose text reads so (e.g. a command, a good in a list).</summary>
+        private static void ClickRow(string list, string text, string button)
+        {
+            Match row = Regex.Match(Host.Scene.Describe(), "^(" + Regex.Escape(list) + "/[^/\\n]+)/.*\"" + Regex.Escape(text) + "\"$", RegexOptions.Multiline);
+            Assert.True(row.Success, text + " not shown in " + list);
+            TestGame.Do("click " + row.Groups[1].Value + "/" + button);
+        }
+
+        private static void Command(string name)
+        {
+            ClickRow("CommandUI/ButtonParent", name, "FuncButton");
+        }
+
+        private static void Ok()
+        {
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+        }
+
+        [Fact]
+        public void ANewGameIsInIronportWhoseCommandsOpenTheirWindows()
+        {
+            NewGame();
+            Assert.Equal("CityState", GameMgr.Get<IStateSceneManager>().GetCommandState());
+
+            Command("Market");
+            Command("Tavern");
+            Command("Repair Shop");
+            Command("Warehouse");
+            Command("Bank");
+            Assert.True(TestGame.UI.FindUI("ShopWindow") && TestGame.UI.FindUI("PubWindow") && TestGame.UI.FindUI("FactoryWindow")
+                && TestGame.UI.FindUI("StoreExchangeWindow") && TestGame.UI.FindUI("NewEventUI"));
+
+            Command("Leave Town");
+            Assert.DoesNotContain("\"Market\"", Host.Scene.Describe());
+            Command("Enter Town");
+
+            Assert.Contains("You arrive at Ironport.", Host.Scene.Describe());
+            Assert.Equal(1, GameMgr.Get<ICityManager>().GetCityId());
+        }
+
+        [Fact]
+        public void TheMarketWindowBuysGoodsForGears()
+        {
+            NewGame();
+            int gears = Items.GetGoodsCout(Gear);
+
+            Command("Market");
+            ClickRow("ShopWindow/Content_1", "Book", "ButtonBuy");
+            TestGame.Do("set PurchasePanel/Slider 3");
+            TestGame.Do("click PurchasePanel/Confrim");
+
+            Assert.Contains("ShopWindow/Content_1/5/Amount (2) \"Caravan stock: 3\"", Host.Scene.Describe());
+            Assert.True(Items.GetGoodsCout(Gear) < gears);
+        }
+
+        [Fact]
+        public void GoodsGoFromTheCarToTheCityWarehouseWhichUpgradesForGears()
+        {
+            NewGame();
+            int gears = Items.GetGoodsCout(Gear);
+
+            Command("Warehouse");
+            ClickRow("StoreExchangeWindow/Content_Store", "Vegetables", "ButtonBuy");
+            TestGame.Do("set StoreExchangeWindow/Slider 1");
+            TestGame.Do("click StoreExchangeWindow/ChooseAmountPanel/Panel/Confirm");
+            Assert.Contains("Stored 4 Vegetables in the city.", Host.Scene.Describe());
+            Ok();
+            TestGame.Do("click StoreExchangeWindow/CityPivot/Button");
+            Ok();
+
+            Assert.Equal(0, Items.GetGoodsCout(1017));
+            Assert.Contains("StoreExchangeWindow/Content_City/StoreExchangeWindowItem(Clone)/Amount (2) \"City storage\\n4\"", Host.Scene.Describe());
+            Assert.Contains("StoreExchangeWindow/CityPanel/Text \"Storage: 4/1000\"", Host.Scene.Describe());
+            Assert.Equal(gears - 200, Items.GetGoodsCout(Gear));
+        }
+
+        [Fact]
+        public void TheCityWarehouseRefusesGoodsAboveItsCapacity()
+        {
+            NewGame();
+            Items.AddGoods(1018, 200);
+
+            Command("Warehouse");
+            ClickRow("StoreExchangeWindow/Content_Store", "Wood", "ButtonBuy");
+            TestGame.Do("set StoreExchangeWindow/Slider 1");
+            TestGame.Do("click StoreExchangeWindow/ChooseAmountPanel/Panel/Confirm");
+
+            Assert.Contains("The warehouse in Ironport is full.", Host.Scene.Describe());
+            Assert.Equal(200, Items.GetGoodsCout(1018));
+        }
+
+        [Fact]
+        public void AMateHiredInTheTavernCanBeLeftThere()
+        {
+            NewGame();
+            PeopleData people = GameMgr.Get<IPeopleManager>().Getpeople();
+            Items.GetGoods(Gear).GoodsCout = 10000;
+            people.NowPeople[0].Eloquence = 100;
+            for (int fraction = 0; fraction < 6; fraction++)
+            {
+                GameMgr.Get<IFractionManager>().ChangeFractionFriendly(fraction.ToString(), 50, false);
+            }
+            int hired = GameMgr.Get<ICityPeopleManager>().GetCityPeopleData(1).CityPeoplePair.Keys.First();
+
+            Command("Tavern");
+            TestGame.Do("click PubWindow/Content/BarPeopleItem(Clone)/Button");
+            TestGame.Do("click EmployeeWindow1/RecruitBtn");
+            Assert.Contains(people.NowPeople, p => p.PeopleID == hired);
+            TestGame.Do("click PubWindow/PutPeople");
+            ClickRow("DialogPeople2WindowUI/ButtonList", people.NowPeople.Last().Name, "");
+
+            Assert.DoesNotContain(people.NowPeople, p => p.PeopleID == hired);
+            Assert.Contains(hired, GameMgr.Get<ICityPeopleManager>().GetCityPeopleData(1).CityPeoplePair.Keys);
+        }
+
+        [Fact]
+        public void TheBankRefusesADepositAboveTheMoneyAndPaysDailyInterest()
+        {
+            NewGame();
+            Command("Bank");
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            Assert.Contains("You don't have enough gears to deposit.", Host.Scene.Describe());
+            Ok();
+
+            Items.GetGoods(Gear).GoodsCout = 5000;
+            Command("Bank");
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            Ok();
+            Ok();
+            Assert.Equal(4000, Items.GetGoodsCout(Gear));
+            GameMgr.Get<IGameTimer>().StepMinute(2 * 24 * 60, GameTimerFuncTag.NoDriveNoBattle);
+            Command("Bank");
+            TestGame.Do("click NewEventUI/SelectionList/Selection6");
+
+            Assert.Contains("Savings: 1000 gears\\nSavings interest: 2 gears", Host.Scene.Describe());
+        }
+
+        [Fact]
+        public void SearchingTheTownTakesTimeAndFindsGoods()
+        {
+            NewGame();
+            GameDateTime start = GameMgr.Get<IGameTimer>().GetNow();
+
+            Command("Search the Town");
+
+            Assert.Equal(120, (GameMgr.Get<IGameTimer>().GetNow() - start).TotalMinutes);
+            Assert.Contains("You searched the place and found: ", Host.Scene.Describe());
+        }
+
+        [Fact]
+        public void AFactionTownShowsItsControllerAndOpensItsFactionPanel()
+        {
+            NewGame();
+            for (int fraction = 0; fraction < 6; fraction++)
+            {
+                // 75 and above lets a team of low morality into a town of strict morals
+                GameMgr.Get<IFractionManager>().ChangeFractionFriendly(fraction.ToString(), 80 - GameMgr.Get<IFractionManager>().GetFractionAttitude(fraction.ToString()), false);
+            }
+            IMapSystem map = GameMgr.Get<IMapSystem>();
+            map.MainRunner.Position = map.GetCityPos(3);
+            map.UpdateMainRunner();
+            Ok();
+            string controller = GameMgr.Get<IFractionManager>().GetFractionName(GameMgr.Get<IFractionManager>().GetCurrentCityController(3));
+
+            TestGame.Do("click Main_UI/FractionPanel/Button");
+
+            Assert.Contains("Main_UI/FractionPanel/FractionName \"" + controller + "\"", Host.Scene.Describe());
+            Assert.Contains("CityFractionPanel/CityName \"Saltmarsh\"", Host.Scene.Describe());
+            Assert.Contains(controller + " (controller)", Host.Scene.Describe());
+        }
+    }
+}
