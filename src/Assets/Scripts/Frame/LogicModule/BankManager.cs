@@ -17,7 +17,6 @@ public class BankManager : LogicModuleBase, IBankManager
         base.Init();
         if (!RegisterData(out _bankData))
         {
-            _bankData = new BankData();
         }
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(this.CreateDepositeInterest, GameDateTime.ByHours(24), GameTimerFuncTag.Default);
     }
