@@ -63,12 +63,30 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Prints to standard error; a message repeated frame after frame is printed once, as the console's Collapse.</summary>
     public static class Debug
     {
+        private static string _last;
+        private static int _repeats;
+
         private static void Write(LogType type, object message)
         {
             string text = message?.ToString() ?? "Null";
-            Console.Error.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text);
+            string line = (type == LogType.Log ? "" : "[" + type + "] ") + text;
+            if (line == _last)
+            {
+                _repeats++;
+            }
+            else
+            {
+                if (_repeats > 0)
+                {
+                    Console.Error.WriteLine("(repeated " + _repeats + " more times)");
+                }
+                _last = line;
+                _repeats = 0;
+                Console.Error.WriteLine(line);
+            }
             Application.RaiseLog(text, Environment.StackTrace, type);
         }
 

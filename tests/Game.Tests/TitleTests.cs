@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests
@@ -13,6 +14,41 @@ namespace Game.Tests
             TestGame.Do("click Start_UI/StartPannel/Set");
 
             Assert.True(TestGame.UI.FindUI("SetResolutionWindow"));
+        }
+
+        private static void ToCharacterCreation()
+        {
+            TestGame.Boot();
+            TestGame.Do("click Start_UI/StartPannel/Start");
+            TestGame.Do("click ScreenUI/Screen_1");
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            TestGame.Do("wait 0.2");
+            TestGame.Do("click ChoosePeopleWindow/ChangeMode");
+        }
+
+        [Fact]
+        public void ANewGameGoesThroughCharacterCreationToTheMap()
+        {
+            ToCharacterCreation();
+            TestGame.Do("type MakeMainCharacter/PlayerName Ada");
+            TestGame.Do("click MakeMainCharacter/Confirm");
+
+            Assert.False(TestGame.UI.FindUI("ChoosePeopleWindow"));
+            Assert.True(TestGame.UI.FindUI("Main_UI"));
+            Assert.StartsWith("Ada", TestGame.Data.Get<PeopleData>().NowPeople.Single().Name);
+        }
+
+        [Fact]
+        public void RaisingAStatWithoutBooksLeftIsRefused()
+        {
+            ToCharacterCreation();
+            TestGame.Do("click MakeMainCharacter/MainCharacterPointBtn");
+            for (int i = 0; i < 50 && !TestGame.UI.FindUI("DialogWindowUI"); i++)
+            {
+                TestGame.Do("click MakeMainCharacterPointWindow/Upgrade_Battle/UpgradeButton");
+            }
+
+            Assert.Contains("DialogWindowUI/Message \"You don't have the book", Host.Scene.Describe());
         }
     }
 }

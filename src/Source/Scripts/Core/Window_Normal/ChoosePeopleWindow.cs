@@ -17,6 +17,7 @@ public class ChoosePeopleWindow : UIBase
     {
         CurrentID = 0;
         CollectObject();
+        _gos["ChangeModeText"].GetComponent<Text>().text = Singleton<Localization>.Instance.GetText("ChoosePeopleWindow_GotoCustom");
         StartCoroutine(Init());
         base.OnDisplay(args);
     }
