@@ -69,15 +69,21 @@ namespace EventLogicSystem
         }
 
         /// <summary>
-        /// 把模板中保存的参数值按定义转成参数表；缺少的参数取默认值
+        /// 把模板中保存的参数值按定义转成参数表；缺少的参数取默认值。
+        /// 多于定义的参数按定义重复成组（如 物品,数量,物品,数量），最后一组缺少的也取默认值
         /// </summary>
         public List<ParamInfo> MakeParams(IList<object> values)
         {
             var list = new List<ParamInfo>();
-            for (int i = 0; i < Definitions.Count; i++)
+            int count = Definitions.Count;
+            if (count > 0 && values != null && values.Count > count)
+            {
+                count = (values.Count + count - 1) / count * count;
+            }
+            for (int i = 0; i < count; i++)
             {
                 object raw = values != null && i < values.Count ? values[i] : null;
-                list.Add(new ParamInfo(Definitions[i].ToValue(raw)));
+                list.Add(new ParamInfo(Definitions[i % Definitions.Count].ToValue(raw)));
             }
             return list;
         }

@@ -18,6 +18,7 @@ public class EventDebugToolUI : UIBase
     public override void OnDisplay(object args)
     {
         base.OnDisplay(args);
+        CollectObject();
 
         allTestEvent = MonoSingleton<Data>.Instance.TableAgent.CollectKey1("DebugEventList");
         tagList = new List<string>();
