@@ -147,6 +147,10 @@ namespace Game.Tests
 
             Assert.False(TestGame.UI.FindUI("NewEventUI"));
             Assert.Equal(cores, Items.GetGoodsCout(1013));
+
+            Items.AddGoods(1002, -Items.GetGoodsCout(1002));
+            Events.ForceEvent(9510);
+            Assert.Contains("NewEventUI/SelectionList/Selection0 [button, disabled]", Host.Scene.Describe());
         }
 
         [Fact]
