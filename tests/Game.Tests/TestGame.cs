@@ -13,6 +13,8 @@ namespace Game.Tests
     {
         public static void Boot()
         {
+            // the last game saves what it keeps across games (achievements) into its own folder
+            GameMgr.StopGame();
             string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             UnityEngine.PlayerPrefs.Reload();
