@@ -61,7 +61,7 @@ namespace Host
     public static class Scene
     {
         /// <summary>
-        /// The scene: the main camera with the map camera under it, the weather, an event system and the game's boot
+        /// The scene: the main camera with the map camera under it, the weather and its camera, an event system and the game's boot
         /// object; then the first frame.
         /// </summary>
         public static void Load()
@@ -71,6 +71,7 @@ namespace Host
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             new GameObject("Map Camera", typeof(MapCameraController)).transform.SetParent(camera.transform, false);
             new GameObject("Weather", typeof(WeatherMono));
+            new GameObject("WeatherCamera", typeof(Camera));
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameStart", typeof(GameStart));
             PlayerLoop.RunFrame();
