@@ -7,24 +7,24 @@ public class GameControlModule : Submodule {
     protected override void OnInit() {
         base.OnInit();
         OpenUI("Main_UI", "Main_UI");
+        OpenUI("AniControl", "");
         OpenUI("CommandUI", "");
-        EnterStartCity();
+        StandAtStartCity();
 
     }
     #endregion
 
     /// <summary>
-    /// 开局停在起始城市（新游戏）：与驶入城市范围时一样进入该城市
+    /// 开局停在起始城市的范围内：可以进城
     /// </summary>
-    private void EnterStartCity()
+    private void StandAtStartCity()
     {
         IMapSystem map = GameMgr.Get<IMapSystem>();
         foreach (MapTrigger trigger in map.GetTriggersFromPoint(map.MainRunner.Position))
         {
-            if (trigger.TriggerController is TriggerCity && !map.GetCurrentMap().RunnerIsInTrigger(map.MainRunner.Id, trigger.Id))
+            if (trigger.TriggerController is TriggerCity city)
             {
-                trigger.TriggerController.TryRunAction(MapTriggerController.TriggerAction.OnEnter, new MapSystem.MapCentext(), map.MainRunner);
-                map.GetCurrentMap().RecordRunnerInTrigger(map.MainRunner.Id, trigger.Id);
+                GameMgr.Get<IStateSceneManager>().SetCityId(city.CityId);
             }
         }
     }

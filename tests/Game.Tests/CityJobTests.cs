@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs in a city, entered as a new game starts in Ironport and driven through the town's command buttons.
+    /// Jobs in a city: a new game stands at Ironport's gate; the town is entered and used through its command buttons.
     /// </summary>
     public class CityJobTests
     {
@@ -13,12 +13,23 @@ namespace Game.Tests
 
         private static IItemManager Items => GameMgr.Get<IItemManager>();
 
-        private static void NewGame()
+        /// <summary>A new game on the coast, standing at Ironport's gate.</summary>
+        private static void StartAtTheGate()
         {
             TestGame.Boot();
             TestGame.Data.LoadLevel(0);
             TestGame.Data.InitGameAll();
             TestGame.Do("wait 0.1");
+        }
+
+        private static void NewGame()
+        {
+            StartAtTheGate();
+            Command("Enter Town");
+            while (TestGame.UI.FindUI("DialogWindowUI"))
+            {
+                Ok();
+            }
         }
 
         /// <summary>Clicks the button of the row whose text reads so (e.g. a command, a good in a list).</summary>
@@ -40,11 +51,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ANewGameIsInIronportWhoseCommandsOpenTheirWindows()
+        public void EnteringIronportShowsItsNameAndCommandsThatOpenTheirWindows()
         {
-            NewGame();
-            Assert.Equal("CityState", GameMgr.Get<IStateSceneManager>().GetCommandState());
+            StartAtTheGate();
+            Assert.DoesNotContain("\"Market\"", Host.Scene.Describe());
 
+            Command("Enter Town");
+            Assert.Contains("You arrive at Ironport.\\nA walled harbour town", Host.Scene.Describe());
+            Assert.Equal("CityState", GameMgr.Get<IStateSceneManager>().GetCommandState());
             Command("Market");
             Command("Tavern");
             Command("Repair Shop");
@@ -55,10 +69,7 @@ namespace Game.Tests
 
             Command("Leave Town");
             Assert.DoesNotContain("\"Market\"", Host.Scene.Describe());
-            Command("Enter Town");
-
-            Assert.Contains("You arrive at Ironport.", Host.Scene.Describe());
-            Assert.Equal(1, GameMgr.Get<ICityManager>().GetCityId());
+            Assert.Equal(0, GameMgr.Get<ICityManager>().GetCityId());
         }
 
         [Fact]
