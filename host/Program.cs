@@ -150,7 +150,7 @@ namespace Host
                 {
                     if (t.name == parts[0])
                     {
-                        Transform found = parts.Length == 1 ? t : t.Find(string.Join("/", parts.Skip(1)));
+                        Transform found = Child(t, parts, 1);
                         if (found != null && found.gameObject.activeInHierarchy)
                         {
                             return found.gameObject;
@@ -159,6 +159,22 @@ namespace Host
                 }
             }
             throw new ArgumentException("no active object " + path);
+        }
+
+        /// <summary>The rest of a path under t; a step "Name[n]" is the n-th child of that name (0 the first), as list items share a name.</summary>
+        private static Transform Child(Transform t, string[] parts, int i)
+        {
+            if (t == null || i == parts.Length)
+            {
+                return t;
+            }
+            string name = parts[i];
+            int open = name.LastIndexOf('[');
+            if (open <= 0 || !name.EndsWith("]") || !int.TryParse(name.Substring(open + 1, name.Length - open - 2), out int n))
+            {
+                return Child(t.Find(name), parts, i + 1);
+            }
+            return Child(t.Cast<Transform>().Where(c => c.name == name.Substring(0, open)).Skip(n).FirstOrDefault(), parts, i + 1);
         }
 
         private static string Path(Transform t)

@@ -6,7 +6,10 @@ public class GameControlModule : Submodule {
     #region 模块初始化
     protected override void OnInit() {
         base.OnInit();
+        OpenUI("AniControl", "");
+        OpenUI("WaitTimeTool", "");
         OpenUI("Main_UI", "Main_UI");
+        OpenUI("CommandUI", "");
 
     }
     #endregion

@@ -31,8 +31,21 @@ namespace IxraTor.Core
             { "SplashScript", "Splash" },
             { "DialogPeopleWindowUI", "DialogWindowUI" },
             { "DialogPeople2WindowUI", "DialogWindowUI" },
-            { "DialogVerWindowUI", "DialogWindowUI" },
+            { "DialogVerWindowUI", "DialogListWindowUI" },
             { "PlotUI2", "PlotUI" },
+            { "ChooseAmountPanel", "ChooseAmountUI" },
+            { "Dungeon_ExplorerRewardUI", "DungeonExplorerRewardUI" },
+            { "PubWindow", "BarWindow" },
+            { "BattleWindow", "BattleWindowNew" },
+            { "AreaType", "Area" },
+        };
+
+        /// <summary>
+        /// 名字在运行时拼出的界面：前缀→界面类名（MapCalculation的"Maptest_"+关卡号）
+        /// </summary>
+        private static readonly Dictionary<string, string> WindowClassPrefixes = new Dictionary<string, string>
+        {
+            { "Maptest_", "MapUI" },
         };
 
         private static Dictionary<string, Type> _uiTypes;
@@ -64,6 +77,13 @@ namespace IxraTor.Core
                 }
             }
             string className = WindowClasses.TryGetValue(name, out string mapped) ? mapped : name;
+            foreach (KeyValuePair<string, string> prefix in WindowClassPrefixes)
+            {
+                if (name.StartsWith(prefix.Key))
+                {
+                    className = prefix.Value;
+                }
+            }
             return _uiTypes.TryGetValue(className, out Type result) ? result : null;
         }
 
@@ -110,11 +130,18 @@ namespace IxraTor.Core
                 ui.UITag = tag ?? "";
                 go.transform.SetParent(LayerRoot(ui.UILayer >= 0 ? ui.UILayer : layer), false);
                 _opened.Add(ui);
+                // 收集子物体并绑定标记了ChildComponentBind的字段
+                ui.CollectObject();
                 ui.Created();
             }
             ui.transform.SetAsLastSibling();
             ui.gameObject.SetActive(true);
             ui.OnDisplay(arg);
+            // 界面的绑定值提交到子物体上（界面在OnDisplay里自己关掉的除外）
+            if (_opened.Contains(ui))
+            {
+                ui.CommitValue();
+            }
             Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, new HookArg(HookType.PostOpenUI, name, ui, arg));
             return ui;
         }

@@ -48,6 +48,7 @@ public class BattleWindowNew : UIBase
 
         base.OnDisplay(argsMain);
         CollectObject();
+        _gos["BackControl"].GetComponent<BackControl>();
         InitEnemy(argsMain);
         UpdateUI();
         NewMapUI.Close();

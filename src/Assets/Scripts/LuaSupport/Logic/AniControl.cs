@@ -112,6 +112,17 @@ public class AniControl : UIBase
 
     void Awake()
     {
+        // 预制体上拖好的引用：各地区类型×天气的背景（BG/0…），白天与阴天的车身颜色，三种车型的雨水效果位置
+        if (BGtypes.Length == 0)
+        {
+            BGtypes = new GameObject[45];
+            for (int i = 0; i < BGtypes.Length; i++)
+            {
+                BGtypes[i] = transform.Find("BG/" + i).gameObject;
+            }
+            CarCol = new[] { Color.white, Color.gray };
+            EffectPosition = new[] { new EffectPos(), new EffectPos(), new EffectPos() };
+        }
         CollectObject();
         CollectAnimator();
 
