@@ -6,9 +6,9 @@ public class GameControlModule : Submodule {
     #region 模块初始化
     protected override void OnInit() {
         base.OnInit();
+        OpenUI("Main_UI", "Main_UI");
         OpenUI("AniControl", "");
         OpenUI("WaitTimeTool", "");
-        OpenUI("Main_UI", "Main_UI");
         OpenUI("CommandUI", "");
 
     }
