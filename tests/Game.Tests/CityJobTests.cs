@@ -1,11 +1,12 @@
 using System.Linq;
-using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Jobs in a city: a new game stands at Ironport's gate; the town is entered and used through its command buttons.
+    /// Jobs in a city: a new game on the coast arrives in Ironport; the town is used through its command buttons.
     /// </summary>
     public class CityJobTests
     {
@@ -13,31 +14,32 @@ namespace Game.Tests
 
         private static IItemManager Items => GameMgr.Get<IItemManager>();
 
-        /// <summary>A new game on the coast, standing at Ironport's gate.</summary>
-        private static void StartAtTheGate()
+        /// <summary>A new game on the coast, arrived in Ironport as a step of the runner arrives.</summary>
+        private static void NewGame()
         {
             TestGame.Boot();
             TestGame.Data.LoadLevel(0);
             TestGame.Data.InitGameAll();
+            ArriveAt(1);
+            CloseDialogs();
+        }
+
+        private static void ArriveAt(int city)
+        {
+            IMapSystem map = GameMgr.Get<IMapSystem>();
+            map.MainRunner.Position = map.GetCityPos(city);
+            map.UpdateMainRunner();
             TestGame.Do("wait 0.1");
         }
 
-        private static void NewGame()
+        /// <summary>Clicks the button of the row of a list whose text reads so (a command, a good, a person).</summary>
+        private static void ClickRow(string list, string text, string button = null)
         {
-            StartAtTheGate();
-            Command("Enter Town");
-            while (TestGame.UI.FindUI("DialogWindowUI"))
-            {
-                Ok();
-            }
-        }
-
-        /// <summary>Clicks the button of the row whose text reads so (e.g. a command, a good in a list).</summary>
-        private static void ClickRow(string list, string text, string button)
-        {
-            Match row = Regex.Match(Host.Scene.Describe(), "^(" + Regex.Escape(list) + "/[^/\\n]+)/.*\"" + Regex.Escape(text) + "\"$", RegexOptions.Multiline);
-            Assert.True(row.Success, text + " not shown in " + list);
-            TestGame.Do("click " + row.Groups[1].Value + "/" + button);
+            Transform parent = Host.Scene.Find(list).transform;
+            Transform row = parent.Cast<Transform>().FirstOrDefault(r => r.GetComponentsInChildren<Text>().Any(t => t.text == text));
+            Assert.True(row != null, text + " not shown in " + list);
+            int n = parent.Cast<Transform>().TakeWhile(r => r != row).Count(r => r.name == row.name);
+            TestGame.Do("click " + list + "/" + row.name + "[" + n + "]" + (button == null ? "" : "/" + button));
         }
 
         private static void Command(string name)
@@ -50,26 +52,34 @@ namespace Game.Tests
             TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
         }
 
-        [Fact]
-        public void EnteringIronportShowsItsNameAndCommandsThatOpenTheirWindows()
+        private static void CloseDialogs()
         {
-            StartAtTheGate();
-            Assert.DoesNotContain("\"Market\"", Host.Scene.Describe());
+            while (TestGame.UI.FindUI("DialogWindowUI"))
+            {
+                Ok();
+            }
+        }
 
-            Command("Enter Town");
-            Assert.Contains("You arrive at Ironport.\\nA walled harbour town", Host.Scene.Describe());
+        [Fact]
+        public void IronportShowsItsNameAndCommandsThatOpenTheirWindows()
+        {
+            NewGame();
             Assert.Equal("CityState", GameMgr.Get<IStateSceneManager>().GetCommandState());
             Command("Market");
             Command("Tavern");
             Command("Repair Shop");
+            Command("Library");
             Command("Warehouse");
             Command("Bank");
             Assert.True(TestGame.UI.FindUI("ShopWindow") && TestGame.UI.FindUI("PubWindow") && TestGame.UI.FindUI("FactoryWindow")
-                && TestGame.UI.FindUI("StoreExchangeWindow") && TestGame.UI.FindUI("NewEventUI"));
+                && TestGame.UI.FindUI("LibraryWindow") && TestGame.UI.FindUI("StoreExchangeWindow") && TestGame.UI.FindUI("NewEventUI"));
 
             Command("Leave Town");
             Assert.DoesNotContain("\"Market\"", Host.Scene.Describe());
-            Assert.Equal(0, GameMgr.Get<ICityManager>().GetCityId());
+            Command("Enter Town");
+
+            Assert.Contains("You arrive at Ironport.\\nA walled harbour town", Host.Scene.Describe());
+            Assert.Equal(1, GameMgr.Get<ICityManager>().GetCityId());
         }
 
         [Fact]
@@ -141,7 +151,7 @@ namespace Game.Tests
             TestGame.Do("click EmployeeWindow1/RecruitBtn");
             Assert.Contains(people.NowPeople, p => p.PeopleID == hired);
             TestGame.Do("click PubWindow/PutPeople");
-            ClickRow("DialogPeople2WindowUI/ButtonList", people.NowPeople.Last().Name, "");
+            ClickRow("DialogPeople2WindowUI/ButtonList", people.NowPeople.Last().Name);
 
             Assert.DoesNotContain(people.NowPeople, p => p.PeopleID == hired);
             Assert.Contains(hired, GameMgr.Get<ICityPeopleManager>().GetCityPeopleData(1).CityPeoplePair.Keys);
@@ -190,10 +200,8 @@ namespace Game.Tests
                 // 75 and above lets a team of low morality into a town of strict morals
                 GameMgr.Get<IFractionManager>().ChangeFractionFriendly(fraction.ToString(), 80 - GameMgr.Get<IFractionManager>().GetFractionAttitude(fraction.ToString()), false);
             }
-            IMapSystem map = GameMgr.Get<IMapSystem>();
-            map.MainRunner.Position = map.GetCityPos(3);
-            map.UpdateMainRunner();
-            Ok();
+            ArriveAt(3);
+            CloseDialogs();
             string controller = GameMgr.Get<IFractionManager>().GetFractionName(GameMgr.Get<IFractionManager>().GetCurrentCityController(3));
 
             TestGame.Do("click Main_UI/FractionPanel/Button");

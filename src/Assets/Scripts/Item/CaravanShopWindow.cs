@@ -11,10 +11,6 @@ public class CaravanShopWindow : ShopWindowBase
 {
     CaravanTradeArgs Args = null;
 
-    // 没有参数时是玩家自己在当前城市的商店
-    int TradeCityId => Args != null ? Args.tradeCity.CityId : GameMgr.Get<ICityManager>().GetCityId();
-    int TradeMapId => Args != null ? Args.mapID : Data.Instance.CurrentMap;
-
     #region Override
     public override void OnDisplay(object args)
     {
@@ -22,9 +18,9 @@ public class CaravanShopWindow : ShopWindowBase
         Args = null;
         Args = argsTemp as CaravanTradeArgs;
         RgstBtn();
-        SetChooseList(TradeCityId, TradeMapId, "All");
-        this.purchaserTxt = Singleton<Localization>.Instance.GetText(Args != null ? "Key_City" : "CaravanShopWindow_Caravan");
-        this.sellerTxt = Singleton<Localization>.Instance.GetText(Args != null ? "CaravanShopWindow_Caravan" : "Key_City");
+        SetChooseList(Args.tradeCity.CityId, Args.mapID, "All");
+        this.purchaserTxt = Singleton<Localization>.Instance.GetText("Key_City");
+        this.sellerTxt = Singleton<Localization>.Instance.GetText("CaravanShopWindow_Caravan");
     }
 
     protected override void Update()
@@ -42,19 +38,19 @@ public class CaravanShopWindow : ShopWindowBase
         this.Get<Button>("AllBtn").onClick.RemoveAllListeners();
         this.Get<Button>("AllBtn").onClick.AddListener(() =>
         {
-            SetChooseList(TradeCityId, TradeMapId, "All");
+            SetChooseList(Args.tradeCity.CityId, Args.mapID, "All");
         });
 
         this.Get<Button>("SpecialBtn").onClick.RemoveAllListeners();
         this.Get<Button>("SpecialBtn").onClick.AddListener(() =>
         {
-            SetChooseList(TradeCityId, TradeMapId, "Special");
+            SetChooseList(Args.tradeCity.CityId, Args.mapID, "Special");
         });
 
         this.Get<Button>("LackBtn").onClick.RemoveAllListeners();
         this.Get<Button>("LackBtn").onClick.AddListener(() =>
         {
-            SetChooseList(TradeCityId, TradeMapId, "Lack");
+            SetChooseList(Args.tradeCity.CityId, Args.mapID, "Lack");
         });
 
         this.Get<Button>("Exchange").onClick.RemoveAllListeners();
