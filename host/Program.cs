@@ -143,22 +143,53 @@ namespace Host
         /// <summary>An active object by its path from a scene root, or from an open window ("Start_UI/StartPannel/Start").</summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Trim('/').Split('/');
+            // "…/Item(Clone)/Button#2": the third active object shown under that path (list items share names)
+            int hash = path.LastIndexOf('#');
+            int number = hash < 0 ? 0 : int.Parse(path.Substring(hash + 1));
+            string[] parts = (hash < 0 ? path : path.Substring(0, hash)).Trim('/').Split('/');
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
             {
                 foreach (Transform t in root.GetComponentsInChildren<Transform>())
                 {
                     if (t.name == parts[0])
                     {
-                        Transform found = parts.Length == 1 ? t : t.Find(string.Join("/", parts.Skip(1)));
-                        if (found != null && found.gameObject.activeInHierarchy)
+                        foreach (Transform found in Matches(t, parts, 1))
                         {
-                            return found.gameObject;
+                            if (number-- == 0)
+                            {
+                                return found.gameObject;
+                            }
+                        }
+                        Transform grown = parts.Length == 1 || hash >= 0 ? null : t.Find(string.Join("/", parts.Skip(1)));
+                        if (grown != null && grown.gameObject.activeInHierarchy)
+                        {
+                            return grown.gameObject;
                         }
                     }
                 }
             }
             throw new ArgumentException("no active object " + path);
+        }
+
+        /// <summary>The active objects down the path, through every child of each name.</summary>
+        private static System.Collections.Generic.IEnumerable<Transform> Matches(Transform t, string[] parts, int index)
+        {
+            if (!t.gameObject.activeInHierarchy)
+            {
+                yield break;
+            }
+            if (index == parts.Length)
+            {
+                yield return t;
+                yield break;
+            }
+            foreach (Transform child in t.Cast<Transform>().Where(c => c.name == parts[index]).ToList())
+            {
+                foreach (Transform found in Matches(child, parts, index + 1))
+                {
+                    yield return found;
+                }
+            }
         }
 
         private static string Path(Transform t)

@@ -27,9 +27,10 @@ public static class Utils
     /// </summary>
     public static void IteratorChild(Transform parent, int count, Action<int, Transform> onChild)
     {
+        Transform template = parent.childCount > 0 ? parent.GetChild(0) : parent.Find("Item");
         for (int i = 0; i < count; i++)
         {
-            Transform child = i < parent.childCount ? parent.GetChild(i) : UnityEngine.Object.Instantiate(parent.GetChild(0).gameObject, parent).transform;
+            Transform child = i < parent.childCount ? parent.GetChild(i) : UnityEngine.Object.Instantiate(template.gameObject, parent).transform;
             child.gameObject.SetActive(true);
             onChild(i, child);
         }

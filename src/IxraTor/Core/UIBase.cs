@@ -184,6 +184,7 @@ namespace IxraTor.Core
 
         internal void Created()
         {
+            CollectObject();
             OnRegisterHandler();
         }
 

@@ -21,6 +21,7 @@ public class LookTire : UIBase{
 
 
 		int i = 0;
+		for (int position = 0; position < Tires.PositionCount; position++) _gos["Auto"].transform.Find("Tire_" + position);//预制体上的轮位Tire_0到Tire_9
 		foreach (Transform go in _gos["Auto"].transform){
 			TireGameObjects.Add(go);
 		}

@@ -9,6 +9,7 @@ public interface IPeopleEvent
     void FixPeople(int value, int hero);
     void DrinkPeople(int i, Items item);
     void PeopleEat(int hero);
+    void PeopleEat(int hero, Items item);
     void PeopleDrinkWater(int hero);
     void DrinkOil(int hero, int value);
     void PeopleCoffee(int hero);

@@ -24,7 +24,7 @@ public class FactoryWindow : UIBase
         _gos["Close"].GetComponent<Button>().onClick.AddListener(Close);
 
         _Main = _gos["MainWindow"].gameObject;
-        _Maintain = _gos["MaintainWindow"].gameObject;
+        _Maintain = _gos["MaintainWindow"].GetComponent<MaintainWindow>().gameObject;
         _Upgrade = _gos["UpgradeWindow"].gameObject;
         _Back = _gos["Back"].gameObject;
     }

@@ -178,7 +178,7 @@ public class PeopleManager : LogicModuleBase, IPeopleManager
 		person.Appetite = MonoSingleton<App.Common.Data>.Instance.TableAgent.GetInt("People", a.ToString(), "Appetite");
 
 		person.Shoot = 0;
-		if (MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("People", a.ToString(), "InitBuff") != "-1")
+		if (MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("People", a.ToString(), "InitBuff") is string initBuff && initBuff != "-1" && initBuff.Length > 0)
 		{
 			string[] Buff = MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("People", a.ToString(), "InitBuff").Split('|');
 			for (int i = 0; i < Buff.Length; i++)
