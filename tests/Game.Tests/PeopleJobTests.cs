@@ -109,5 +109,153 @@ namespace Game.Tests
 
             Assert.Empty(TestGame.Data.Get<PeopleData>().NowPeople);
         }
+
+        [Fact]
+        public void AnInjuredMemberIsTreatedWithAMedicalKitFromTheCureWindow()
+        {
+            StartGame();
+            Driver.PeopleState = 1;
+            int kits = Items.GetGoodsCout(1012);
+            TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
+
+            TestGame.Do("click HeroWindow/Cure");
+            ClickItem("CurePeopleUI/Medicine", "Medical Kit");
+            Confirm();
+
+            Assert.Equal(kits - 1, Items.GetGoodsCout(1012));
+            Assert.Equal(Driver.PeopleState == 0 ? "The Driver's injuries were treated." : "The Driver is still injured.", Text("DialogWindowUI/Message"));
+        }
+
+        [Fact]
+        public void AHiredDrifterIsPaidFromTheHeroWindowAndAnUnpaidWageIsOwed()
+        {
+            StartGame();
+            TestGame.Data.Get<MapDatas>().GameModes.PayMode = true;
+            GameMgr.Get<IEventManager>().ForceEvent(9513);
+            Personal mate = TestGame.Data.Get<PeopleData>().NowPeople[1];
+            ItemData money = TestGame.Data.Get<ItemData>();
+            int credit = money.Money;
+            while (TestGame.UI.FindUI("DialogWindowUI"))
+            {
+                Confirm();
+            }
+
+            TestGame.Do("click Main_UI/Hero/BG/Hero (1)/Hero_1");
+            TestGame.Do("click HeroWindow/PayButton");
+            Confirm();
+            Assert.Equal($"You paid {mate.Pay} gears.", Text("DialogWindowUI/Message"));
+            Assert.Equal(credit - mate.Pay, money.Money);
+            Confirm();
+
+            money.Money = 0;
+            GameMgr.Get<IPeopleEvent>().PayPeople(mate, true);
+            GameMgr.Get<IPeopleEvent>().PayPeople(mate, true);
+            Assert.Equal($"Not enough credit to pay {mate.Name}.", Text("DialogWindowUI/Message"));
+            Confirm();
+            Assert.Equal($"{mate.Name} hasn't been paid for 1 months.", Text("DialogWindowUI/Message"));
+            Assert.Equal($"Wage: {mate.Pay} gears a month (1 months unpaid)", Text("HeroWindow/CurrentPay"));
+        }
+
+        [Fact]
+        public void AKnifeFromTheGoodsIsWornAndTakenOffInTheHeroWindow()
+        {
+            StartGame();
+            Items.AddGoods(9001, 1);
+            TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
+            int combat = Number("HeroWindow/FightValueNumber");
+
+            TestGame.Do("click HeroWindow/EquipHandFight");
+            ClickItem("EquipWindow/EquipList", "Kitchen Knife");
+            Assert.Equal("Kitchen Knife", Text("HeroWindow/EquipHandFight/Description"));
+            Assert.Equal(combat + 3, Number("HeroWindow/FightValueNumber"));
+            Assert.Equal(0, Items.GetGoodsCout(9001));
+
+            TestGame.Do("click HeroWindow/DischargeButtonHandFight");
+            Assert.Equal("Nothing equipped", Text("HeroWindow/EquipHandFight/Description"));
+            Assert.Equal(combat, Number("HeroWindow/FightValueNumber"));
+            Assert.Equal(1, Items.GetGoodsCout(9001));
+        }
+
+        [Fact]
+        public void ExperienceLevelsTheDriverUpAndHisPointRaisesASkill()
+        {
+            StartGame();
+            GameMgr.Get<IEventManager>().ForceEvent(9512);
+            Items.AddGoods(1008, 5);
+            int cook = Driver.Cook, books = Items.GetGoodsCout(1008);
+            TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
+            Assert.StartsWith("Level 1 ", Text("HeroWindow/BG3/Text"));
+
+            TestGame.Do("click HeroWindow/BG3/UpgradeBtn");
+            TestGame.Do("click HeroUpgradeWindow/Upgrade_cook/UpgradeButton");
+
+            Assert.True(Driver.Cook > cook);
+            Assert.True(Items.GetGoodsCout(1008) < books);
+            Assert.Equal(0, Driver.Experience.SpecialPoint);
+        }
+
+        [Fact]
+        public void ACampCookGrillsAFishAndTheDriverEatsIt()
+        {
+            StartGame();
+            Items.AddGoods(1029, 1);
+            Command("Make Camp");
+            Command("Cook");
+
+            ClickItem("CookUI/Package", "Fish", "Slot");
+            TestGame.Do("click CookUI/Cook");
+            Food grilled = TestGame.Data.Get<ItemData>().foods.Single(f => f.ID == 16004);
+            Assert.Equal(0, Items.GetGoodsCout(1029));
+            Assert.Equal($"You cooked {grilled.FullName}.", Text("DialogWindowUI/Message"));
+
+            TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
+            TestGame.Do("click HeroWindow/Eat");
+            ClickItem("EatFoodUI/Food", grilled.FullName);
+            Assert.Equal(0, grilled.GoodsCout);
+            Assert.Equal(0, Number("HeroWindow/HungerValue"));
+        }
+
+        [Fact]
+        public void AHookedFishIsReeledInWithTheRod()
+        {
+            StartGame();
+            Command("Make Camp");
+            Command("Fish");
+            int fish = Items.GetGoodsCout(1029) + Items.GetGoodsCout(1030);
+
+            TestGame.Do("click FishingUI/UseRod");
+            for (int i = 0; i < 2000 && !TestGame.UI.FindUI("DialogWindowUI"); i++)
+            {
+                // reel in while the rod holds, let the line out when it is about to break
+                FishingData line = GameMgr.Get<IAreaItemManager>().FishingData;
+                if (line.hasFish && line.fishing == line.strength < 20)
+                {
+                    TestGame.Do("click FishingUI/UseRod");
+                }
+                TestGame.Do("wait 0.05");
+            }
+
+            Assert.StartsWith("You brought back: ", Text("DialogWindowUI/Message"));
+            Assert.True(Items.GetGoodsCout(1029) + Items.GetGoodsCout(1030) > fish);
+        }
+
+        [Fact]
+        public void GatheringAndHuntingFromCampFillTheGoods()
+        {
+            StartGame();
+            Command("Make Camp");
+            int[] collectable = { 1014, 1016, 1017, 1018, 1022 };
+            int gathered = collectable.Sum(Items.GetGoodsCout), venison = Items.GetGoodsCout(1027);
+
+            Command("Gather");
+            Assert.StartsWith("You gathered: ", Text("DialogWindowUI/Message"));
+            Assert.True(collectable.Sum(Items.GetGoodsCout) > gathered);
+
+            for (int i = 0; i < 20 && Items.GetGoodsCout(1027) == venison; i++)
+            {
+                Command("Hunt");
+            }
+            Assert.Equal(venison + 2, Items.GetGoodsCout(1027));
+        }
     }
 }

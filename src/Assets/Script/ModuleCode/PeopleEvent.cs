@@ -17,6 +17,17 @@ public class PeopleEvent : LogicModuleBase, IPeopleEvent
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(CalPeopleDeath, GameDateTime.ByHours(1));
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(PeoplePay, GameDateTime.ByHours(24));
     }
+    /// <summary>
+    /// 成员的装备与特质效果随时生效
+    /// </summary>
+    public override void Update()
+    {
+        base.Update();
+        if (MonoSingleton<App.Common.Data>.Instance.Get<PeopleData>().NowPeople != null)
+        {
+            CalAllPeople();
+        }
+    }
     public Dictionary<string, Func<List<int>, Personal, int>> DciC = new Dictionary<string, Func<List<int>, Personal, int>>();
     public Dictionary<string, Func<List<int>, Personal, int>> DciE = new Dictionary<string, Func<List<int>, Personal, int>>();
     public int PeopleDeath()   //成员的死亡系统
