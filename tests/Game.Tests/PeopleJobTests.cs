@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -70,6 +71,23 @@ namespace Game.Tests
 
             Assert.Equal(30, Number("HeroWindow/FatigueValue"));
             Assert.Contains(TestGame.UI.GetUI("HeroWindow").GetComponentsInChildren<Text>(), t => t.text == "Iron Stomach");
+        }
+
+        [Fact]
+        public void ADrifterJoinsAndTakesTheWheelFromTheRightClickMenu()
+        {
+            StartGame();
+            GameMgr.Get<IEventManager>().ForceEvent(9513);
+            Personal drifter = TestGame.Data.Get<PeopleData>().NowPeople[1];
+            TestGame.Do("wait 0.1");
+
+            Host.Scene.Find("Main_UI/Hero/BG/Hero (1)/Hero_1").GetComponent<HeroButton>()
+                .OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Right });
+            TestGame.Do("click SetHeroPanel/SetBtn");
+
+            Assert.Equal(1, drifter.Identity);
+            Assert.Equal(0, Driver.Identity);
+            Assert.False(TestGame.UI.FindUI("SetHeroPanel"));
         }
 
         [Fact]
@@ -148,8 +166,8 @@ namespace Game.Tests
             Confirm();
 
             money.Money = 0;
-            GameMgr.Get<IPeopleEvent>().PayPeople(mate, true);
-            GameMgr.Get<IPeopleEvent>().PayPeople(mate, true);
+            GameMgr.Get<IEventManager>().ForceEvent(9514);
+            GameMgr.Get<IEventManager>().ForceEvent(9514);
             Assert.Equal($"Not enough credit to pay {mate.Name}.", Text("DialogWindowUI/Message"));
             Confirm();
             Assert.Equal($"{mate.Name} hasn't been paid for 1 months.", Text("DialogWindowUI/Message"));

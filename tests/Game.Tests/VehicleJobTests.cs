@@ -63,6 +63,7 @@ namespace Game.Tests
             ClickItem("PartsWindow/PartsList", "Reinforced Bumper");
             Assert.Equal("Parts 1/10", Text("Main_UI/Parts/Text"));
             Assert.Equal("120/120", Text("Main_UI/DurableText"));
+            Assert.False(GameMgr.Get<IEventManager>().TryEvent(9511));
 
             TestGame.Do("click PartsPanel/Content/Parts_0/RemoveButton");
             Assert.Equal("100/100", Text("Main_UI/DurableText"));
