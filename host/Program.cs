@@ -61,7 +61,7 @@ namespace Host
     public static class Scene
     {
         /// <summary>
-        /// The scene: the main camera with the map camera under it, the weather, an event system and the game's boot
+        /// The scene: the main camera with the map camera under it, the weather and its camera, an event system and the game's boot
         /// object; then the first frame.
         /// </summary>
         public static void Load()
@@ -71,6 +71,7 @@ namespace Host
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             new GameObject("Map Camera", typeof(MapCameraController)).transform.SetParent(camera.transform, false);
             new GameObject("Weather", typeof(WeatherMono));
+            new GameObject("WeatherCamera", typeof(Camera));
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameStart", typeof(GameStart));
             PlayerLoop.RunFrame();
@@ -143,27 +144,17 @@ namespace Host
         /// <summary>An active object by its path from a scene root, or from an open window ("Start_UI/StartPannel/Start").</summary>
         public static GameObject Find(string path)
         {
-            // "…/Item(Clone)/Button#2": the third active object shown under that path (list items share names)
-            int hash = path.LastIndexOf('#');
-            int number = hash < 0 ? 0 : int.Parse(path.Substring(hash + 1));
-            string[] parts = (hash < 0 ? path : path.Substring(0, hash)).Trim('/').Split('/');
+            string[] parts = path.Trim('/').Split('/');
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
             {
                 foreach (Transform t in root.GetComponentsInChildren<Transform>())
                 {
                     if (t.name == parts[0])
                     {
-                        foreach (Transform found in Matches(t, parts, 1))
+                        Transform found = Child(t, parts, 1);
+                        if (found != null && found.gameObject.activeInHierarchy)
                         {
-                            if (number-- == 0)
-                            {
-                                return found.gameObject;
-                            }
-                        }
-                        Transform grown = parts.Length == 1 || hash >= 0 ? null : t.Find(string.Join("/", parts.Skip(1)));
-                        if (grown != null && grown.gameObject.activeInHierarchy)
-                        {
-                            return grown.gameObject;
+                            return found.gameObject;
                         }
                     }
                 }
@@ -171,25 +162,20 @@ namespace Host
             throw new ArgumentException("no active object " + path);
         }
 
-        /// <summary>The active objects down the path, through every child of each name.</summary>
-        private static System.Collections.Generic.IEnumerable<Transform> Matches(Transform t, string[] parts, int index)
+        /// <summary>The rest of a path under t; a step "Name[n]" is the n-th child of that name (0 the first), as list items share a name.</summary>
+        private static Transform Child(Transform t, string[] parts, int i)
         {
-            if (!t.gameObject.activeInHierarchy)
+            if (t == null || i == parts.Length)
             {
-                yield break;
+                return t;
             }
-            if (index == parts.Length)
+            string name = parts[i];
+            int open = name.LastIndexOf('[');
+            if (open <= 0 || !name.EndsWith("]") || !int.TryParse(name.Substring(open + 1, name.Length - open - 2), out int n))
             {
-                yield return t;
-                yield break;
+                return Child(t.Find(name), parts, i + 1);
             }
-            foreach (Transform child in t.Cast<Transform>().Where(c => c.name == parts[index]).ToList())
-            {
-                foreach (Transform found in Matches(child, parts, index + 1))
-                {
-                    yield return found;
-                }
-            }
+            return Child(t.Cast<Transform>().Where(c => c.name == name.Substring(0, open)).Skip(n).FirstOrDefault(), parts, i + 1);
         }
 
         private static string Path(Transform t)

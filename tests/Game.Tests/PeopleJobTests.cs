@@ -19,6 +19,19 @@ namespace Game.Tests
             TestGame.Do("wait 0.1");
         }
 
+        /// <summary>Places on the coast map: the Coast Road (camping), Whisper Woods (hunting, gathering), Grey Lake (fishing).</summary>
+        internal static readonly Vector2 Road = new Vector2(-350, 50), Woods = new Vector2(550, 250), Lake = new Vector2(700, -450);
+
+        /// <summary>Moves the stopped caravan to a place, whose commands then show.</summary>
+        internal static void ParkAt(Vector2 place)
+        {
+            IMapSystem map = GameMgr.Get<IMapSystem>();
+            map.MainRunner.Position = place;
+            map.UpdateMainRunner();
+            CommandUI.SetDirty();
+            TestGame.Do("wait 0.1");
+        }
+
         internal static string Text(string path)
         {
             return Host.Scene.Find(path).GetComponent<Text>().text;
@@ -66,7 +79,7 @@ namespace Game.Tests
             TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
             Assert.Equal("The Driver", Text("HeroWindow/Name"));
 
-            GameMgr.Get<IEventManager>().ForceEvent(9510);
+            GameMgr.Get<IEventManager>().ForceEvent(9707);
             TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
 
             Assert.Equal(30, Number("HeroWindow/FatigueValue"));
@@ -77,7 +90,7 @@ namespace Game.Tests
         public void ADrifterJoinsAndTakesTheWheelFromTheRightClickMenu()
         {
             StartGame();
-            GameMgr.Get<IEventManager>().ForceEvent(9513);
+            GameMgr.Get<IEventManager>().ForceEvent(9710);
             Personal drifter = TestGame.Data.Get<PeopleData>().NowPeople[1];
             TestGame.Do("wait 0.1");
 
@@ -94,6 +107,7 @@ namespace Game.Tests
         public void RestingInCampMakesTheCrewHungryAndTheyEatFromTheFoodWindow()
         {
             StartGame();
+            ParkAt(Road);
             Command("Make Camp");
             Command("Rest 8 Hours");
             TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
@@ -117,6 +131,7 @@ namespace Game.Tests
             Driver.Hungry = HardCode.Get_People_Hungry_Max(Driver);
             Driver.HungryTime = GameMgr.Get<IGameTimer>().GetNow() - GameDateTime.ByHours(24 * TestGame.Data.TableAgent.GetInt("Base", "HungerDeath"));
 
+            ParkAt(Road);
             Command("Make Camp");
             Assert.Equal("No food left!", Text("DialogWindowUI/Message"));
             Assert.False(MainUI.AutoEat);
@@ -149,7 +164,7 @@ namespace Game.Tests
         {
             StartGame();
             TestGame.Data.Get<MapDatas>().GameModes.PayMode = true;
-            GameMgr.Get<IEventManager>().ForceEvent(9513);
+            GameMgr.Get<IEventManager>().ForceEvent(9710);
             Personal mate = TestGame.Data.Get<PeopleData>().NowPeople[1];
             ItemData money = TestGame.Data.Get<ItemData>();
             int credit = money.Money;
@@ -166,8 +181,8 @@ namespace Game.Tests
             Confirm();
 
             money.Money = 0;
-            GameMgr.Get<IEventManager>().ForceEvent(9514);
-            GameMgr.Get<IEventManager>().ForceEvent(9514);
+            GameMgr.Get<IEventManager>().ForceEvent(9711);
+            GameMgr.Get<IEventManager>().ForceEvent(9711);
             Assert.Equal($"Not enough credit to pay {mate.Name}.", Text("DialogWindowUI/Message"));
             Confirm();
             Assert.Equal($"{mate.Name} hasn't been paid for 1 months.", Text("DialogWindowUI/Message"));
@@ -183,7 +198,7 @@ namespace Game.Tests
             int combat = Number("HeroWindow/FightValueNumber");
 
             TestGame.Do("click HeroWindow/EquipHandFight");
-            ClickItem("EquipWindow/EquipList", "Kitchen Knife");
+            ClickItem("EquipWindow/Content", "Kitchen Knife");
             Assert.Equal("Kitchen Knife", Text("HeroWindow/EquipHandFight/Description"));
             Assert.Equal(combat + 3, Number("HeroWindow/FightValueNumber"));
             Assert.Equal(0, Items.GetGoodsCout(9001));
@@ -198,7 +213,7 @@ namespace Game.Tests
         public void ExperienceLevelsTheDriverUpAndHisPointRaisesASkill()
         {
             StartGame();
-            GameMgr.Get<IEventManager>().ForceEvent(9512);
+            GameMgr.Get<IEventManager>().ForceEvent(9709);
             Items.AddGoods(1008, 5);
             int cook = Driver.Cook, books = Items.GetGoodsCout(1008);
             TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
@@ -217,6 +232,7 @@ namespace Game.Tests
         {
             StartGame();
             Items.AddGoods(1029, 1);
+            ParkAt(Road);
             Command("Make Camp");
             Command("Cook");
 
@@ -237,7 +253,7 @@ namespace Game.Tests
         public void AHookedFishIsReeledInWithTheRod()
         {
             StartGame();
-            Command("Make Camp");
+            ParkAt(Lake);
             Command("Fish");
             int fish = Items.GetGoodsCout(1029) + Items.GetGoodsCout(1030);
 
@@ -258,10 +274,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GatheringAndHuntingFromCampFillTheGoods()
+        public void GatheringAndHuntingInTheWoodsFillTheGoods()
         {
             StartGame();
-            Command("Make Camp");
+            ParkAt(Woods);
             int[] collectable = { 1014, 1016, 1017, 1018, 1022 };
             int gathered = collectable.Sum(Items.GetGoodsCout), venison = Items.GetGoodsCout(1027);
 

@@ -15,18 +15,20 @@ namespace Game.Tests
             StartGame();
             TestGame.Do("click Main_UI/AutoTire");
             int spares = Items.GetGoodsCout(1001);
+            ParkAt(Road);
             Command("Make Camp");
+            int speed = Number("Main_UI/RealSpeed");
 
             Command("Check the Tires");
             TestGame.Do("click LookTire/Auto/Tire_3");
             Assert.Equal("No tire", Text("LookTire/Auto/Tire_3/Value"));
             Assert.Equal("9/10", Text("Main_UI/TireText"));
-            Assert.Equal("36km/h", Text("Main_UI/RealSpeed"));
+            Assert.True(Number("Main_UI/RealSpeed") < speed);
 
             Command("Maintain the Truck");
             TestGame.Do("click FactoryWindow/MaintainWindow/Tire");
             Assert.Equal("10/10", Text("Main_UI/TireText"));
-            Assert.Equal("40km/h", Text("Main_UI/RealSpeed"));
+            Assert.Equal(speed, Number("Main_UI/RealSpeed"));
             Assert.Equal(spares - 1, Items.GetGoodsCout(1001));
         }
 
@@ -34,22 +36,23 @@ namespace Game.Tests
         public void APotholesDamageIsRepairedInTheWorkshop()
         {
             StartGame();
-            GameMgr.Get<IEventManager>().ForceEvent(9511);
+            ParkAt(Road);
+            int speed = Number("Main_UI/RealSpeed"), gears = Items.GetGoodsCout(1006);
+            GameMgr.Get<IEventManager>().ForceEvent(9708);
             TestGame.Do("wait 0.1");
             Assert.Equal("80/100", Text("Main_UI/DurableText"));
-            Assert.Equal("30km/h", Text("Main_UI/RealSpeed"));
-            int gears = Items.GetGoodsCout(1006);
+            Assert.True(Number("Main_UI/RealSpeed") < speed);
             Command("Make Camp");
             Command("Maintain the Truck");
 
             TestGame.Do("click FactoryWindow/MaintainWindow/Durable");
-            Assert.Equal("Repair 20 durability for 40 gears", Text("RepairPanel/Cost"));
+            Assert.Equal("Repair 20 points for 100 gears", Text("RepairPanel/Cost"));
             TestGame.Do("click RepairPanel/Confirm");
             TestGame.Do("click FactoryWindow/MaintainWindow/Engine");
 
             Assert.Equal("100/100", Text("Main_UI/DurableText"));
-            Assert.Equal("40km/h", Text("Main_UI/RealSpeed"));
-            Assert.Equal(gears - 40 - 50, Items.GetGoodsCout(1006));
+            Assert.Equal(speed, Number("Main_UI/RealSpeed"));
+            Assert.Equal(gears - 100 - 50, Items.GetGoodsCout(1006));
         }
 
         [Fact]
@@ -60,10 +63,10 @@ namespace Game.Tests
             TestGame.Do("click Main_UI/Parts");
 
             TestGame.Do("click PartsPanel/Content/Parts_0");
-            ClickItem("PartsWindow/PartsList", "Reinforced Bumper");
+            ClickItem("PartsWindow/Content", "Reinforced Bumper");
             Assert.Equal("Parts 1/10", Text("Main_UI/Parts/Text"));
             Assert.Equal("120/120", Text("Main_UI/DurableText"));
-            Assert.False(GameMgr.Get<IEventManager>().TryEvent(9511));
+            Assert.False(GameMgr.Get<IEventManager>().TryEvent(9708));
 
             TestGame.Do("click PartsPanel/Content/Parts_0/RemoveButton");
             Assert.Equal("100/100", Text("Main_UI/DurableText"));

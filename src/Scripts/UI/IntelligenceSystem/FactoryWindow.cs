@@ -25,7 +25,7 @@ public class FactoryWindow : UIBase
 
         _Main = _gos["MainWindow"].gameObject;
         _Maintain = _gos["MaintainWindow"].GetComponent<MaintainWindow>().gameObject;
-        _Upgrade = _gos["UpgradeWindow"].gameObject;
+        _Upgrade = _gos["UpgradeWindow"].GetComponent<CartWindow>().gameObject;
         _Back = _gos["Back"].gameObject;
     }
 

@@ -1,56 +1,52 @@
-using System.Collections.Generic;
+using System.Linq;
 using App.Common;
 using IxraTor.Core;
+using IxraTor.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 选择配件的界面：参数为配件槽位，列出备用配件，选中后装到该槽位
+/// 选择配件：参数为配件槽位，列出备用配件，选中的装到这个槽上（槽上原有的拆回备用配件）
 /// </summary>
 public class PartsWindow : UIBase
 {
-    private int _position;
+    private int position;
 
     public override void OnDisplay(object args)
     {
         base.OnDisplay(args);
-        _position = (int)args;
-        _gos["Close"].GetComponent<Button>().onClick.RemoveAllListeners();
-        _gos["Close"].GetComponent<Button>().onClick.AddListener(Close);
-        UpdateUI();
-    }
+        position = (int)args;
+        Utils.SetListener(Get<Button>("Close").onClick, () => MonoSingleton<UIManager>.Instance.Close(this));
 
-    private void UpdateUI()
-    {
-        GameMgr.Get<IItemManager>().RefreshPackages();
-        List<Parts> spares = Data.Instance.Get<ItemData>("Default").sparesparts.FindAll(p => p.GoodsCout > 0);
-        _gos["NoItem"].SetActive(spares.Count == 0);
-        _gos["NoItem"].GetComponent<Text>().text = Localization.Instance.GetText("PartsPanelScript_NoItem");
-        BuildMultipleItem(_gos["PartsList"].transform, spares, (child, part) =>
+        var spares = Data.Instance.Get<ItemData>("Default").sparesparts.Where(p => p.GoodsCout > 0).ToList();
+        _gos["NoParts"].SetActive(spares.Count == 0);
+        Get<Text>("NoParts").text = Localization.Instance.GetText("PartsPanelScript_NoItem");
+        BuildMultipleItem(Get<Transform>("Content"), spares, (child, spare) =>
         {
-            child.transform.Find("Image").GetComponent<Image>().sprite = ResourceManager.Instance.Load<Sprite>("Pic/property/" + part.ID, false);
-            child.transform.Find("Name").GetComponent<Text>().text = part.Name;
-            child.transform.Find("Description").GetComponent<Text>().text = part.Description;
-            child.transform.Find("Count").GetComponent<Text>().text = string.Format(Localization.Instance.GetText("Common_Remain"), part.GoodsCout);
-            child.transform.Find("Button").GetComponent<Button>().onClick.RemoveAllListeners();
-            child.transform.Find("Button").GetComponent<Button>().onClick.AddListener(() => Install(part));
+            child.transform.Find("Image").GetComponent<Image>().sprite = ResourceManager.Instance.Load<Sprite>("Pic/property/" + spare.ID, false);
+            child.transform.Find("Name").GetComponent<Text>().text = spare.Name;
+            child.transform.Find("Description").GetComponent<Text>().text = spare.Description;
+            child.transform.Find("Count").GetComponent<Text>().text = Localization.Instance.Format("Common_Remain", spare.GoodsCout.ToString());
+            Utils.SetListener(child.transform.Find("Button").GetComponent<Button>().onClick, () => Install(spare));
         });
     }
 
     /// <summary>
-    /// 从备用配件中取一件装到槽位上
+    /// 装上一个备用配件
     /// </summary>
-    private void Install(Parts part)
+    private void Install(Parts spare)
     {
-        Data.Instance.Get<ItemData>("Default").parts.Add(new Parts(part.ID) { Positon = _position });
-        GameMgr.Get<IItemManager>().AddGoods(part.ID, -1);
-        GameMgr.Get<IAutoEvent>().DataLinkageFormula();
-        Debug.Log("安装配件" + part.Name);
-        Close();
-    }
-
-    private void Close()
-    {
-        UIManager.Instance.Close(this);
+        var parts = Data.Instance.Get<ItemData>("Default").parts;
+        Parts old = parts.Find(p => p.Positon == position);
+        if (old != null)
+        {
+            parts.Remove(old);
+            GameMgr.Get<IItemManager>().AddGoods(old.ID, 1);
+        }
+        Parts part = new Parts(spare.ID);
+        part.Positon = position;
+        parts.Add(part);
+        GameMgr.Get<IItemManager>().AddGoods(spare.ID, -1);
+        MonoSingleton<UIManager>.Instance.Close(this);
     }
 }

@@ -231,6 +231,7 @@ public class HeroWindow : UIBase
             _gos["SetText"].SetActive(false);
         }
         var peopleData = personal;
+		GameMgr.Get<IPeopleEvent>().CalPeople(peopleData);//检查装备与特质的数值
 		_gos["EquipHead"].GetComponent<Button>().interactable = !peopleData.Equip.ContainsKey("Head");
 		_gos["EquipHead"].transform.Find("Image").GetComponent<Image>().color = peopleData.Equip.ContainsKey("Head") ? new Color32(255, 255, 255, 255) : new Color32(255, 255, 255, 0);
 		if (peopleData.Equip.ContainsKey("Head"))
