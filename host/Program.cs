@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -62,7 +61,7 @@ namespace Host
     public static class Scene
     {
         /// <summary>
-        /// The scene: the main camera with the map camera under it, the weather, an event system and the game's boot
+        /// The scene: the main camera with the map camera under it, the weather and its camera, an event system and the game's boot
         /// object; then the first frame.
         /// </summary>
         public static void Load()
@@ -72,6 +71,7 @@ namespace Host
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             new GameObject("Map Camera", typeof(Camera), typeof(MapCameraController)).transform.SetParent(camera.transform, false);
             new GameObject("Weather", typeof(WeatherMono));
+            new GameObject("WeatherCamera", typeof(Camera));
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameStart", typeof(GameStart));
             PlayerLoop.RunFrame();
@@ -155,7 +155,7 @@ namespace Host
                 {
                     if (t.name == parts[0])
                     {
-                        Transform found = Child(t, parts.Skip(1));
+                        Transform found = Child(t, parts, 1);
                         if (found != null && found.gameObject.activeInHierarchy)
                         {
                             return found.gameObject;
@@ -166,35 +166,25 @@ namespace Host
             throw new ArgumentException("no active object " + path);
         }
 
-        /// <summary>The child at that path; "Name[i]" is the i-th active child of that name, as the printout names it.</summary>
-        private static Transform Child(Transform t, IEnumerable<string> parts)
+        /// <summary>The rest of a path under t; a step "Name[n]" is the n-th child of that name (0 the first), as list items share a name.</summary>
+        private static Transform Child(Transform t, string[] parts, int i)
         {
-            foreach (string part in parts)
+            if (t == null || i == parts.Length)
             {
-                int open = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
-                t = open < 0 ? t.Find(part) : Siblings(t, part.Substring(0, open)).ElementAtOrDefault(int.Parse(part.Substring(open + 1, part.Length - open - 2)));
-                if (t == null)
-                {
-                    return null;
-                }
+                return t;
             }
-            return t;
+            string name = parts[i];
+            int open = name.LastIndexOf('[');
+            if (open <= 0 || !name.EndsWith("]") || !int.TryParse(name.Substring(open + 1, name.Length - open - 2), out int n))
+            {
+                return Child(t.Find(name), parts, i + 1);
+            }
+            return Child(t.Cast<Transform>().Where(c => c.name == name.Substring(0, open)).Skip(n).FirstOrDefault(), parts, i + 1);
         }
 
-        private static List<Transform> Siblings(Transform parent, string name)
-        {
-            return parent.Cast<Transform>().Where(c => c.name == name && c.gameObject.activeSelf).ToList();
-        }
-
-        /// <summary>An object's path; the second and later active children of one name get their index ("Item(Clone)[1]").</summary>
         private static string Path(Transform t)
         {
-            if (t.parent == null)
-            {
-                return t.name;
-            }
-            int index = Siblings(t.parent, t.name).IndexOf(t);
-            return Path(t.parent) + "/" + t.name + (index > 0 ? "[" + index + "]" : "");
+            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
         }
 
         /// <summary>The open windows: every active object under the UI root that shows a text or a control.</summary>

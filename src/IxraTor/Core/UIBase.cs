@@ -184,7 +184,6 @@ namespace IxraTor.Core
 
         internal void Created()
         {
-            CollectObject();
             OnRegisterHandler();
         }
 
