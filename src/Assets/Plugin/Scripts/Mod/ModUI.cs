@@ -463,7 +463,7 @@ public class ModUI : UIBase
                         MonoSingleton<App.Common.Data>.Instance.PreLoadAllUGCItem(()=>
                         {
                             MonoSingleton<App.Common.Data>.Instance.ModMapPath = fileInfo.FullName;
-                            MonoSingleton<Luncher>.Instance.StartCoroutine(StartGame(i));
+                            MonoSingleton<App.Common.Data>.Instance.StartCoroutine(StartGame(i));
                         });
                         MonoSingleton<UIManager>.Instance.Close(this, "");
                     }
