@@ -29,7 +29,7 @@ public static class Utils
     {
         for (int i = 0; i < count; i++)
         {
-            Transform child = i < parent.childCount ? parent.GetChild(i) : UnityEngine.Object.Instantiate(parent.GetChild(0).gameObject, parent).transform;
+            Transform child = i < parent.childCount || i == 0 ? parent.GetChild(i) : UnityEngine.Object.Instantiate(parent.GetChild(0).gameObject, parent).transform;
             child.gameObject.SetActive(true);
             onChild(i, child);
         }

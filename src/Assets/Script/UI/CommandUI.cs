@@ -36,6 +36,7 @@ public class CommandUI : UIBase
     public override void OnDisplay(object args)
     {
         base.OnDisplay(args);
+        CollectObject();
         _dirty = true;
         _lastTime = GameMgr.Get<IGameTimer>().GetNow();
         _leftCommands = new CommandButtonInfo[leftCount];

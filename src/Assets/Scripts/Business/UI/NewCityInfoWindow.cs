@@ -344,7 +344,7 @@ public class NewCityInfoWindow : UIBase
             GameMgr.Get<ICityManager>().TryGetCityModule<GoodsStore>(cityData.CityId, out GoodsStore store);
             StockInfo need = job.GetRawMaterial();
             StockInfo output = selfCity.GetAllOutput();
-            bool noCargo = need > store.storeData;
+            bool noCargo = store.storeData < need;
 
 
             bool noMaterial = false;
