@@ -31,6 +31,7 @@ public class MissionManager : LogicModuleBase, IMissionManager
         {
             InitMission();
         }
+        GameMgr.Get<IGameTimer>().RegisterTimeRepeat(time => { FinishTime(); return true; }, GameDateTime.ByMinutes(1), GameTimerFuncTag.Default);
     }
 
     public override void Awake()
@@ -157,7 +158,7 @@ public class MissionManager : LogicModuleBase, IMissionManager
             while (flag)
             {
                 flag = false;
-                int seed = MathUtil.GetSeedFromPool(2, GetDifficulty(cities.Count), _availableMissionData.CitySeed);
+                int seed = MathUtil.GetSeedFromPool(Mathf.Min(2, cities.Count - 1), Mathf.Min(GetDifficulty(cities.Count), cities.Count), _availableMissionData.CitySeed);
                 //随机cities中的一个
                 result = ((TriggerCity)cities[seed].TriggerController).CityId;
 

@@ -98,7 +98,7 @@ public class MissionWindow : UIBase
         _gos["Locate"].GetComponent<Button>().onClick.RemoveAllListeners();
         _gos["Locate"].GetComponent<Button>().onClick.AddListener(Locate);
 
-        Get<Text>("Title").text = MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Description", MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Mission", _mission_id.ToString(), "Name"), "Name");
+        Get<Text>("Title").text = MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Description", MonoSingleton<App.Common.Data>.Instance.TableAgent.GetString("Mission", _WindowMission.Id.ToString(), "Name"), "Name");
         Get<Text>("Client").text = Singleton<Localization>.Instance.Format("MissionWindowScript_Client", GameMgr.Get<IFractionManager>().GetFractionName(_fraction_id));
 
         _gos["Time"].GetComponent<Text>().text = Singleton<Localization>.Instance.GetText("MissionWindowScript_TimeLimit") + _time.ToDurationString();
