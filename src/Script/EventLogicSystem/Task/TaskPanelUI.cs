@@ -32,7 +32,7 @@ public class TaskPanelUI : UIBase
             int tid = task.Value;
             item.transform.Find("Name").GetComponent<Text>().text = GameMgr.Get<IEventManager>().GetTemplateName(tid);
             item.transform.Find("Description").GetComponent<Text>().text = GameMgr.Get<IEventManager>().GetTemplateText(tid);
-            item.transform.Find("Map").GetComponent<Text>().text = GameMgr.Get<IMapSystem>().AllMapDatas().TryGetValue(mapId, out MapData map) ? map.mapName : mapId.ToString();
+            item.transform.Find("Map").GetComponent<Text>().text = GameMgr.Get<IMapSystem>().AllMapDatas().TryGetValue(mapId, out MapData map) ? map.mapName : MapTriggerController.GetLocalizedName($"MapName_{mapId}");
             SetLocate(item.transform.Find("Locate").GetComponent<Button>(), mapId, tid);
         });
     }
