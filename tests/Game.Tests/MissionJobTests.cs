@@ -44,8 +44,6 @@ namespace Game.Tests
             TestGame.Data.LoadLevel(11);
             TestGame.Data.InitGameAll();
             TestGame.Do("wait 0.1");
-            // the game scene's view, which the character choice dresses with the chosen truck
-            TestGame.UI.Open("AniControl");
             TestGame.Do("click ChoosePeopleWindow/Confirm");
             GameMgr.Get<IPeopleManager>().Getpeople().NowPeople[0].Eloquence = 100;
             foreach (string fraction in new[] { "0", "1", "2", "3", "4", "5" })

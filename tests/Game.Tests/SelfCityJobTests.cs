@@ -20,7 +20,7 @@ namespace Game.Tests
 
         /// <summary>
         /// A new game on the coast with building material in the truck and a second hand in the crew, parked at the
-        /// Outpost (the free ground for a town of one's own), with the command bar the map leaves open.
+        /// Outpost (the free ground for a town of one's own).
         /// </summary>
         private static void ArriveAtOutpost(int material)
         {
@@ -28,7 +28,6 @@ namespace Game.Tests
             Random.InitState(14);
             TestGame.Data.LoadLevel(0);
             TestGame.Data.InitGameAll();
-            TestGame.UI.Open("CommandUI", 4, "", null);
             GameMgr.Get<IItemManager>().AddGoods(Material, material);
             Personal mate = People.AllPeople.First(p => p.Rarity != 0);
             People.AllPeople.Remove(mate);
@@ -72,7 +71,7 @@ namespace Game.Tests
             ArriveAtOutpost(20);
             Personal driver = People.NowPeople[0];
 
-            TestGame.Do("click CommandUI/ButtonParent2/Item0/FuncButton");
+            TestGame.Do("click CommandUI/ButtonParent2/Item0(Clone)/FuncButton");
             Assert.Contains("NewCityInfoWindow/CityProsperity \"Prosperity: 25\"", Host.Scene.Describe());
             TestGame.Do("click NewCityInfoWindow/BuildingListItems/Item(Clone)/GameObject/ButtonLvlUp");
             TestGame.Do("click NewCityInfoWindow/SwitchJobs");
@@ -86,7 +85,7 @@ namespace Game.Tests
             Assert.DoesNotContain(driver, People.NowPeople);
 
             PassMinutes(720);
-            TestGame.Do("click CommandUI/ButtonParent2/Item0/FuncButton");
+            TestGame.Do("click CommandUI/ButtonParent2/Item0(Clone)/FuncButton");
 
             Assert.True(Store.storeData.GetItemCount(1014) > 0);
             Assert.Matches("NewCityInfoWindow/AllCargoItem/[^ ]+/Text \"Wheat x[1-9]", Host.Scene.Describe());
