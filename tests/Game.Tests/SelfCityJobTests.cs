@@ -148,6 +148,9 @@ namespace Game.Tests
             Assert.Equal(0, driver.PeopleState);
             Assert.Equal(300, TestGame.Data.Get<ItemData>().Money);
             Assert.Same(driver, guard.personal);
+            Assert.Contains("Nobody here needs treatment.", ReadDialogs());
+            GameMgr.Get<IItemManager>().AddGoods(1012, 1);
+            Assert.False(TestGame.UI.FindUI("DialogWindowUI", ""));
         }
 
         /// <summary>

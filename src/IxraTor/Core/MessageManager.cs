@@ -73,6 +73,11 @@ namespace IxraTor.Core
             {
                 foreach (EventHandler<EventArgs> handler in list.ToArray())
                 {
+                    if (OfDestroyed(handler))
+                    {
+                        list.Remove(handler);
+                        continue;
+                    }
                     handler(sender, args ?? EventArgs.Empty);
                 }
             }
@@ -87,6 +92,20 @@ namespace IxraTor.Core
             {
                 list.RemoveAll(h => BelongsTo(h, owner));
             }
+        }
+
+        /// <summary>
+        /// 处理函数属于已销毁的物体（关闭的界面、卸载的场景留下的），不再执行
+        /// </summary>
+        private static bool OfDestroyed(Delegate handler)
+        {
+            object owner = handler.Target;
+            if (owner != null && !(owner is UnityEngine.Object))
+            {
+                owner = owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(f => f.Name.Contains("__this")).Select(f => f.GetValue(owner)).FirstOrDefault();
+            }
+            return owner is UnityEngine.Object unityObject && unityObject == null;
         }
 
         private static bool BelongsTo(Delegate handler, object owner)
