@@ -21,7 +21,7 @@ namespace Game.Tests
             TestGame.Do("wait 0.1");
         }
 
-        /// <summary>A new game on the coast holding a commission from the Iron Legion, accepted as the tavern's window does; the crew's morals open every town.</summary>
+        /// <summary>A new game on the coast holding a commission from the Iron Legion, accepted as the tavern's window does; the crew's morals and the factions' regard open every town.</summary>
         private static Mission TakeACommission()
         {
             TestGame.Boot();
@@ -30,6 +30,10 @@ namespace Game.Tests
             TestGame.Data.InitGameAll();
             TestGame.Do("wait 0.1");
             GameMgr.Get<IPeopleManager>().Getpeople().NowPeople[0].Morality = 20;
+            for (int i = 0; i < GameMgr.Get<IFractionManager>().fractionData().AllFractionFriendly.Count; i++)
+            {
+                GameMgr.Get<IFractionManager>().fractionData().AllFractionFriendly[i] = 50;
+            }
             Mission mission = Missions.GetMission(Missions.PickMissionId(), "1");
             Missions.AddMission(mission);
             SelfCityJobTests.ReadDialogs();
