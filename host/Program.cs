@@ -61,7 +61,7 @@ namespace Host
     public static class Scene
     {
         /// <summary>
-        /// The scene: the main camera with the map camera under it, the weather, an event system and the game's boot
+        /// The scene: the main camera with the map camera (one map unit a pixel) and the weather camera under it, the weather, an event system and the game's boot
         /// object; then the first frame.
         /// </summary>
         public static void Load()
@@ -69,7 +69,10 @@ namespace Host
             GameMgr.StopGame();
             PlayerLoop.Clear();
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
-            new GameObject("Map Camera", typeof(MapCameraController)).transform.SetParent(camera.transform, false);
+            var mapCamera = new GameObject("Map Camera", typeof(Camera), typeof(MapCameraController));
+            mapCamera.GetComponent<Camera>().orthographicSize = 540f;
+            mapCamera.transform.SetParent(camera.transform, false);
+            new GameObject("WeatherCamera", typeof(Camera)).transform.SetParent(camera.transform, false);
             new GameObject("Weather", typeof(WeatherMono));
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameStart", typeof(GameStart));

@@ -7,6 +7,7 @@ public class GameControlModule : Submodule {
     protected override void OnInit() {
         base.OnInit();
         OpenUI("Main_UI", "Main_UI");
+        OpenUI("CommandUI", "");
 
     }
     #endregion

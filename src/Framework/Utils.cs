@@ -27,9 +27,11 @@ public static class Utils
     /// </summary>
     public static void IteratorChild(Transform parent, int count, Action<int, Transform> onChild)
     {
+        //先取模板：占位预制体上模板此时才长出来，它就是第一个子物体
+        Transform template = count > 0 ? parent.GetChild(0) : null;
         for (int i = 0; i < count; i++)
         {
-            Transform child = i < parent.childCount ? parent.GetChild(i) : UnityEngine.Object.Instantiate(parent.GetChild(0).gameObject, parent).transform;
+            Transform child = i < parent.childCount ? parent.GetChild(i) : UnityEngine.Object.Instantiate(template.gameObject, parent).transform;
             child.gameObject.SetActive(true);
             onChild(i, child);
         }

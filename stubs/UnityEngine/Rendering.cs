@@ -65,7 +65,8 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        private Vector3[] _positions = new Vector3[0];
+        // a new LineRenderer has Unity's two default points
+        private Vector3[] _positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
 
         public int positionCount
         {

@@ -17,7 +17,8 @@ namespace Game.Tests
         public void TheCarDrivesItsDerivedSpeedEachHour()
         {
             AutoMain auto = NewGame();
-            Assert.Equal(auto.engine.EnginePower * HardCode.PowerToSpeed, auto.Speed);
+            // the truck starts on the roads out of Ironport, which add half their PowerPlus
+            Assert.Equal((auto.engine.EnginePower + 0.5f) * HardCode.PowerToSpeed, auto.Speed);
             GameMgr.Get<IGameTimer>().StepMinute(1, GameTimerFuncTag.Drive);
             TestGame.Do("wait 0.1");
 
@@ -32,18 +33,18 @@ namespace Game.Tests
         public void MissingTyresADamagedEngineAndOverloadSlowTheCar()
         {
             AutoMain auto = NewGame();
-            float full = auto.Speed;
             TestGame.Do("click Main_UI/AutoTire");
 
             auto.AutoTires.RemoveRange(0, 5);
             auto.engine.EngineDurable = 1;
             TestGame.Do("wait 0.1");
-            Assert.Equal(full * 0.5f * 0.75f, auto.Speed);
+            float slowed = (auto.engine.EnginePower * 0.5f * 0.75f + 0.5f) * HardCode.PowerToSpeed;
+            Assert.Equal(slowed, auto.Speed);
 
             GameMgr.Get<IItemManager>().AddGoods(1018, 1000);
             TestGame.Do("wait 0.1");
             Assert.True(auto.SumWeight > auto.Load);
-            Assert.True(auto.Speed < full * 0.5f * 0.75f);
+            Assert.True(auto.Speed < slowed);
         }
     }
 }

@@ -270,6 +270,11 @@ namespace App.Common
         {
             ClearAll();
             StartGame();
+            //车队停在起点城市：选人窗口确认时会进入，没有选人窗口（第一张地图）时在此进入
+            if (!MonoSingleton<UIManager>.Instance.FindUI("ChoosePeopleWindow"))
+            {
+                GameMgr.Get<IMapSystem>().UpdateMainRunner();
+            }
         }
 
         private void StartGame()

@@ -89,14 +89,21 @@ namespace IxraTor.Core
                         go.SetActive((bool)value);
                         break;
                     case "onClick":
-                        FieldInfo bound = field;
-                        Utils.SetListener(go.GetComponent<Button>().onClick, () => (bound.GetValue(this) as Action)?.Invoke());
+                        BindClick(go, field);
                         break;
                     default:
                         SetMember(go, bind.MemberName, value);
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// 按钮点击时调用字段中当时的委托
+        /// </summary>
+        private void BindClick(GameObject go, FieldInfo field)
+        {
+            Utils.SetListener(go.GetComponent<Button>().onClick, () => (field.GetValue(this) as Action)?.Invoke());
         }
 
         /// <summary>
@@ -184,6 +191,16 @@ namespace IxraTor.Core
 
         internal void Created()
         {
+            //界面创建时收集子物体、填好组件绑定；标记了onClick的按钮也在此绑好，点击时取字段中的委托
+            CollectObject();
+            foreach (FieldInfo field in BindFields<ChildValueBind>())
+            {
+                ChildValueBind bind = field.GetCustomAttribute<ChildValueBind>();
+                if (bind.MemberName == "onClick")
+                {
+                    BindClick(_gos[bind.ChildName], field);
+                }
+            }
             OnRegisterHandler();
         }
 
