@@ -30,6 +30,14 @@ namespace Game.Tests
             TestGame.Do("wait 0.1");
         }
 
+        /// <summary>Clicks the command bar's button that shows this name (its items share one name).</summary>
+        private static void Command(string name)
+        {
+            UnityEngine.UI.Text text = TestGame.UI.GetUI("CommandUI").GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.text == name);
+            text.transform.parent.parent.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            TestGame.Do("show");
+        }
+
         [Fact]
         public void ChoosingDusthavenOnTheMapDrivesThereAlongTheCoastRoad()
         {
@@ -77,6 +85,122 @@ namespace Game.Tests
             TestGame.Do("wait 1");
             Assert.Contains("The tank is empty", Host.Scene.Describe());
             Assert.Equal(stopped, Map.MainRunner.Position);
+        }
+
+        [Fact]
+        public void DrivingIntoTheRedHillsSetsTheirTerrainAndEndsTheSurveyTaskMarkedThere()
+        {
+            NewGame();
+            ITaskManager tasks = GameMgr.Get<ITaskManager>();
+            GameMgr.Get<IEventManager>().ForceEvent(9320);
+            TestGame.Do("wait 0.1");
+            Assert.True(tasks.TryGetTaskTrigger(9321, 0, out int marker));
+            Assert.IsType<TriggerTask>(Map.GetTrigger(marker).TriggerController);
+            int gear = GameMgr.Get<IItemManager>().GetGoodsCout(1006);
+
+            Map.MainRunner.Position = new UnityEngine.Vector2(-560, 500); // open ground west of the hills
+            TestGame.Do("click Main_UI/Map");
+            PlanTo(-350, 500);
+            TestGame.Do("click NewMapUI/GoButton");
+            TestGame.Do("wait 6");
+
+            Assert.True(GameMgr.Get<IStateSceneManager>().TryGetParams("Mount", out _));
+            Assert.Equal(-2, GameMgr.Get<IStateSceneManager>().ParamsResult.GetMapAffectTemperature());
+            Assert.False(tasks.ExistTask(9321));
+            Assert.True(GameMgr.Get<IItemManager>().GetGoodsCout(1006) > gear);
+            Assert.Null(Map.GetTrigger(marker));
+        }
+
+        [Fact]
+        public void DrivingIntoTheWanderingTraderOpensHisEventAndHeLeaves()
+        {
+            NewGame();
+            MapTrigger traderTrigger = Map.GetCurrentMap().TriggerList.Find(t => t.TriggerController is TriggerRunnerEvent);
+            Timer.StepMinute(130, GameTimerFuncTag.NoDriveNoBattle); // he walks his first leg, then rests
+            TestGame.Do("wait 0.1");
+            UnityEngine.Vector2 trader = traderTrigger.Collide.Position;
+            int water = GameMgr.Get<IItemManager>().GetGoodsCout(1000);
+
+            Map.MainRunner.Position = trader + new UnityEngine.Vector2(0, -60);
+            TestGame.Do("click Main_UI/Map");
+            PlanTo(trader.x, trader.y);
+            TestGame.Do("click NewMapUI/GoButton");
+            TestGame.Do("wait 3");
+            Assert.Contains("NewEventUI/Title \"Wandering Trader\"", Host.Scene.Describe());
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+
+            Assert.Equal(water + 10, GameMgr.Get<IItemManager>().GetGoodsCout(1000));
+            Assert.DoesNotContain(traderTrigger, Map.GetCurrentMap().TriggerList);
+        }
+
+        [Fact]
+        public void RestingRunsTheClockAndRestsCrewAndEngineAndWaitingOutTheWeatherChangesIt()
+        {
+            NewGame();
+            Personal driver = TestGame.Data.Get<PeopleData>().NowPeople[0];
+            AutoMain truck = TestGame.Data.Get<AutoData>()._autoMain;
+            driver.Fatigue = 60;
+            truck.Burden = 100;
+
+            Command("Rest 4 Hours");
+            TestGame.Do("wait 2");
+            Assert.True(TestGame.UI.FindUI("WaitTime"));
+            Assert.DoesNotContain("Main_UI/_totaltimeText \"Day 1 04:00\"", Host.Scene.Describe());
+            TestGame.Do("wait 4");
+            Assert.Contains("Main_UI/_totaltimeText \"Day 1 04:00\"", Host.Scene.Describe());
+            Assert.False(TestGame.UI.FindUI("WaitTime"));
+            Assert.True(driver.Fatigue < 60);
+            Assert.True(truck.Burden < 100);
+
+            Weather.AllWeather spell = TestGame.Data.Get<WeatherData>().NowWeather.allweather;
+            Command("Wait Out the Weather");
+            TestGame.Do("wait 0.1");
+            Assert.Equal(spell.Start + spell.Last, TestGame.Data.Get<WeatherData>().NowWeather.allweather.Start);
+        }
+
+        [Fact]
+        public void KeysOpenTheirWindowsAndSpaceStopsAndRestartsTheTruck()
+        {
+            NewGame();
+            TestGame.Do("key T");
+            Assert.True(TestGame.UI.FindUI("TeamWindow"));
+            TestGame.Do("key T");
+            Assert.False(TestGame.UI.FindUI("TeamWindow"));
+
+            TestGame.Do("click Main_UI/Map");
+            PlanTo(-100, 250);
+            TestGame.Do("click NewMapUI/GoButton");
+            TestGame.Do("wait 1");
+            TestGame.Do("key Space");
+            GameDateTime stopped = Timer.GetNow();
+            TestGame.Do("wait 1");
+            Assert.Equal("StopState", GameMgr.Get<IStateSceneManager>().GetCommandState());
+            Assert.Equal(stopped, Timer.GetNow());
+            TestGame.Do("key Space");
+            TestGame.Do("wait 1");
+            Assert.Equal("RunState", GameMgr.Get<IStateSceneManager>().GetCommandState());
+            Assert.True(Timer.GetNow() > stopped);
+        }
+
+        [Fact]
+        public void TheWheelZoomsTheMapUnlessTheSearchIsOpenAndLocateFindsTheTruck()
+        {
+            NewGame();
+            TestGame.Do("click Main_UI/Map");
+            MapCameraController view = UnityEngine.Object.FindObjectOfType<MapCameraController>();
+            UnityEngine.Camera camera = view.GetComponent<UnityEngine.Camera>();
+
+            UnityEngine.Input.Scroll(1);
+            TestGame.Do("wait 0.02");
+            Assert.Equal(540 - view.zoomSpeed, camera.orthographicSize);
+            TestGame.Do("click NewMapUI/ShowFilterToggle");
+            UnityEngine.Input.Scroll(1);
+            TestGame.Do("wait 0.02");
+            Assert.Equal(540 - view.zoomSpeed, camera.orthographicSize);
+
+            view.InMapPosition = new UnityEngine.Vector2(500, 300);
+            TestGame.Do("click NewMapUI/LocateButton");
+            Assert.Equal(Map.MainRunner.Position, view.InMapPosition);
         }
     }
 }

@@ -27,6 +27,9 @@ public class RoadBuildUI : NewMapUIBase
     public override void OnDisplay(object args)
     {
         base.OnDisplay(args);
+        //拖动地图的按钮在预制体中铺满屏幕：点在地图上即选中它
+        this.Get<Image>("DragMap").rectTransform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        this.Get<Image>("DragMap").rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
 
         if(GameMgr.Get<ICityManager>().TryGetCurrent(out CityData city))
         {
