@@ -11,21 +11,35 @@ namespace Game.Tests
 
         private static int Gas => GameMgr.Get<IItemManager>().GetGoodsCout(1002);
 
-        /// <summary>A new game on the first map; raids (the battle area's job) are kept off the road.</summary>
+        /// <summary>
+        /// A new game on the first map with a fixed dice (the weather forecast); raids (the battle area's job) are kept
+        /// off the road. Waits allow for the worst weather (a sandstorm takes 3 of the truck's 5 horsepower).
+        /// </summary>
         private static void NewGame()
         {
             TestGame.Boot();
+            UnityEngine.Random.InitState(11);
             TestGame.Data.LoadLevel(0);
             TestGame.Data.InitGameAll();
             TestGame.Do("wait 0.1");
             TestGame.Data.Get<BattleData>().DangerValue = -1000;
         }
 
-        /// <summary>On the map the camera centres on the truck, one map unit a pixel: a map point's screen position.</summary>
+        /// <summary>Moves the mouse over a map point, as the map camera shows it (and clicks there).</summary>
+        private static void MouseAt(UnityEngine.Vector2 point, string click = "")
+        {
+            UnityEngine.Vector3 screen = UnityEngine.Object.FindObjectOfType<MapCameraController>().ToScreenPoint(point);
+            TestGame.Do($"mouse {screen.x} {screen.y}");
+            if (click.Length > 0)
+            {
+                TestGame.Do($"mouse {screen.x} {screen.y} click");
+            }
+        }
+
+        /// <summary>Right-clicks a map point on the open map: the route goes there.</summary>
         private static void PlanTo(float x, float y)
         {
-            UnityEngine.Vector2 truck = Map.MainRunner.Position;
-            TestGame.Do($"mouse {960 + x - truck.x} {540 + y - truck.y}");
+            MouseAt(new UnityEngine.Vector2(x, y));
             TestGame.Do("key Mouse1");
             TestGame.Do("wait 0.1");
         }
@@ -51,12 +65,13 @@ namespace Game.Tests
             PlanTo(-100, 250);
             Assert.Contains("NewMapUI/DescriptionParent/Item0/Name \"Dusthaven\"", Host.Scene.Describe());
             TestGame.Do("click NewMapUI/GoButton");
-            TestGame.Do("wait 15");
+            TestGame.Do("wait 32");
 
-            // 610 km of the Coast Road to Dusthaven's gate at 44 km/h
+            // 610 km of the Coast Road to Dusthaven's gate, at 44 km/h in fair weather, 20 km/h in a sandstorm
             Assert.Equal(2, GameMgr.Get<ICityManager>().GetCityId());
             Assert.Contains("CommandUI/ButtonParent/Item0(Clone)/FuncButton/Scroll/Text \"Leave Town\"", Host.Scene.Describe());
-            Assert.InRange((Timer.GetNow() - start).TotalMinutes, 13 * 60, 15 * 60);
+            Assert.InRange(TestGame.Data.AllDistance, 600, 620);
+            Assert.InRange((Timer.GetNow() - start).TotalMinutes, 610 / 44 * 60, 610 / 20 * 60);
             Assert.True(Gas < gas);
             Assert.True(GameMgr.Get<IItemManager>().GetAllFood().Sum(f => f.GoodsCout) < food);
         }
@@ -102,7 +117,7 @@ namespace Game.Tests
             TestGame.Do("click Main_UI/Map");
             PlanTo(-350, 500);
             TestGame.Do("click NewMapUI/GoButton");
-            TestGame.Do("wait 6");
+            TestGame.Do("wait 14");
 
             Assert.True(GameMgr.Get<IStateSceneManager>().TryGetParams("Mount", out _));
             Assert.Equal(-2, GameMgr.Get<IStateSceneManager>().ParamsResult.GetMapAffectTemperature());
@@ -121,7 +136,7 @@ namespace Game.Tests
             UnityEngine.Vector2 trader = traderTrigger.Collide.Position;
             int water = GameMgr.Get<IItemManager>().GetGoodsCout(1000);
 
-            Map.MainRunner.Position = trader + new UnityEngine.Vector2(0, -60);
+            Map.MainRunner.Position = trader + new UnityEngine.Vector2(0, -40);
             TestGame.Do("click Main_UI/Map");
             PlanTo(trader.x, trader.y);
             TestGame.Do("click NewMapUI/GoButton");
@@ -201,6 +216,85 @@ namespace Game.Tests
             view.InMapPosition = new UnityEngine.Vector2(500, 300);
             TestGame.Do("click NewMapUI/LocateButton");
             Assert.Equal(Map.MainRunner.Position, view.InMapPosition);
+        }
+
+        /// <summary>In Ironport's road office: plans the short C-S Road from the Coast Road to the Salt Road and confirms it.</summary>
+        private static MapTrigger PlanConnector()
+        {
+            GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint = 10;
+            Command("Plan Roads");
+            TestGame.Do("click RoadBuildUI/LeftButton");
+            MouseAt(new UnityEngine.Vector2(-521.9f, -87.5f), "click"); // 100 km up the Coast Road
+            MouseAt(new UnityEngine.Vector2(-501f, -164.1f), "click");  // 100 km down the Salt Road
+            TestGame.Do("wait 0.1");
+            Assert.Contains("RoadBuildUI/NewRoadInfo \"Start: Coast Road\\nEnd: Salt Road\"", Host.Scene.Describe());
+            TestGame.Do("click RoadBuildUI/LeftButton");
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            Assert.Contains("RoadBuildUI/Budget \"Length: 79.4", Host.Scene.Describe());
+            Assert.Contains("Cost: 1 political points (you have 10, total 1)\\nMaterials: Building Material x2, Wood x6", Host.Scene.Describe());
+            TestGame.Do("click RoadBuildUI/LeftButton");
+            TestGame.Do("click RoadBuildUI/RightButton");
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            Assert.Equal(9, GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint);
+            return Map.GetAllRoads(0).Find(r => r.Name == "C-S Road");
+        }
+
+        [Fact]
+        public void APlannedRoadIsBuiltFromMaterialsAndTimeAndThenCarriesTheTruck()
+        {
+            NewGame();
+            MapTrigger road = PlanConnector();
+            TriggerRoad plan = (TriggerRoad)road.TriggerController;
+            UnityEngine.Vector2 middle = ((PathCollide)road.Collide).GetPosition(0.5f);
+            Assert.Equal(TriggerRoad.BuildingState.UnderBuilding, plan.buildingState);
+            Assert.False(road.Collide.CheckInclude(middle));
+
+            GameMgr.Get<IItemManager>().AddGoods(1009, 2); // bought in Ironport
+            GameMgr.Get<IItemManager>().AddGoods(1018, 6);
+            TestGame.Do("click Main_UI/Map");
+            PlanTo(-521.9f, -87.5f);
+            TestGame.Do("click NewMapUI/GoButton");
+            TestGame.Do("wait 5");
+            Assert.Contains("BuildPointUI/HintInfo \"<color=red>Construction has stopped.</color>\"", Host.Scene.Describe());
+            TestGame.Do("click BuildPointUI/AddAll");
+            Assert.Equal(0, GameMgr.Get<IItemManager>().GetGoodsCout(1009));
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            TestGame.Do("click BuildPointUI/Cancel");
+
+            Command("Rest 4 Hours");
+            TestGame.Do("wait 5");
+            Assert.Contains("DialogWindowUI/Message \"The new road changed how the factions see you:", Host.Scene.Describe());
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            Assert.Contains("DialogWindowUI/Message \"The road C-S Road is finished! Political points +26.\"", Host.Scene.Describe());
+            Assert.Equal(TriggerRoad.BuildingState.Built, plan.buildingState);
+            Assert.True(road.Collide.CheckInclude(middle));
+
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            TestGame.Do("click Main_UI/Map");
+            PlanTo(middle.x, middle.y);
+            TestGame.Do("click NewMapUI/GoButton");
+            TestGame.Do("wait 4");
+            Assert.True(UnityEngine.Vector2.Distance(middle, Map.MainRunner.Position) < 1);
+            Assert.True(GameMgr.Get<IStateSceneManager>().TryGetParams("Road", out _));
+        }
+
+        [Fact]
+        public void ARoadUnderConstructionIsRemovedForItsPoliticalCost()
+        {
+            NewGame();
+            MapTrigger road = PlanConnector();
+            int buildPoint = ((TriggerRoad)road.TriggerController).buildPoints[0].triggerID;
+
+            Command("Plan Roads");
+            MouseAt(((PathCollide)road.Collide).GetPosition(0.5f), "click");
+            Assert.Contains("RoadBuildUI/DeleteBudget \"Start: Coast Road\\nEnd: Salt Road\\n\\nRemoving it costs 1 political points.\"", Host.Scene.Describe());
+            TestGame.Do("click RoadBuildUI/LeftButton");
+            Assert.Contains("DialogWindowUI/Message \"Removing this road costs 1 political points. Go on?\"", Host.Scene.Describe());
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+
+            Assert.Equal(8, GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint);
+            Assert.DoesNotContain(road, Map.GetAllRoads(0));
+            Assert.Null(Map.GetTrigger(buildPoint));
         }
     }
 }

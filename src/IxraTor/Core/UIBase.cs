@@ -147,8 +147,13 @@ namespace IxraTor.Core
         /// </summary>
         public void BuildMultipleItem<T>(Transform parent, IEnumerable<T> items, Action<GameObject, T> onItem, string[] except = null)
         {
-            List<Transform> children = parent.Cast<Transform>().Where(c => except == null || !except.Contains(c.name)).ToList();
+            //占位预制体上长出的模板"Item"只作模板：隐藏，不当作列表项（列表项总是它的复制品）
+            List<Transform> children = parent.Cast<Transform>().Where(c => (except == null || !except.Contains(c.name)) && c.name != "Item").ToList();
             Transform template = children.Count > 0 ? children[0] : parent.Find("Item");
+            if (template.name == "Item")
+            {
+                template.gameObject.SetActive(false);
+            }
             int index = 0;
             foreach (T item in items)
             {

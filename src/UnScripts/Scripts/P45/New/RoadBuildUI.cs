@@ -28,8 +28,9 @@ public class RoadBuildUI : NewMapUIBase
     {
         base.OnDisplay(args);
         //拖动地图的按钮在预制体中铺满屏幕：点在地图上即选中它
-        this.Get<Image>("DragMap").rectTransform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
-        this.Get<Image>("DragMap").rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
+        Image dragMap = this.Get<Button>("DragMap").GetComponent<Image>();
+        dragMap.rectTransform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        dragMap.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
 
         if(GameMgr.Get<ICityManager>().TryGetCurrent(out CityData city))
         {
