@@ -111,6 +111,11 @@ namespace Game.Tests
             TestGame.Do("wait 0.1");
             Assert.True(tasks.TryGetTaskTrigger(9321, 0, out int marker));
             Assert.IsType<TriggerTask>(Map.GetTrigger(marker).TriggerController);
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            TestGame.Do("key L");
+            TestGame.Do("click TaskPanelUI/TaskList/Item(Clone)/Locate");
+            Assert.Equal(new UnityEngine.Vector2(-350, 500), UnityEngine.Object.FindObjectOfType<MapCameraController>().InMapPosition);
+            TestGame.Do("click MissionAndTaskMapUI/Return");
             int gear = GameMgr.Get<IItemManager>().GetGoodsCout(1006);
 
             Map.MainRunner.Position = new UnityEngine.Vector2(-560, 500); // open ground west of the hills
