@@ -17,8 +17,7 @@ namespace Game.Tests
         public void TheCarDrivesItsDerivedSpeedEachHour()
         {
             AutoMain auto = NewGame();
-            // the truck starts on the roads out of Ironport, which add half their PowerPlus
-            Assert.Equal((auto.engine.EnginePower + 0.5f) * HardCode.PowerToSpeed, auto.Speed);
+            Assert.Equal(auto.engine.EnginePower * HardCode.PowerToSpeed, auto.Speed);
             GameMgr.Get<IGameTimer>().StepMinute(1, GameTimerFuncTag.Drive);
             TestGame.Do("wait 0.1");
 
@@ -33,18 +32,18 @@ namespace Game.Tests
         public void MissingTyresADamagedEngineAndOverloadSlowTheCar()
         {
             AutoMain auto = NewGame();
+            float full = auto.Speed;
             TestGame.Do("click Main_UI/AutoTire");
 
             auto.AutoTires.RemoveRange(0, 5);
             auto.engine.EngineDurable = 1;
             TestGame.Do("wait 0.1");
-            float slowed = (auto.engine.EnginePower * 0.5f * 0.75f + 0.5f) * HardCode.PowerToSpeed;
-            Assert.Equal(slowed, auto.Speed);
+            Assert.Equal(full * 0.5f * 0.75f, auto.Speed);
 
             GameMgr.Get<IItemManager>().AddGoods(1018, 1000);
             TestGame.Do("wait 0.1");
             Assert.True(auto.SumWeight > auto.Load);
-            Assert.True(auto.Speed < slowed);
+            Assert.True(auto.Speed < full * 0.5f * 0.75f);
         }
     }
 }

@@ -12,8 +12,9 @@ namespace Game.Tests
         private static int Gas => GameMgr.Get<IItemManager>().GetGoodsCout(1002);
 
         /// <summary>
-        /// A new game on the first map with a fixed dice (the weather forecast); raids (the battle area's job) are kept
-        /// off the road. Waits allow for the worst weather (a sandstorm takes 3 of the truck's 5 horsepower).
+        /// A new game on the first map with a fixed dice (the weather forecast), arrived in Ironport as a step of the
+        /// runner arrives; raids (the battle area's job) are kept off the road. Waits allow for the worst weather
+        /// (a sandstorm takes 3 of the truck's 5 horsepower).
         /// </summary>
         private static void NewGame()
         {
@@ -21,7 +22,12 @@ namespace Game.Tests
             UnityEngine.Random.InitState(11);
             TestGame.Data.LoadLevel(0);
             TestGame.Data.InitGameAll();
+            Map.UpdateMainRunner();
             TestGame.Do("wait 0.1");
+            while (TestGame.UI.FindUI("DialogWindowUI"))
+            {
+                TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            }
             TestGame.Data.Get<BattleData>().DangerValue = -1000;
         }
 
@@ -44,12 +50,22 @@ namespace Game.Tests
             TestGame.Do("wait 0.1");
         }
 
-        /// <summary>Clicks the command bar's button that shows this name (its items share one name).</summary>
+        /// <summary>Clicks the command bar's button that shows this name (its rows share one name: the n-th is picked).</summary>
         private static void Command(string name)
         {
-            UnityEngine.UI.Text text = TestGame.UI.GetUI("CommandUI").GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.text == name);
-            text.transform.parent.parent.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-            TestGame.Do("show");
+            foreach (string list in new[] { "CommandUI/ButtonParent", "CommandUI/ButtonParent2" })
+            {
+                UnityEngine.Transform parent = Host.Scene.Find(list).transform;
+                UnityEngine.Transform row = parent.Cast<UnityEngine.Transform>().FirstOrDefault(r => r.gameObject.activeSelf
+                    && r.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == name));
+                if (row != null)
+                {
+                    int n = parent.Cast<UnityEngine.Transform>().TakeWhile(r => r != row).Count(r => r.name == row.name);
+                    TestGame.Do($"click {list}/{row.name}[{n}]/FuncButton");
+                    return;
+                }
+            }
+            Assert.Fail(name + " is not offered");
         }
 
         [Fact]
@@ -154,7 +170,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RestingRunsTheClockAndRestsCrewAndEngineAndWaitingOutTheWeatherChangesIt()
+        public void RestingInCampRestsCrewAndEngineAndWaitingOutTheWeatherRunsTheClockToTheNextWeather()
         {
             NewGame();
             Personal driver = TestGame.Data.Get<PeopleData>().NowPeople[0];
@@ -162,20 +178,22 @@ namespace Game.Tests
             driver.Fatigue = 60;
             truck.Burden = 100;
 
-            Command("Rest 4 Hours");
-            TestGame.Do("wait 2");
-            Assert.True(TestGame.UI.FindUI("WaitTime"));
-            Assert.DoesNotContain("Main_UI/_totaltimeText \"Day 1 04:00\"", Host.Scene.Describe());
-            TestGame.Do("wait 4");
-            Assert.Contains("Main_UI/_totaltimeText \"Day 1 04:00\"", Host.Scene.Describe());
-            Assert.False(TestGame.UI.FindUI("WaitTime"));
+            Command("Leave Town");
+            Command("Make Camp");
+            Command("Rest 8 Hours");
+            Assert.Contains("Main_UI/_totaltimeText \"Day 1 09:00\"", Host.Scene.Describe());
             Assert.True(driver.Fatigue < 60);
             Assert.True(truck.Burden < 100);
 
             Weather.AllWeather spell = TestGame.Data.Get<WeatherData>().NowWeather.allweather;
+            string next = "Main_UI/_totaltimeText \"" + (spell.Start + spell.Last + 1).ToMomentString() + "\"";
             Command("Wait Out the Weather");
-            TestGame.Do("wait 0.1");
             Assert.Equal(spell.Start + spell.Last, TestGame.Data.Get<WeatherData>().NowWeather.allweather.Start);
+            Assert.True(TestGame.UI.FindUI("WaitTime"));
+            Assert.Contains("Main_UI/_totaltimeText \"Day 1 09:00\"", Host.Scene.Describe());
+            TestGame.Do("wait 16");
+            Assert.False(TestGame.UI.FindUI("WaitTime"));
+            Assert.Contains(next, Host.Scene.Describe());
         }
 
         [Fact]
@@ -266,8 +284,8 @@ namespace Game.Tests
             TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
             TestGame.Do("click BuildPointUI/Cancel");
 
-            Command("Rest 4 Hours");
-            TestGame.Do("wait 5");
+            Command("Make Camp");
+            Command("Rest 8 Hours");
             Assert.Contains("DialogWindowUI/Message \"The new road changed how the factions see you:", Host.Scene.Describe());
             TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
             Assert.Contains("DialogWindowUI/Message \"The road C-S Road is finished! Political points +26.\"", Host.Scene.Describe());

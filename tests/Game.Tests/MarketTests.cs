@@ -26,6 +26,7 @@ namespace Game.Tests
                 .First(c => c.City.BaseCommand.Contains("Store")).CityId;
             map.MainRunner.Position = map.GetCityPos(city);
             map.UpdateMainRunner();
+            TestGame.UI.Close("DialogWindowUI");
             return Markets.GetMarket(city).GoodsList.OrderByDescending(g => g.Count).First();
         }
 
