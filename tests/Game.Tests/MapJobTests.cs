@@ -112,7 +112,7 @@ namespace Game.Tests
             TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
 
             UnityEngine.Vector2 stopped = Map.MainRunner.Position;
-            TestGame.Do("click CommandUI/ButtonParent/Item0/FuncButton");
+            Command("Drive");
             TestGame.Do("wait 1");
             Assert.Contains("The tank is empty", Host.Scene.Describe());
             Assert.Equal(stopped, Map.MainRunner.Position);
