@@ -134,7 +134,11 @@ namespace Host
             {
                 throw new InvalidOperationException(Path(target.transform) + " is not active");
             }
-            var data = new PointerEventData(EventSystem.current) { position = target.transform.position };
+            var data = new PointerEventData(EventSystem.current)
+            {
+                position = target.transform.position,
+                pointerCurrentRaycast = new RaycastResult { gameObject = target }
+            };
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             if (ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler) == null)

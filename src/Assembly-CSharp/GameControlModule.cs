@@ -10,6 +10,8 @@ public class GameControlModule : Submodule {
         OpenUI("AniControl", "");
         OpenUI("WaitTimeTool", "");
         OpenUI("CommandUI", "");
+        //游戏场景的环境音与音乐，随主界面存在
+        Singleton<ResourceManager>.Instance.Instantiate("Prefabs/SoundMain", MonoSingleton<UIManager>.Instance.GetUI("Main_UI").transform).GetComponent<SoundMain>();
 
     }
     #endregion
