@@ -47,7 +47,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A new game whose crew of three carry hunting rifles, ambushed by the infected (event 9500): the fight is taken to the battle window.
+        /// A new game whose crew of three carry hunting rifles, ambushed by the infected (event 9800): the fight is taken to the battle window.
         /// </summary>
         private static CurrentBattle Ambushed()
         {
@@ -59,7 +59,7 @@ namespace Game.Tests
                 person.Equip[rifle.Type] = rifle;
                 GameMgr.Get<IPeopleEvent>().CalPeople(person);
             }
-            GameMgr.Get<IEventManager>().ForceEvent(9500);
+            GameMgr.Get<IEventManager>().ForceEvent(9800);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
             TestGame.Do("click UnderAttackUI/FastBattle");
             return GameMgr.Get<IBattleManager>().GetCurrentBattle();
@@ -117,7 +117,7 @@ namespace Game.Tests
             People.NowPeople.Add(guard);
             cities.ChangePeople(5, outpost.CityJobs["Defences_1"].First(j => j.jobName == "Defence"), guard);
 
-            GameMgr.Get<IEventManager>().ForceEvent(9501);
+            GameMgr.Get<IEventManager>().ForceEvent(9801);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
             ConfirmUntil("Outpost is under attack!");
             CurrentBattle battle = GameMgr.Get<IBattleManager>().GetCurrentBattle();

@@ -16,7 +16,7 @@ namespace Game.Tests
         private static PeopleData People => TestGame.Data.Get<PeopleData>();
 
         /// <summary>
-        /// A new game at the Old Mine with that many mates hired, its "Explore the Dungeon" command chosen: the preparation window.
+        /// A new game arrived at the Old Mine with that many mates hired, its "Explore the Dungeon" command chosen: the preparation window.
         /// A fixed seed lays the mine's chests and enemies out the same way each run.
         /// </summary>
         private static void AtTheMine(int mates, int seed)
@@ -28,7 +28,11 @@ namespace Game.Tests
             map.MainRunner.Position = map.GetCityPos(4);
             map.UpdateMainRunner();
             TestGame.Do("wait 0.1");
-            Assert.True(GameMgr.Get<IEventManager>().TryEvent(9304));
+            while (TestGame.UI.FindUI("DialogWindowUI"))
+            {
+                BattleJobTests.Press("DialogWindowUI/ButtonList");
+            }
+            BattleJobTests.Press("CommandUI/ButtonParent", "Explore the Dungeon");
             BattleJobTests.Press("DialogWindowUI", "Go in");
         }
 
@@ -70,15 +74,14 @@ namespace Game.Tests
 
         private static bool Offered(string button)
         {
-            string shown = Host.Scene.Describe();
-            return shown.Contains("DialogWindowUI/ButtonList/Item(Clone)/Text \"" + button + "\"") || shown.Contains("DialogWindowUI/ButtonList/Item/Text \"" + button + "\"");
+            return Host.Scene.Describe().Contains("DialogWindowUI/ButtonList/Item(Clone)/Text \"" + button + "\"");
         }
 
         [Fact]
         public void ATeamCarriesWaterIntoTheOldMineWalksItCellByCellDrinksAndRetreatsWithTheRest()
         {
             AtTheMine(0, 1);
-            TestGame.Do("click DungeonPrepareUI/Content_CarStore/Item(Clone)/ItemBtn");
+            TestGame.Do("click DungeonPrepareUI/Content_CarStore/Item(Clone)[1]/ItemBtn");
             Assert.Equal("Water", Host.Scene.Find("DungeonPrepareUI/ExchangeItemName").GetComponent<Text>().text);
             TestGame.Do("click DungeonPrepareUI/SelectTarget/Item(Clone)");
             TestGame.Do("click DungeonPrepareUI/PlusMuch");
@@ -202,7 +205,7 @@ namespace Game.Tests
             int gears = Items.GetGoodsCout(Gear), water = Items.GetGoodsCout(Water);
             int information = GameMgr.Get<ITeamManager>().GetMessagePoint().CurrentMessagePoint;
 
-            Assert.True(GameMgr.Get<IEventManager>().TryEvent(9502));
+            BattleJobTests.Press("CommandUI/ButtonParent", "Dungeon Rewards");
             Assert.Contains("DungeonExplorerRewardUI/TitleText \"Old Mine\"", Host.Scene.Describe());
             BattleJobTests.Press("DungeonExplorerRewardUI", "Claim");
 

@@ -27,6 +27,10 @@ public class RoadBuildUI : NewMapUIBase
     public override void OnDisplay(object args)
     {
         base.OnDisplay(args);
+        //拖动地图的按钮在预制体中铺满屏幕：点在地图上即选中它
+        Image dragMap = this.Get<Button>("DragMap").GetComponent<Image>();
+        dragMap.rectTransform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+        dragMap.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
 
         if(GameMgr.Get<ICityManager>().TryGetCurrent(out CityData city))
         {
