@@ -183,8 +183,6 @@ namespace IxraTor.Core
                 return;
             }
             ui.Closed();
-            // 关闭的界面不再接收消息
-            Singleton<MessageManager>.Instance.RemoveAbout(ui);
             Singleton<MessageManager>.Instance.Get<HookType>().DispatchMessage(HookType.Hook, this, new HookArg(HookType.CloseUI, ui.UIName, ui));
             ui.gameObject.SetActive(false);
             Destroy(ui.gameObject);
