@@ -6,10 +6,7 @@ namespace Game.Tests
     {
         private static AutoMain NewGame()
         {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-            TestGame.Do("wait 0.1");
+            TestGame.NewGame();
             return TestGame.Data.Get<AutoData>()._autoMain;
         }
 

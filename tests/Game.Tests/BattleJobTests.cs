@@ -38,20 +38,12 @@ namespace Game.Tests
             while (!found);
         }
 
-        internal static void NewGame()
-        {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-            TestGame.Do("wait 0.1");
-        }
-
         /// <summary>
         /// A new game whose crew of three carry hunting rifles, ambushed by the infected (event 9800): the fight is taken to the battle window.
         /// </summary>
         private static CurrentBattle Ambushed()
         {
-            NewGame();
+            TestGame.NewGame();
             People.NowPeople.AddRange(People.AllPeople.Where(p => !People.NowPeople.Contains(p)).Take(2).ToList());
             foreach (Personal person in People.NowPeople)
             {
@@ -107,7 +99,7 @@ namespace Game.Tests
         [Fact]
         public void ARaidOnTheOwnCityIsFoughtFromTheWallUntilTheCityFalls()
         {
-            NewGame();
+            TestGame.NewGame();
             SelfCityManager cities = GameMgr.Get<SelfCityManager>();
             Items.AddGoods(BuildingMaterial, 30);
             cities.UpgradeBuilding(5, 0, "Defences_0");

@@ -9,17 +9,10 @@ namespace Game.Tests
 
         private static PeopleData People => GameMgr.Get<IPeopleManager>().Getpeople();
 
-        private static void NewGame()
-        {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-        }
-
         [Fact]
         public void HiringAPersonInACitysTavernAddsThemToTheTeam()
         {
-            NewGame();
+            TestGame.NewGame();
             IMapSystem map = GameMgr.Get<IMapSystem>();
             int city = map.GetCurrentMap().TriggerList.Select(t => t.TriggerController).OfType<TriggerCity>()
                 .First(c => c.City.BaseCommand.Contains("Tavern")).CityId;
@@ -49,7 +42,7 @@ namespace Game.Tests
         [Fact]
         public void APersonLeftInTheClosestTavernRejoinsWhenCalledBack()
         {
-            NewGame();
+            TestGame.NewGame();
             Personal newcomer = People.AllPeople.First(p => p.Rarity != 0);
 
             CityPeople.PutPeopleToClosetCity(newcomer);
@@ -64,7 +57,7 @@ namespace Game.Tests
         [Fact]
         public void AFullCaravanCannotTakeAMateBack()
         {
-            NewGame();
+            TestGame.NewGame();
             Personal mate = People.AllPeople.First(p => p.Rarity != 0);
             CityPeople.PutPeopleToClosetCity(mate);
             AutoMain car = TestGame.Data.Get<AutoData>()._autoMain;

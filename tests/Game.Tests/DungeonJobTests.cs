@@ -22,7 +22,7 @@ namespace Game.Tests
         private static void AtTheMine(int mates, int seed)
         {
             UnityEngine.Random.InitState(seed);
-            BattleJobTests.NewGame();
+            TestGame.NewGame();
             People.NowPeople.AddRange(People.AllPeople.Where(p => !People.NowPeople.Contains(p)).Take(mates).ToList());
             IMapSystem map = GameMgr.Get<IMapSystem>();
             map.MainRunner.Position = map.GetCityPos(4);

@@ -10,18 +10,10 @@ namespace Game.Tests
 
         private static IItemManager Items => GameMgr.Get<IItemManager>();
 
-        private static void NewGame()
-        {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-            TestGame.Do("wait 0.1");
-        }
-
         [Fact]
         public void BankEventShowsItsChoicesAndADepositChoiceBanksGears()
         {
-            NewGame();
+            TestGame.NewGame();
             int gears = Items.GetGoodsCout(1006);
 
             Events.ForceEvent(9500);
@@ -38,7 +30,7 @@ namespace Game.Tests
         [Fact]
         public void ItemsEventTradesGasolineForTires()
         {
-            NewGame();
+            TestGame.NewGame();
             int gas = Items.GetGoodsCout(1002);
             int tires = Items.GetGoodsCout(1001);
 
@@ -52,7 +44,7 @@ namespace Game.Tests
         [Fact]
         public void PeopleEventTakesTheMedicIntoTheTeam()
         {
-            NewGame();
+            TestGame.NewGame();
 
             Events.ForceEvent(9550);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
@@ -63,7 +55,7 @@ namespace Game.Tests
         [Fact]
         public void TaskEventEndsWhenItsConditionHolds()
         {
-            NewGame();
+            TestGame.NewGame();
             int gears = Items.GetGoodsCout(1006);
 
             Events.ForceEvent(9530);
@@ -79,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void ADelayedEventFiresOnGameTime()
         {
-            NewGame();
+            TestGame.NewGame();
 
             Events.ForceEvent(9530);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
@@ -94,7 +86,7 @@ namespace Game.Tests
         [Fact]
         public void CityEventFiresOnEnteringTheCityAndRenamesIt()
         {
-            NewGame();
+            TestGame.NewGame();
             IMapSystem map = GameMgr.Get<IMapSystem>();
             Events.ForceEvent(9540);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
@@ -114,7 +106,7 @@ namespace Game.Tests
         [Fact]
         public void MapEventMarksAPointThatFiresItsEventWhenReached()
         {
-            NewGame();
+            TestGame.NewGame();
             IMapSystem map = GameMgr.Get<IMapSystem>();
             int gas = Items.GetGoodsCout(1002);
 
@@ -130,7 +122,7 @@ namespace Game.Tests
         [Fact]
         public void SpecialEventUnlocksItsAchievementOnlyOnce()
         {
-            NewGame();
+            TestGame.NewGame();
 
             Assert.True(Events.TryEvent(9560));
             Assert.True(MonoSingleton<ArchivementMono>.Instance.HasArchive("Event9560"));
@@ -140,7 +132,7 @@ namespace Game.Tests
         [Fact]
         public void AFailingConditionStopsTheEvent()
         {
-            NewGame();
+            TestGame.NewGame();
             int cores = Items.GetGoodsCout(1013);
 
             Assert.False(Events.TryEvent(9561));
@@ -156,7 +148,7 @@ namespace Game.Tests
         [Fact]
         public void SystemEventOffersTheEventTablesChoicesAndRunsTheChosenOne()
         {
-            NewGame();
+            TestGame.NewGame();
             int minutes = GameMgr.Get<IGameTimer>().GetNow().TotalMinutes;
 
             MonoSingleton<SystemEvent>.Instance.ImplementEvent(204);
@@ -170,7 +162,7 @@ namespace Game.Tests
         [Fact]
         public void EventDebugToolRunsTheListedEvent()
         {
-            NewGame();
+            TestGame.NewGame();
 
             TestGame.UI.Open("EventDebugToolUI");
             TestGame.Do("click EventDebugToolUI/ItemContent/Item(Clone)");

@@ -7,13 +7,6 @@ namespace Game.Tests
     {
         private static IFractionManager Fractions => GameMgr.Get<IFractionManager>();
 
-        private static void StartGame()
-        {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-        }
-
         private static void SetFriendly(string fraction, int value)
         {
             Fractions.ChangeFractionFriendly(fraction, value - Fractions.GetFractionAttitude(fraction), false);
@@ -36,7 +29,7 @@ namespace Game.Tests
         [Fact]
         public void JoiningAFactionInItsPanelNeedsGoodRelations()
         {
-            StartGame();
+            TestGame.NewGame();
             SetFriendly("1", 29);
             SetFriendly("2", 30);
             TestGame.UI.Open("FractionPanel", 0, "FractionPanel");
@@ -54,7 +47,7 @@ namespace Game.Tests
         [Fact]
         public void SupportingAFactionInACitySpendsPoliticalPointsForInfluence()
         {
-            StartGame();
+            TestGame.NewGame();
             CityData city = FactionCity();
             int influence = Fractions.GetInfluencePoint(city, 4);
             GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint = 50;
@@ -71,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void TheFactionWithTheMostInfluenceControlsTheCity()
         {
-            StartGame();
+            TestGame.NewGame();
             CityData city = FactionCity();
 
             Fractions.ChangeFractionInfection(city, "3", 1000, false);

@@ -9,10 +9,7 @@ namespace Game.Tests
         [Fact]
         public void ADepositEarnsInterestDailyAndASaveKeepsIt()
         {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-            TestGame.Do("wait 0.1");
+            TestGame.NewGame();
 
             GameMgr.Get<IItemManager>().AddGoods(1006, 2000);
             GameMgr.Get<IBankManager>().CreateAnDeposite(2000);

@@ -9,13 +9,6 @@ namespace Game.Tests
     {
         private static IMapSystem Map => GameMgr.Get<IMapSystem>();
 
-        private static void NewGame(int map)
-        {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(map);
-            TestGame.Data.InitGameAll();
-        }
-
         /// <summary>Drives into a city of the current map as a step of the runner does.</summary>
         private static void ArriveAt(int cityId)
         {
@@ -47,7 +40,7 @@ namespace Game.Tests
         [Fact]
         public void TownCommandsFollowTheCityModules()
         {
-            NewGame(0);
+            TestGame.NewGame(0);
 
             ArriveAt(1);
             Assert.Contains("Search the Town", Commands());
@@ -61,7 +54,7 @@ namespace Game.Tests
         [Fact]
         public void DeepgateStairsLeadToTheUndercityAndBack()
         {
-            NewGame(0);
+            TestGame.NewGame(0);
             ArriveAt(6);
 
             Assert.True(GameMgr.Get<IEventManager>().TryEvent(9306));
@@ -77,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void TheBranchRoadLinksDeepgateToBothEndsOfTheSaltRoad()
         {
-            NewGame(0);
+            TestGame.NewGame(0);
 
             HashSet<MapSystem.LinkedCity> links = ((MapSystem)Map).GetLinkCondition(0);
 

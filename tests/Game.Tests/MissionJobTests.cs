@@ -118,10 +118,7 @@ namespace Game.Tests
         [Fact]
         public void ATaskGivenForAnotherMapIsListedWithThatMapUntilAnEventCallsItOffEverywhere()
         {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-            TestGame.Do("wait 0.1");
+            TestGame.NewGame();
             ITaskManager tasks = GameMgr.Get<ITaskManager>();
 
             GameMgr.Get<IEventManager>().ForceEvent(9441);

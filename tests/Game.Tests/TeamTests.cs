@@ -6,13 +6,6 @@ namespace Game.Tests
 {
     public class TeamTests
     {
-        private static void StartGame()
-        {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-        }
-
         private static int ShownBattle()
         {
             string text = Host.Scene.Find("TeamWindow/TeamBattle").GetComponent<Text>().text;
@@ -22,7 +15,7 @@ namespace Game.Tests
         [Fact]
         public void TheTeamWindowCountsAHiredPerson()
         {
-            StartGame();
+            TestGame.NewGame();
             TestGame.UI.Open("TeamWindow");
             TestGame.Do("wait 0.1");
             int before = ShownBattle();
@@ -38,7 +31,7 @@ namespace Game.Tests
         [Fact]
         public void AnImmoralActTroublesTheMostMoralMemberOnce()
         {
-            StartGame();
+            TestGame.NewGame();
             PeopleData people = TestGame.Data.Get<PeopleData>();
             people.NowPeople.Add(people.AllPeople[0]);
             Personal judge = people.NowPeople[0], other = people.NowPeople[1];
@@ -55,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void PoliticalPointsSurviveASave()
         {
-            StartGame();
+            TestGame.NewGame();
             GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint += 7;
 
             TestGame.Data.SaveToFile("team.json");

@@ -21,6 +21,15 @@ namespace Game.Tests
             Host.Scene.Load();
         }
 
+        /// <summary>A new game on that map, as the title screen starts one, with its first frames run.</summary>
+        public static void NewGame(int map = 0)
+        {
+            Boot();
+            Data.LoadLevel(map);
+            Data.InitGameAll();
+            Do("wait 0.1");
+        }
+
         public static void Do(string command)
         {
             Host.Scene.Command(command);

@@ -5,14 +5,6 @@ namespace Game.Tests
 {
     public class WindowTests
     {
-        private static void NewGame()
-        {
-            TestGame.Boot();
-            TestGame.Data.LoadLevel(0);
-            TestGame.Data.InitGameAll();
-            TestGame.Do("wait 0.1");
-        }
-
         [Fact]
         public void ADialogsConfirmRunsTheCallersCallbackAndCancelDoesNot()
         {
@@ -36,7 +28,7 @@ namespace Game.Tests
         [Fact]
         public void TheHeroWindowsEatButtonFeedsTheMemberFromTheFoodWindow()
         {
-            NewGame();
+            TestGame.NewGame();
             Personal driver = TestGame.Data.Get<PeopleData>().NowPeople[0];
             driver.Hungry = 60;
             int rations = GameMgr.Get<IItemManager>().GetGoodsCout(1007);
@@ -54,7 +46,7 @@ namespace Game.Tests
         [Fact]
         public void MakingCampOnARoadOffersCookingInTheCookWindow()
         {
-            NewGame();
+            TestGame.NewGame();
             IMapSystem map = GameMgr.Get<IMapSystem>();
             map.MainRunner.Position = new Vector2(-350, 50);
             map.UpdateMainRunner();
@@ -73,7 +65,7 @@ namespace Game.Tests
         [Fact]
         public void TheTownsShopListsTheMarketAndItsRepairShopRepairsForGears()
         {
-            NewGame();
+            TestGame.NewGame();
             AutoMain auto = TestGame.Data.Get<AutoData>()._autoMain;
             auto.Durable -= 30;
             int gears = GameMgr.Get<IItemManager>().GetGoodsCout(1006);
