@@ -14,8 +14,6 @@ namespace UnityEngine.Events
     {
         private protected readonly List<Delegate> listeners = new List<Delegate>();
 
-        public int GetListenerCount() => listeners.Count;
-
         public void RemoveAllListeners() => listeners.Clear();
 
         private protected void Call(params object[] args)

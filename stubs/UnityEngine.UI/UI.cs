@@ -25,7 +25,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Text : MaskableGraphic
@@ -41,8 +40,6 @@ namespace UnityEngine.UI
     {
         public Sprite sprite { get; set; }
 
-        public float fillAmount { get; set; } = 1f;
-
         public override void SetNativeSize()
         {
             if (sprite != null && sprite.rect.width > 0f)
@@ -55,8 +52,6 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler
     {
         public bool interactable { get; set; } = true;
-
-        public Graphic targetGraphic { get; set; }
 
         public virtual bool IsInteractable() => interactable;
 
@@ -242,10 +237,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public float normalizedValue => Mathf.Approximately(_minValue, _maxValue) ? 0f : Mathf.InverseLerp(_minValue, _maxValue, _value);
-
-        public void SetValueWithoutNotify(float input) => Set(input, false);
-
         private void Set(float input, bool notify)
         {
             float v = Mathf.Clamp(input, _minValue, _maxValue);
@@ -397,18 +388,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public float horizontalNormalizedPosition
-        {
-            get => Normalized(0);
-            set => SetNormalized(0, value);
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get => Normalized(1);
-            set => SetNormalized(1, value);
-        }
-
         private float Hidden(int axis) => content == null ? 0f : content.rect.size[axis] - ViewRect.rect.size[axis];
 
         private float Normalized(int axis)
@@ -473,8 +452,6 @@ namespace UnityEngine.UI
 
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic { get; set; } = true;
-
         public RectTransform rectTransform => GetComponent<RectTransform>();
 
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => isActiveAndEnabled;
@@ -491,7 +468,5 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-
-        public Vector2 spacing { get; set; }
     }
 }

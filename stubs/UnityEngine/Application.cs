@@ -41,12 +41,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The URLs the game asked to open; no browser is started.</summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
-
         public static void OpenURL(string url)
         {
-            OpenedUrls.Add(url);
             Debug.Log("OpenURL " + url);
         }
 
@@ -115,12 +111,6 @@ namespace UnityEngine
 
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
-
         public static void SetResolution(int w, int h, bool fullscreen)
         {
             SetResolution(w, h, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
@@ -151,8 +141,7 @@ namespace UnityEngine
 
     public enum CursorMode
     {
-        Auto = 0,
-        ForceSoftware = 1
+        Auto = 0
     }
 
     public static class Cursor
@@ -213,17 +202,9 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
-        }
-
         public static void SetInt(string key, int value) => Set(key, value);
 
         public static void SetFloat(string key, float value) => Set(key, value);
-
-        public static void SetString(string key, string value) => Set(key, value);
 
         public static int GetInt(string key) => GetInt(key, 0);
 
@@ -234,10 +215,5 @@ namespace UnityEngine
 
         public static float GetFloat(string key, float defaultValue) =>
             Values.TryGetValue(key, out object v) && (v is double || v is float) ? Convert.ToSingle(v) : defaultValue;
-
-        public static string GetString(string key) => GetString(key, "");
-
-        public static string GetString(string key, string defaultValue) =>
-            Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
     }
 }

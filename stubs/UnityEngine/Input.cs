@@ -70,8 +70,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => Down.Contains(KeyCode.Mouse0 + button);
 
-        public static bool GetMouseButton(int button) => Down.Contains(KeyCode.Mouse0 + button);
-
         public static bool GetMouseButtonUp(int button) => Up.Contains(KeyCode.Mouse0 + button);
 
         public static float GetAxis(string axisName)

@@ -19,7 +19,6 @@ namespace UnityEngine
             public MonoBehaviour Target;
             public string Method;
             public float At;
-            public float Repeat;
         }
 
         internal static void Register(MonoBehaviour behaviour)
@@ -35,19 +34,9 @@ namespace UnityEngine
             DestroyQueue.Add((obj, Time.time + delay));
         }
 
-        internal static void Schedule(MonoBehaviour target, string method, float delay, float repeat)
+        internal static void Schedule(MonoBehaviour target, string method, float delay)
         {
-            Invocations.Add(new Invocation { Target = target, Method = method, At = Time.time + delay, Repeat = repeat });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour target, string method)
-        {
-            Invocations.RemoveAll(i => i.Target == target && (method == null || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return Invocations.Any(i => i.Target == target && i.Method == method);
+            Invocations.Add(new Invocation { Target = target, Method = method, At = Time.time + delay });
         }
 
         /// <summary>Runs one frame.</summary>
@@ -121,21 +110,8 @@ namespace UnityEngine
         {
             foreach (Invocation call in Invocations.Where(i => i.At <= Time.time + 1e-4f).ToList())
             {
-                if (call.Target.destroyed)
-                {
-                    Invocations.Remove(call);
-                    continue;
-                }
-                if (call.Repeat > 0f)
-                {
-                    call.At += call.Repeat;
-                }
-                else
-                {
-                    Invocations.Remove(call);
-                }
-                MethodInfo method = MonoBehaviour.FindMessage(call.Target.GetType(), call.Method);
-                if (method != null)
+                Invocations.Remove(call);
+                if (!call.Target.destroyed)
                 {
                     call.Target.Send(call.Method);
                 }
@@ -167,35 +143,22 @@ namespace UnityEngine
 
     public static class Time
     {
-        private static float _step = 0.02f;
+        /// <summary>The fixed step of a frame.</summary>
+        private const float Step = 0.02f;
 
-        /// <summary>The fixed step of a frame, set by the host.</summary>
-        public static float captureDeltaTime
-        {
-            get => _step;
-            set => _step = value;
-        }
+        public static float deltaTime => Step;
 
-        public static float timeScale { get; set; } = 1f;
+        public static float unscaledDeltaTime => Step;
 
-        public static float deltaTime => _step * timeScale;
-
-        public static float unscaledDeltaTime => _step;
-
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime => Step;
 
         public static float time { get; private set; }
-
-        public static float unscaledTime { get; private set; }
-
-        public static float realtimeSinceStartup => unscaledTime;
 
         public static int frameCount { get; private set; }
 
         internal static void Advance()
         {
             time += deltaTime;
-            unscaledTime += _step;
             frameCount++;
         }
     }

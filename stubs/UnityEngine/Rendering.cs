@@ -127,8 +127,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
 
         public void SetBool(string name, bool value) => _parameters[name] = value;
-
-        public bool GetBool(string name) => _parameters.TryGetValue(name, out object v) && (bool)v;
     }
 
     public class AudioSource : Behaviour

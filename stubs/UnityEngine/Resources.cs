@@ -251,11 +251,6 @@ namespace UnityEngine
         {
             _triangles[submesh] = new List<int>(triangles);
         }
-
-        public int[] GetTriangles(int submesh)
-        {
-            return _triangles.TryGetValue(submesh, out List<int> t) ? t.ToArray() : new int[0];
-        }
     }
 
     public class ScriptableObject : Object

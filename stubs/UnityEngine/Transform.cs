@@ -95,12 +95,6 @@ namespace UnityEngine
             Rotate(new Vector3(x, y, z));
         }
 
-        public void LookAt(Transform target)
-        {
-            Vector3 dir = target.position - position;
-            rotation = Quaternion.AngleAxis(Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg, Vector3.forward);
-        }
-
         #region Hierarchy
 
         public void SetParent(Transform parent)
@@ -227,18 +221,6 @@ namespace UnityEngine
             return Find(n);
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t._parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public int GetSiblingIndex()
         {
             return _parent == null ? GameObject.roots.IndexOf(gameObject) : _parent.children.IndexOf(this);
@@ -257,19 +239,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray())
-            {
-                child.SetParent(null);
-            }
         }
 
         public IEnumerator GetEnumerator()
