@@ -56,14 +56,6 @@ namespace IxraTor.Core
             list.Add(handler);
         }
 
-        public void RemoveHandler(T message, EventHandler<EventArgs> handler)
-        {
-            if (_handlers.TryGetValue(message, out List<EventHandler<EventArgs>> list))
-            {
-                list.Remove(handler);
-            }
-        }
-
         /// <summary>
         /// 发送消息；处理函数立即执行
         /// </summary>
