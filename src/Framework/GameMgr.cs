@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using IxraTor.Core;
+using IxraTor.Utilities;
 using UnityEngine;
 
 /// <summary>
@@ -65,13 +67,14 @@ public static class GameMgr
     }
 
     /// <summary>
-    /// 销毁所有模块（回到标题或读档前）
+    /// 销毁所有模块（回到标题或读档前），去掉它们注册的消息
     /// </summary>
     public static void StopGame()
     {
         foreach (LogicModuleBase module in Modules.ToArray())
         {
             module.OnDestroy();
+            Singleton<MessageManager>.Instance.RemoveAbout(module);
         }
         Modules.Clear();
         Enable = false;

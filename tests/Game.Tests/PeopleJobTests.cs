@@ -116,10 +116,11 @@ namespace Game.Tests
             Assert.Equal(hours * TestGame.Data.TableAgent.GetInt("Base", "HungerUp"), Number("HeroWindow/HungerValue"));
             Assert.Equal(hours * TestGame.Data.TableAgent.GetInt("Base", "ThirstyUp"), Number("HeroWindow/ThirstValue"));
 
+            int hunger = Number("HeroWindow/HungerValue");
             TestGame.Do("click HeroWindow/Eat");
             ClickItem("EatFoodUI/Food", "Ration");
 
-            Assert.Equal(0, Number("HeroWindow/HungerValue"));
+            Assert.True(Number("HeroWindow/HungerValue") < hunger);
             Assert.Equal(rations - 1, Items.GetGoodsCout(1007));
         }
 

@@ -7,7 +7,7 @@ using IxraTor.Utilities;
 namespace Game.Tests
 {
     /// <summary>
-    /// Starts the game as the host does, with saves and settings in a fresh folder.
+    /// Starts the game as the host does, with saves and settings in a fresh folder and the dice seeded, so a run repeats.
     /// </summary>
     public static class TestGame
     {
@@ -18,6 +18,7 @@ namespace Game.Tests
             string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             UnityEngine.PlayerPrefs.Reload();
+            UnityEngine.Random.InitState(0);
             Host.Scene.Load();
         }
 
