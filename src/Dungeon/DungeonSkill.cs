@@ -10,6 +10,10 @@ public static class MemberBattleSkillMixin
     {
         int skillId = GameMgr.Get<IDungeonCityManager>().GetCurrentDungeon()
             .MemberAdditions[memberId].SkillId;
+        if (dungeonBattleManager.GetCurrentBattle().memberDic[memberId].CurrentMovement < MonoSingleton<Data>.Instance.TableAgent.GetInt("DungeonSkill", skillId.ToString(), "Cost"))
+        {
+            return false;
+        }
         switch (skillId)
         {
             case 18://钩爪
@@ -127,7 +131,7 @@ public static class MemberBattleSkillMixin
         }
         int enemyUniqueId = dungeonBattleManager.GetCurrentBattle().currentSeletedEnemy;
         int enemyPosIndex, memberPosIndex, enemyTempIndex, tempValue;
-        if (!dungeonBattleManager.TryGetEnemyPos(enemyUniqueId, out enemyPosIndex, out enemyTempIndex))
+        if (!dungeonBattleManager.GetCurrentBattle().enemyDic.ContainsKey(enemyUniqueId) || !dungeonBattleManager.TryGetEnemyPos(enemyUniqueId, out enemyPosIndex, out enemyTempIndex))
         {
             return false;
         }
@@ -141,6 +145,10 @@ public static class MemberBattleSkillMixin
         dungeonBattleManager.GetCurrentBattle().enemyDic[enemyUniqueId].TakeDamage(tempValue);
         dungeonBattleManager.GetCurrentBattle().memberDic[memberId].CurrentMovement
             -= MonoSingleton<Data>.Instance.TableAgent.GetInt("DungeonSkill", "18", "Cost");
+        if (dungeonBattleManager.TryEnemyDie(enemyUniqueId))
+        {
+            return true;
+        }
         if (dungeonBattleManager.TryChangeEnemyArea(enemyUniqueId, memberPosIndex))
         {
             return true;
@@ -183,7 +191,7 @@ public static class MemberBattleSkillMixin
         int enemyPosIndex, memberPosIndex, enemyTempIndex;
         float damageRate;
         int tempValue;
-        if (!dungeonBattleManager.TryGetEnemyPos(enemyUniqueId, out enemyPosIndex, out enemyTempIndex))
+        if (!dungeonBattleManager.GetCurrentBattle().enemyDic.ContainsKey(enemyUniqueId) || !dungeonBattleManager.TryGetEnemyPos(enemyUniqueId, out enemyPosIndex, out enemyTempIndex))
         {
             return false;
         }
@@ -222,6 +230,7 @@ public static class MemberBattleSkillMixin
             dungeonBattleManager.GetCurrentBattle().memberDic[memberId].CurrentMovement
             -= MonoSingleton<Data>.Instance.TableAgent.GetInt("DungeonSkill", "19", "Cost");
         }
+        dungeonBattleManager.TryEnemyDie(enemyUniqueId);
         return true;
     }
 }

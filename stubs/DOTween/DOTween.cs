@@ -114,6 +114,8 @@ namespace DG.Tweening
         {
             if (!_updater)
             {
+                // the updater went with the last game's scene, and so did that game's tweens
+                Active.Clear();
                 var go = new GameObject("[DOTween]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 _updater = go.AddComponent<Updater>();

@@ -1434,6 +1434,7 @@ public class DungeonCityManager : LogicModuleBase,IDungeonCityManager
                 if (personals.Count==0)
                 {
                     needNewTeam = false;
+                    TryRemoveTeam(oldId);
                 } 
                 else
                 {

@@ -562,7 +562,7 @@ public class DungeonBattleUI : UIBase
                                         , null, new List<string> { "Common_Cancel", "Common_Confirm" }, new List<Action>()
                                     {
                                         ()=> { },
-                                        ()=> { MemberBattleSkillMixin.SkillSelector(GameMgr.Get<IDungeonBattleManager>(),personalTemp.thisPersonal.PeopleID);}
+                                        ()=> { MemberBattleSkillMixin.SkillSelector(GameMgr.Get<IDungeonBattleManager>(),personalTemp.thisPersonal.PeopleID); Singleton<MessageManager>.Instance.Get<DungeonMsg>().DispatchMessage(DungeonMsg.UpdateBattleUI, this, null);}
                                         ,}));
                                 }
                                 );

@@ -1171,7 +1171,7 @@ public class DungeonBattleManager : LogicModuleBase, IDungeonBattleManager
     /// </summary>
     /// <param name="enemyId"></param>
     /// <returns></returns>
-    private bool TryEnemyDie(int enemyId)
+    public bool TryEnemyDie(int enemyId)
     {
         if (GetCurrentBattle().enemyDic[enemyId].isDead)
         {

@@ -35,6 +35,7 @@ public interface IDungeonBattleManager
     bool TryChangeEnemyArea(int enemyUid, int targetAreaIndex);
     bool CanEnemyAttack(int enemyUID, out List<int> targetList);
     bool TryEnemyAttack(int uniqueId, int memberId);
+    bool TryEnemyDie(int enemyId);
     AreaState CheckAreaState(int areaIndex);
     void BattleWin();
     bool TryBattleRetreat();
