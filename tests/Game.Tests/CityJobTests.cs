@@ -90,11 +90,34 @@ namespace Game.Tests
 
             Command("Market");
             ClickRow("ShopWindow/Content_1", "Book", "ButtonBuy");
+            Assert.DoesNotContain("PurchasePanel/Bargin", Host.Scene.Describe());
             TestGame.Do("set PurchasePanel/Slider 3");
             TestGame.Do("click PurchasePanel/Confrim");
 
             Assert.Contains("ShopWindow/Content_1/5/Amount (2) \"Caravan stock: 3\"", Host.Scene.Describe());
             Assert.True(Items.GetGoodsCout(Gear) < gears);
+        }
+
+        [Fact]
+        public void OnTheSteppeTheMarketHagglesWithTheTeamsEloquenceAsItsChance()
+        {
+            // a new game on the steppe (map 11), the driver chosen in the character window, arrived in Kestrel
+            TestGame.NewGame(11);
+            TestGame.Do("click ChoosePeopleWindow/Confirm");
+            ArriveAt(101);
+            CloseDialogs();
+            int gears = Items.GetGoodsCout(Gear);
+
+            Command("Market");
+            ClickRow("ShopWindow/Content_1", "Book", "ButtonBuy");
+            Assert.Contains("PurchasePanel/BarginRate \"Success chance: 6%\"", Host.Scene.Describe());
+            TestGame.Do("set PurchasePanel/Slider 3");
+            // the dice roll 4, under the driver's eloquence of 6
+            UnityEngine.Random.InitState(14);
+            TestGame.Do("click PurchasePanel/Bargin");
+
+            Assert.Contains("Your haggling worked: the deal comes to 92 gears instead of 102.", Host.Scene.Describe());
+            Assert.Equal(gears - 92, Items.GetGoodsCout(Gear));
         }
 
         [Fact]
