@@ -129,7 +129,7 @@ namespace Game.Tests
             Assert.IsType<TriggerTask>(Map.GetTrigger(marker).TriggerController);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
             TestGame.Do("key L");
-            TestGame.Do("click TaskPanelUI/TaskList/Item(Clone)/Locate");
+            TestGame.Do("click TaskPanelUI/TaskList/Item(Clone)[1]/Locate"); // below the coast's first task
             Assert.Equal(new UnityEngine.Vector2(-350, 500), UnityEngine.Object.FindObjectOfType<MapCameraController>().InMapPosition);
             TestGame.Do("click MissionAndTaskMapUI/Return");
             int gear = GameMgr.Get<IItemManager>().GetGoodsCout(1006);
