@@ -63,26 +63,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheTownsShopListsTheMarketAndItsRepairShopRepairsForGears()
+        public void ParkedOnARoadTheCrewCoolsTheEngineWithWater()
         {
-            TestGame.NewGame();
-            AutoMain auto = TestGame.Data.Get<AutoData>()._autoMain;
-            auto.Durable -= 30;
-            int gears = GameMgr.Get<IItemManager>().GetGoodsCout(1006);
+            PeopleJobTests.StartGame();
+            PeopleJobTests.ParkAt(PeopleJobTests.Road);
+            AutoMain truck = TestGame.Data.Get<AutoData>()._autoMain;
+            truck.Burden = 150;
+            IItemManager items = GameMgr.Get<IItemManager>();
+            int water = items.GetGoodsCout(1000) + items.GetGoodsCout(1074);
 
-            TestGame.UI.Open("TownUI", 4, "TownUI");
+            PeopleJobTests.Command("Cool the Engine");
+            TestGame.Do("set CoolingPanel/Slider 5");
             TestGame.Do("wait 0.1");
-            TestGame.Do("click TownUI/Shop");
-            Assert.Contains("ShopWindow/Content_1/1/Amount \"Water\"", Host.Scene.Describe());
-            TestGame.Do("click TownUI/Maintain");
-            TestGame.Do("wait 0.1");
-            TestGame.Do("click FactoryWindow/MaintainWindow/Durable");
-            Assert.Contains("RepairPanel/Cost \"Repair 30 points for 150 gears\"", Host.Scene.Describe());
-            TestGame.Do("click RepairPanel/Confirm");
+            Assert.Equal("Pour 5 water: heat -50, takes 1 h", PeopleJobTests.Text("CoolingPanel/Amount"));
+            TestGame.Do("click CoolingPanel/Confirm");
 
-            Assert.Equal(auto.MaxDurable, auto.Durable);
-            Assert.Equal(gears - 150, GameMgr.Get<IItemManager>().GetGoodsCout(1006));
-            Assert.False(TestGame.UI.FindUI("RepairPanel"));
+            Assert.True(truck.Burden <= 100);
+            Assert.Equal(water - 5, items.GetGoodsCout(1000) + items.GetGoodsCout(1074));
+            Assert.False(TestGame.UI.FindUI("CoolingPanel"));
         }
     }
 }
