@@ -197,11 +197,11 @@ namespace UnityEngine.EventSystems
             var hits = new List<GameObject>();
             foreach (GameObject root in GameObject.roots.ToArray())
             {
-                foreach (Graphic g in root.GetComponentsInChildren<Graphic>())
+                foreach (Behaviour b in root.GetComponentsInChildren<Behaviour>())
                 {
-                    if (g.raycastTarget && g.isActiveAndEnabled && Contains(g.rectTransform, eventData.position))
+                    if (IsTarget(b) && b.transform is RectTransform rt && Contains(rt, eventData.position))
                     {
-                        hits.Add(g.gameObject);
+                        hits.Add(b.gameObject);
                     }
                 }
             }
@@ -210,6 +210,19 @@ namespace UnityEngine.EventSystems
             {
                 raycastResults.Add(new RaycastResult { gameObject = hits[i], index = i });
             }
+        }
+
+        /// <summary>
+        /// A Graphic that takes raycasts; or a control of a placeholder prefab without one: its image (Unity's default
+        /// controls have one) is prefab content the stand-in does not grow.
+        /// </summary>
+        private static bool IsTarget(Behaviour b)
+        {
+            if (!b.isActiveAndEnabled)
+            {
+                return false;
+            }
+            return b is Graphic g ? g.raycastTarget : b is Selectable && b.gameObject.grows && b.GetComponents<Graphic>().Length == 0;
         }
 
         private static bool Contains(RectTransform rt, Vector2 screenPoint)

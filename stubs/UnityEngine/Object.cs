@@ -154,6 +154,7 @@ namespace UnityEngine
             map[source.transform] = clone.transform;
             Transform t = source.transform, ct = clone.transform;
             ct.localPosition = t.localPosition;
+            ct.placeholderSlot = t.placeholderSlot;
             ct.localRotation = t.localRotation;
             ct.localScale = t.localScale;
             if (t is RectTransform rt && ct is RectTransform crt)

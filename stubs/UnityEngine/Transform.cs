@@ -209,10 +209,20 @@ namespace UnityEngine
             return current;
         }
 
+        /// <summary>
+        /// The place a prefab's layout gives a grown element, which the stand-in does not know: each element grown
+        /// gets a spot of its own below the screen (one a slot, 100 units apart, its children placed from it), so that
+        /// no two elements lie on each other and a raycast at one finds it, as it would in the prefab.
+        /// </summary>
+        internal int placeholderSlot;
+        private static int _placeholderSlots;
+
         private Transform Grow(string childName)
         {
             var child = new GameObject(childName, true, true);
             child.transform.SetParent(this, false);
+            child.transform.placeholderSlot = ++_placeholderSlots;
+            child.transform.localPosition = new Vector3(0f, -100f * (child.transform.placeholderSlot - placeholderSlot));
             return child.transform;
         }
 

@@ -197,6 +197,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterThirtyDaysSpringTurnsToSummerWhoseHeatAddsToTheTemperature()
+        {
+            NewGame();
+            Timer.StepMinute(30 * 24 * 60, GameTimerFuncTag.NoDriveNoBattle);
+            TestGame.Do("wait 0.1");
+            Assert.Contains("Main_UI/_seasonText \"Season: Summer\"", Host.Scene.Describe());
+            TestGame.Do("click Main_UI/TempEffect");
+            Assert.Contains("\"Season: +2\\nWeather: ", Host.Scene.Describe());
+        }
+
+        [Fact]
         public void KeysOpenTheirWindowsAndSpaceStopsAndRestartsTheTruck()
         {
             NewGame();
@@ -205,7 +216,8 @@ namespace Game.Tests
             TestGame.Do("key T");
             Assert.False(TestGame.UI.FindUI("TeamWindow"));
 
-            TestGame.Do("click Main_UI/Map");
+            TestGame.Do("key M"); // only if nothing lies over the map button
+            Assert.True(TestGame.UI.FindUI("NewMapUI"));
             PlanTo(-100, 250);
             TestGame.Do("click NewMapUI/GoButton");
             TestGame.Do("wait 1");
