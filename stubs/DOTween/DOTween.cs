@@ -126,6 +126,12 @@ namespace DG.Tweening
 
         internal sealed class Updater : MonoBehaviour
         {
+            /// <summary>Tweens die with the DOTween object (as at quitting or a cleared scene).</summary>
+            private void OnDestroy()
+            {
+                Active.Clear();
+            }
+
             private void Update()
             {
                 foreach (Tween tween in Active.ToArray())

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using App.Common;
 using IxraTor.Core;
 using IxraTor.Utilities;
@@ -39,5 +41,16 @@ namespace Game.Tests
         public static UIManager UI => MonoSingleton<UIManager>.Instance;
 
         public static Data Data => MonoSingleton<Data>.Instance;
+    }
+
+    /// <summary>
+    /// Runs the test classes in the order of their names, so a run repeats (the game keeps some state across games).
+    /// </summary>
+    public class ByName : Xunit.ITestCollectionOrderer
+    {
+        public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+        }
     }
 }

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Game.Tests.ByName", "Game.Tests")]
 
 namespace Game.Tests
 {
