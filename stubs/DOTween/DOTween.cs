@@ -114,8 +114,6 @@ namespace DG.Tweening
         {
             if (!_updater)
             {
-                // the updater went with the last game's scene, and so did that game's tweens
-                Active.Clear();
                 var go = new GameObject("[DOTween]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 _updater = go.AddComponent<Updater>();
@@ -128,6 +126,12 @@ namespace DG.Tweening
 
         internal sealed class Updater : MonoBehaviour
         {
+            /// <summary>Tweens die with the DOTween object (as at quitting or a cleared scene).</summary>
+            private void OnDestroy()
+            {
+                Active.Clear();
+            }
+
             private void Update()
             {
                 foreach (Tween tween in Active.ToArray())
