@@ -13,6 +13,7 @@ public class Titlemodule : Submodule {
         MonoSingleton<ArchivementMono>.Instance.Init();
         //开启UI
         OpenUI("Start_UI", "");
+        OpenUI("Luncher", "");
     }
     #endregion
     #endregion

@@ -16,6 +16,21 @@ namespace Game.Tests
             Assert.True(TestGame.UI.FindUI("SetResolutionWindow"));
         }
 
+        [Fact]
+        public void BehindTheTitleScreenTheGroundScrollsAndWrapsAround()
+        {
+            TestGame.Boot();
+            Assert.True(TestGame.UI.FindUI("Luncher"));
+            TestGame.Do("wait 0.1");
+            UnityEngine.Transform ground = UnityEngine.GameObject.Find("ground0(Clone)").transform;
+            float x = ground.position.x;
+
+            TestGame.Do("wait 1");
+            Assert.InRange(ground.position.x, x - 4.1f, x - 3.9f);
+            TestGame.Do("wait 4");
+            Assert.True(ground.position.x > 10);
+        }
+
         private static void ToCharacterCreation()
         {
             TestGame.Boot();

@@ -55,6 +55,32 @@ public class Luncher : UIBase
 
     Animator ani;
 
+    void Awake()
+    {
+        // 预制体上拖好的引用：主角、太阳，三种云、十二种近景、两种中景（石头）、两段沙地、两段天空、两段山
+        if (clouds.Length == 0)
+        {
+            playerprefab = Resources.Load<GameObject>("Prefabs/Luncher/Player");
+            sunprefeb = Resources.Load<GameObject>("Prefabs/Luncher/Sun");
+            clouds = Prefabs("cloud", 3);
+            nearitem = Prefabs("item", 12);
+            mediumitem = Prefabs("stone", 2);
+            sandgrounds = Prefabs("ground", 2);
+            skyprefabs = Prefabs("sky", 2);
+            mountainprefabs = Prefabs("mountain", 2);
+        }
+    }
+
+    GameObject[] Prefabs(string name, int count)
+    {
+        GameObject[] prefabs = new GameObject[count];
+        for (int i = 0; i < count; i++)
+        {
+            prefabs[i] = Resources.Load<GameObject>("Prefabs/Luncher/" + name + i);
+        }
+        return prefabs;
+    }
+
     private void Start()
     {
         lastitem = 0;
