@@ -100,11 +100,27 @@ namespace Host
                 case "set":
                 {
                     int space = args.LastIndexOf(' ');
-                    Find(args.Substring(0, space)).GetComponent<Slider>().value = float.Parse(args.Substring(space + 1), CultureInfo.InvariantCulture);
+                    GameObject target = Find(args.Substring(0, space));
+                    float value = float.Parse(args.Substring(space + 1), CultureInfo.InvariantCulture);
+                    Dropdown dropdown = target.GetComponents<Dropdown>().FirstOrDefault();
+                    if (dropdown != null)
+                    {
+                        dropdown.value = (int)value;
+                    }
+                    else
+                    {
+                        target.GetComponent<Slider>().value = value;
+                    }
                     break;
                 }
                 case "key":
                     Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args, true));
+                    break;
+                case "wheel":
+                    Input.Scroll(float.Parse(args, CultureInfo.InvariantCulture));
+                    break;
+                case "open":
+                    IxraTor.Utilities.MonoSingleton<IxraTor.Core.UIManager>.Instance.Open(args);
                     break;
                 case "mouse":
                 {
@@ -155,7 +171,7 @@ namespace Host
             {
                 foreach (Transform t in root.GetComponentsInChildren<Transform>())
                 {
-                    if (t.name == parts[0])
+                    if (t.name == parts[0] || Step(t) == parts[0])
                     {
                         Transform found = Child(t, parts, 1);
                         if (found != null && found.gameObject.activeInHierarchy)
@@ -186,7 +202,18 @@ namespace Host
 
         private static string Path(Transform t)
         {
-            return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+            return t.parent == null ? t.name : Path(t.parent) + "/" + Step(t);
+        }
+
+        /// <summary>A path step: the name, and "[n]" as Child counts it where the name stands more than once under the parent.</summary>
+        private static string Step(Transform t)
+        {
+            if (t.parent == null)
+            {
+                return t.name;
+            }
+            var same = t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList();
+            return same.Count > 1 ? t.name + "[" + same.IndexOf(t) + "]" : t.name;
         }
 
         /// <summary>The open windows: every active object under the UI root that shows a text or a control.</summary>
@@ -242,6 +269,10 @@ namespace Host
                         parts.Append(" [slider ").Append(slider.value.ToString(CultureInfo.InvariantCulture)).Append(" of ")
                             .Append(slider.minValue.ToString(CultureInfo.InvariantCulture)).Append("..")
                             .Append(slider.maxValue.ToString(CultureInfo.InvariantCulture)).Append(']');
+                        break;
+                    case Dropdown dropdown:
+                        parts.Append(" [dropdown ").Append(dropdown.value).Append(" of ")
+                            .Append(string.Join(" | ", dropdown.options.Select((o, i) => i + " " + o.text))).Append(']');
                         break;
                     case InputField field:
                         parts.Append(" [input \"").Append(field.text).Append("\"]");

@@ -13,6 +13,7 @@ public class Titlemodule : Submodule {
         MonoSingleton<ArchivementMono>.Instance.Init();
         //开启UI
         OpenUI("Start_UI", "");
+        Singleton<ResourceManager>.Instance.Instantiate("UI/VersionUI", MonoSingleton<UIManager>.Instance.GetUI("Start_UI").transform).AddComponent<VersionUI>();
         OpenUI("Luncher", "");
     }
     #endregion

@@ -109,7 +109,7 @@ namespace Game.Tests
             People.NowPeople.Add(guard);
             cities.ChangePeople(5, outpost.CityJobs["Defences_1"].First(j => j.jobName == "Defence"), guard);
 
-            GameMgr.Get<IEventManager>().ForceEvent(9801);
+            TestGame.DebugEvent(9801);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
             ConfirmUntil("Outpost is under attack!");
             CurrentBattle battle = GameMgr.Get<IBattleManager>().GetCurrentBattle();

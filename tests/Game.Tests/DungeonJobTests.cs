@@ -78,7 +78,7 @@ namespace Game.Tests
 
         private static bool Offered(string button)
         {
-            return Host.Scene.Describe().Contains("DialogWindowUI/ButtonList/Item(Clone)/Text \"" + button + "\"");
+            return Host.Scene.Describe().Split('\n').Any(l => l.StartsWith("DialogWindowUI/ButtonList/") && l.TrimEnd().EndsWith("/Text \"" + button + "\""));
         }
 
         /// <summary>

@@ -164,7 +164,7 @@ namespace Game.Tests
         {
             TestGame.NewGame();
 
-            TestGame.UI.Open("EventDebugToolUI");
+            TestGame.Do("open EventDebugToolUI");
             TestGame.Do("click EventDebugToolUI/ItemContent/Item(Clone)");
             TestGame.Do("click EventDebugToolUI/DebugButton");
 

@@ -67,6 +67,7 @@ namespace Game.Tests
             Choose("DialogVerWindowUI", "Save and quit");
             Choose("DialogWindowUI", "OK");
             Assert.True(TestGame.UI.FindUI("Start_UI"));
+            Assert.Contains("Start_UI/VersionUI(Clone) \" v.1.0.0\"", Host.Scene.Describe());
             TestGame.Do("click Start_UI/StartPannel/Load");
             Assert.Contains("SaveDataItem(Clone)/SaveData/Time \"Day 1, 0:00\"", Host.Scene.Describe());
             TestGame.Do("click SavedataPanelUI/ItemContent/SaveDataItem(Clone)/LoadBtn");

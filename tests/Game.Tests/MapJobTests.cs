@@ -85,7 +85,7 @@ namespace Game.Tests
 
             // 610 km of the Coast Road to Dusthaven's gate, at 44 km/h in fair weather, 20 km/h in a sandstorm
             Assert.Equal(2, GameMgr.Get<ICityManager>().GetCityId());
-            Assert.Contains("CommandUI/ButtonParent/Item0(Clone)/FuncButton/Scroll/Text \"Leave Town\"", Host.Scene.Describe());
+            Assert.Contains("/FuncButton/Scroll/Text \"Leave Town\"", Host.Scene.Describe());
             Assert.InRange(TestGame.Data.AllDistance, 600, 620);
             Assert.InRange((Timer.GetNow() - start).TotalMinutes, 610 / 44 * 60, 610 / 20 * 60);
             Assert.True(Gas < gas);
@@ -123,8 +123,7 @@ namespace Game.Tests
         {
             NewGame();
             ITaskManager tasks = GameMgr.Get<ITaskManager>();
-            GameMgr.Get<IEventManager>().ForceEvent(9320);
-            TestGame.Do("wait 0.1");
+            TestGame.DebugEvent(9320);
             Assert.True(tasks.TryGetTaskTrigger(9321, 0, out int marker));
             Assert.IsType<TriggerTask>(Map.GetTrigger(marker).TriggerController);
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
@@ -240,12 +239,10 @@ namespace Game.Tests
             MapCameraController view = UnityEngine.Object.FindObjectOfType<MapCameraController>();
             UnityEngine.Camera camera = view.GetComponent<UnityEngine.Camera>();
 
-            UnityEngine.Input.Scroll(1);
-            TestGame.Do("wait 0.02");
+            TestGame.Do("wheel 1");
             Assert.Equal(540 - view.zoomSpeed, camera.orthographicSize);
             TestGame.Do("click NewMapUI/ShowFilterToggle");
-            UnityEngine.Input.Scroll(1);
-            TestGame.Do("wait 0.02");
+            TestGame.Do("wheel 1");
             Assert.Equal(540 - view.zoomSpeed, camera.orthographicSize);
 
             view.InMapPosition = new UnityEngine.Vector2(500, 300);

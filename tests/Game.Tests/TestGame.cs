@@ -38,6 +38,17 @@ namespace Game.Tests
             Host.Scene.Command(command);
         }
 
+        /// <summary>Runs an event of the debug list as a tester does: opens the debug tool, chooses the event's tag, its row as printed, and DebugButton.</summary>
+        public static void DebugEvent(int id)
+        {
+            Do("open EventDebugToolUI");
+            string tag = Data.TableAgent.GetString("DebugEventList", id.ToString(), "Tag");
+            Do("set EventDebugToolUI/TagSelection " + Host.Scene.Find("EventDebugToolUI/TagSelection").GetComponent<UnityEngine.UI.Dropdown>().options.FindIndex(o => o.text == tag));
+            string row = Host.Scene.Describe().Split('\n').First(l => l.Contains("/Name \"" + id + " "));
+            Do("click " + row.Substring(0, row.IndexOf("/Name \"", StringComparison.Ordinal)));
+            Do("click EventDebugToolUI/DebugButton");
+        }
+
         public static UIManager UI => MonoSingleton<UIManager>.Instance;
 
         public static Data Data => MonoSingleton<Data>.Instance;
