@@ -571,13 +571,6 @@ public class Travel : LogicModuleBase, ITravel
                 int oilConsumption = MonoSingleton<Data>.Instance.Get<AutoData>("Default")._autoMain.engine.OilConsumptio + MonoSingleton<Data>.Instance.Get<AutoData>("Default")._autoMain._buffEffect.OilEffect;
                 oilConsumption = Mathf.Max(1, oilConsumption);
                 GameMgr.Get<IItemManager>().GetGoods(1002).GoodsCout -=oilConsumption;//汽车耗油
-                if (GameMgr.Get<IItemManager>().GetGoods(1002).GoodsCout <= 0)//油耗尽则停车
-                {
-                    GameMgr.Get<IItemManager>().GetGoods(1002).GoodsCout = 0;
-                    GameMgr.Get<IMapSystem>().StopDriveAndTime();
-                    MonoSingleton<UIManager>.Instance.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", Singleton<Localization>.Instance.GetText("MapSystem_NoFuelHint"), null, "Confirm_ZhiDaoLe", delegate { }));
-                    return false;
-                }
                 MonoSingleton<Data>.Instance.Get<AutoData>("Default")._autoMain.Burden += Logic.SurfaceParameter.AutoBurden + Logic.SurfaceParameter.NotDriveRecoveryAuto + weatherTemp + seasonTemp + mapTemp;
             
                 if (MonoSingleton<Data>.Instance.Get<AutoData>("Default")._autoMain.Burden >= 200)

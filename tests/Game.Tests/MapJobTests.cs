@@ -93,29 +93,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithoutARouteOrFuelTheTruckStaysAndSaysWhy()
+        public void WithoutARouteTheTruckStaysAndSaysWhy()
         {
             NewGame();
             TestGame.Do("click Main_UI/Map");
             TestGame.Do("click NewMapUI/GoButton");
             Assert.Contains("DialogWindowUI/Message \"There is no route there.\"", Host.Scene.Describe());
-            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
-
-            GameMgr.Get<IItemManager>().GetGoods(1002).GoodsCout = 5;
-            TestGame.Do("click Main_UI/Map");
-            PlanTo(-100, 250);
-            TestGame.Do("click NewMapUI/GoButton");
-            TestGame.Do("wait 3");
-            Assert.Contains("DialogWindowUI/Message \"The tank is empty. Buy fuel before you drive on.\"", Host.Scene.Describe());
-            Assert.Equal(0, Gas);
-            Assert.True(Timer.IsStop);
-            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
-
-            UnityEngine.Vector2 stopped = Map.MainRunner.Position;
-            Command("Drive");
-            TestGame.Do("wait 1");
-            Assert.Contains("The tank is empty", Host.Scene.Describe());
-            Assert.Equal(stopped, Map.MainRunner.Position);
         }
 
         [Fact]

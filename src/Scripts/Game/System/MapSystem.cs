@@ -251,12 +251,7 @@ public class MapSystem : LogicModuleBase, IMapSystem
 
     public void BeginDriveAndTime()
     {
-        if (GameMgr.Get<IItemManager>().GetGoodsCout(HardCode._Object_id_Gas) <= 0)
-        {
-            UIManager.Instance.Open("DialogWindowUI", 0, "",
-                new DialogWindowUI.DialogWindowUIArg("Common_Inform", Singleton<Localization>.Instance.GetText("MapSystem_NoFuelHint"), null, "Confirm_ZhiDaoLe", () => { }));
-        }
-        else if (ContainsPathDrive())
+        if (ContainsPathDrive())
         {
             if (GameMgr.Get<IStateSceneManager>().GetCommandState() == "CityState")
             {
