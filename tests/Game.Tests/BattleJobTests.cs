@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine.UI;
 using Xunit;
@@ -94,6 +95,50 @@ namespace Game.Tests
 
             Assert.False(TestGame.UI.FindUI("BattleWindow"));
             Assert.Equal(fuel - 20 * 5, Items.GetGoodsCout(Fuel));
+        }
+
+        [Fact]
+        public void ABountyBoughtInASteppeTavernIsFoughtAtItsHideoutAndASurrenderCostsGoods()
+        {
+            // a new game on the steppe, arrived in Kestrel, whose factions think well of the team
+            TestGame.NewGame(11);
+            TestGame.Do("click ChoosePeopleWindow/Confirm");
+            IMapSystem map = GameMgr.Get<IMapSystem>();
+            map.MainRunner.Position = map.GetCityPos(101);
+            map.UpdateMainRunner();
+            TestGame.Do("wait 0.1");
+            while (TestGame.UI.FindUI("DialogWindowUI"))
+            {
+                Press("DialogWindowUI/ButtonList");
+            }
+            for (int fraction = 0; fraction < 6; fraction++)
+            {
+                GameMgr.Get<IFractionManager>().ChangeFractionFriendly(fraction.ToString(), 50, false);
+            }
+            // the dice bring a bounty hunter to the tavern
+            UnityEngine.Random.InitState(1);
+            Press("CommandUI/ButtonParent", "Tavern");
+            string row = Host.Scene.Describe().Split('\n').First(l => l.EndsWith("/Button/Text \"Buying bounties\""));
+            TestGame.Do("click " + row.Substring(0, row.LastIndexOf("/Text", StringComparison.Ordinal)));
+            Press("DialogWindowUI", "OK");
+            ConfirmUntil("You learned where the bounty target is hiding.");
+            TestGame.Do("click PubWindow/Close");
+            TestGame.Do("wait 1");
+
+            Assert.True(GameMgr.Get<ITaskManager>().TryGetTaskTrigger(9177, 11, out int hideout));
+            map.MainRunner.Position = map.GetCurrentMap().GetTrigger(hideout).Collide.Position;
+            map.UpdateMainRunner();
+            TestGame.Do("wait 0.5");
+            Assert.Contains("NewEventUI/Title \"The Bounty\"", Host.Scene.Describe());
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            TestGame.Do("click UnderAttackUI/FastBattle");
+            TestGame.Do("click BattleWindow/BattleBtnSurrender");
+            int goods = GameMgr.Get<IItemManager>().GetAllGoodsInCar().Sum(g => g.GoodsCout);
+            ConfirmUntil("You surrender and hand over your goods.");
+
+            Assert.Contains("NewEventUI/Title \"The Bounty Gets Away\"", Host.Scene.Describe());
+            Assert.True(GameMgr.Get<IItemManager>().GetAllGoodsInCar().Sum(g => g.GoodsCout) < goods);
+            Assert.False(GameMgr.Get<ITaskManager>().ExistTask(9177));
         }
 
         [Fact]

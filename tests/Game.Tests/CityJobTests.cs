@@ -181,6 +181,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTavernsRoundOfDrinksAndLabourMarketRunTheirEvents()
+        {
+            NewGame();
+            PeopleData people = GameMgr.Get<IPeopleManager>().Getpeople();
+            Items.GetGoods(Gear).GoodsCout = 1000;
+            people.NowPeople[0].Mood = 50;
+
+            Command("Tavern");
+            TestGame.Do("click PubWindow/DrinkInBar");
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            CloseDialogs();
+            Assert.Equal(900, Items.GetGoodsCout(Gear));
+            Assert.True(people.NowPeople[0].Mood < 50);
+
+            int team = people.NowPeople.Count;
+            TestGame.Do("click PubWindow/PeopleShop");
+            Assert.Contains("NewEventUI/Title \"The Labour Market\"", Host.Scene.Describe());
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            CloseDialogs();
+            Assert.Equal(750, Items.GetGoodsCout(Gear));
+            Assert.Equal(team + 1, people.NowPeople.Count);
+        }
+
+        [Fact]
         public void TheBankRefusesADepositAboveTheMoneyAndPaysDailyInterest()
         {
             NewGame();
