@@ -114,7 +114,9 @@ namespace Host
                     break;
                 }
                 case "key":
+                    // a key is pressed in one frame and released in the next, before the player's next step
                     Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), args, true));
+                    PlayerLoop.RunFrame();
                     break;
                 case "wheel":
                     Input.Scroll(float.Parse(args, CultureInfo.InvariantCulture));

@@ -47,7 +47,6 @@ namespace Game.Tests
         {
             MouseAt(new UnityEngine.Vector2(x, y));
             TestGame.Do("key Mouse1");
-            TestGame.Do("wait 0.1");
         }
 
         /// <summary>Clicks the command bar's button that shows this name (its rows share one name: the n-th is picked).</summary>
@@ -66,6 +65,25 @@ namespace Game.Tests
                 }
             }
             Assert.Fail(name + " is not offered");
+        }
+
+        [Fact]
+        public void TheFirstTripOfACoastGameArrivesInIronportOnceAndKeepsItsRoute()
+        {
+            TestGame.NewGame();
+            TestGame.Do("click Main_UI/Map");
+            PlanTo(-100, 250);
+            TestGame.Do("click NewMapUI/GoButton");
+            TestGame.Do("wait 1");
+
+            var messages = new System.Collections.Generic.List<string>();
+            while (TestGame.UI.FindUI("DialogWindowUI"))
+            {
+                messages.Add(Host.Scene.Find("DialogWindowUI/Message").GetComponent<UnityEngine.UI.Text>().text);
+                TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            }
+            Assert.Single(messages, m => m.StartsWith("You arrive at Ironport."));
+            Assert.DoesNotContain("There is no route there.", messages);
         }
 
         [Fact]
