@@ -123,13 +123,17 @@ namespace Game.Tests
         #region Mod
 
         [Fact]
-        public void AModIsListedUploadedAndStartsAGameOnItsMapWithItsScript()
+        public void AModIsListedUploadedAndStartsAGameOnItsMapWhoseTemplateRunsItsScript()
         {
+            // the mod's map is the coast, whose event area at Ironport runs the mod's template; the template runs its script
             Directory.CreateDirectory("ModsUpload/Coast/Map");
             Directory.CreateDirectory("ModsUpload/Coast/Script");
-            File.Copy("Resources/Text/MapJson/Map0.json", "ModsUpload/Coast/Map/Map900.json", true);
+            Directory.CreateDirectory("ModsUpload/Coast/Events");
+            File.WriteAllText("ModsUpload/Coast/Map/Map900.json", File.ReadAllText("Resources/Text/MapJson/Map0.json").Replace("\"EnterEvent\": 6003", "\"EnterEvent\": 900001"));
             File.WriteAllText("ModsUpload/Coast/Map/StartMap.txt", "900");
             File.WriteAllText("ModsUpload/Coast/Script/Hello.lua", "XluaManager:Log('hello ' .. args)");
+            File.WriteAllText("ModsUpload/Coast/Events/EventTemplates.json",
+                "[{ \"TemplateId\": 900001, \"Name\": \"Hello\", \"Actions\": [{ \"Func\": \"LuaEvent\", \"Params\": [\"Coast/Script/Hello.lua\", \"from Ironport\"] }] }]");
             try
             {
                 TestGame.Boot();
@@ -141,7 +145,7 @@ namespace Game.Tests
                 TestGame.Do("type ModUI/DescriptionInputField The coast again");
                 TestGame.Do("click ModUI/UploadBtn");
                 TestGame.Do("wait 0.1");
-                string item = File.ReadAllText("ModsUpload/Coast/id.txt");
+                Assert.True(File.Exists("ModsUpload/Coast/id.txt"));
 
                 TestGame.Do("click ModUI/Gruop/Item0(Clone)");
                 Assert.Contains("ModUI/Description \"Coast\\n\\nThe coast again\"", Host.Scene.Describe());
@@ -149,16 +153,45 @@ namespace Game.Tests
                 TestGame.Do("wait 0.3");
                 Assert.Equal(900, TestGame.Data.CurrentMap);
                 Assert.StartsWith(Application.persistentDataPath, TestGame.Data.ModMapPath);
-                Assert.True(Func("LuaEvent", item + "/Script/Hello.lua", "from the workshop"));
-                TestGame.Do("click Main_UI/Log");
-                Choose("DialogBigWindowUI", "Mod log");
+                ArriveInIronport();
+                Assert.Contains("hello from Ironport", ModLog());
 
-                Assert.Contains("hello from the workshop", Host.Scene.Find("DialogBigWindowUI/Message").GetComponent<Text>().text);
+                // turned off in the mod window, the mod's template is not read and its script does not run
+                TestGame.Data.BackToMainmenu();
+                TestGame.Do("click Start_UI/StartPannel/Start");
+                TestGame.Do("click ScreenUI/ExtraMapBtn");
+                TestGame.Do("click ModUI/Gruop/Item0");
+                TestGame.Do("click ModUI/EnableBtn");
+                TestGame.Do("click ModUI/Gruop/Item0(Clone)");
+                TestGame.Do("click ModUI/EnableBtn");
+                TestGame.Do("click ModUI/StartExtraMapBtn");
+                TestGame.Do("wait 0.3");
+                Assert.Equal(900, TestGame.Data.CurrentMap);
+                ArriveInIronport();
+                Assert.DoesNotContain("hello", GameMgr.Get<IXluaManager>().GetLog());
             }
             finally
             {
                 Directory.Delete("ModsUpload", true);
             }
+        }
+
+        /// <summary>The driver chosen, the caravan arrives in Ironport, where the coast's event area lies.</summary>
+        private static void ArriveInIronport()
+        {
+            TestGame.Do("click ChoosePeopleWindow/Confirm");
+            IMapSystem map = GameMgr.Get<IMapSystem>();
+            map.MainRunner.Position = map.GetCityPos(1);
+            map.UpdateMainRunner();
+            TestGame.Do("wait 0.1");
+        }
+
+        /// <summary>The mod log as the main window's Log button shows it.</summary>
+        private static string ModLog()
+        {
+            TestGame.Do("click Main_UI/Log");
+            Choose("DialogBigWindowUI", "Mod log");
+            return Host.Scene.Find("DialogBigWindowUI/Message").GetComponent<Text>().text;
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -6,7 +7,7 @@ using UnityEngine;
 namespace EventLogicSystem
 {
     /// <summary>
-    /// 事件模板库：从Resources/Events/EventTemplates读取所有事件模板（JSON数组）
+    /// 事件模板库：从Resources/Events/EventTemplates读取所有事件模板（JSON数组），再读取各启用的Mod文件夹中的Events/EventTemplates.json
     /// </summary>
     public class EventCreator
     {
@@ -26,6 +27,14 @@ namespace EventLogicSystem
             else
             {
                 _templates = JsonConvert.DeserializeObject<List<ConditionEventTemplate>>(asset.text) ?? new List<ConditionEventTemplate>();
+            }
+            foreach (string dir in XluaManager.GetModFolders())
+            {
+                string file = Path.Combine(dir, TemplatePath + ".json");
+                if (File.Exists(file))
+                {
+                    _templates.AddRange(JsonConvert.DeserializeObject<List<ConditionEventTemplate>>(File.ReadAllText(file)) ?? new List<ConditionEventTemplate>());
+                }
             }
             foreach (ConditionEventTemplate template in _templates)
             {

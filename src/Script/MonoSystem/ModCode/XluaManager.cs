@@ -95,9 +95,9 @@ public class XluaManager : LogicModuleBase, IXluaManager
     }
 
     /// <summary>
-    /// 启用的Mod文件夹：本地Mod与已订阅的创意工坊物品，除去玩家关掉的
+    /// 启用的Mod文件夹：本地Mod与已订阅的创意工坊物品，除去玩家关掉的（事件模板也从这里读取）
     /// </summary>
-    private List<string> GetModFolders()
+    public static List<string> GetModFolders()
     {
         var folders = new List<string>();
         if (Directory.Exists(LocalModFolder))
