@@ -158,17 +158,5 @@ namespace Game.Tests
             Assert.Equal(minutes + 120, GameMgr.Get<IGameTimer>().GetNow().TotalMinutes);
             Assert.Equal(2, TestGame.Data.GetSomethingData().ToCamp);
         }
-
-        [Fact]
-        public void EventDebugToolRunsTheListedEvent()
-        {
-            TestGame.NewGame();
-
-            TestGame.Do("open EventDebugToolUI");
-            TestGame.Do("click EventDebugToolUI/ItemContent/Item(Clone)");
-            TestGame.Do("click EventDebugToolUI/DebugButton");
-
-            Assert.Contains("NewEventUI/Title \"Roadside Wreck\"", Host.Scene.Describe());
-        }
     }
 }

@@ -43,14 +43,14 @@ namespace Game.Tests
         }
 
         /// <summary>Right-clicks a map point on the open map: the route goes there.</summary>
-        private static void PlanTo(float x, float y)
+        internal static void PlanTo(float x, float y)
         {
             MouseAt(new UnityEngine.Vector2(x, y));
             TestGame.Do("key Mouse1");
         }
 
         /// <summary>Clicks the command bar's button that shows this name (its rows share one name: the n-th is picked).</summary>
-        private static void Command(string name)
+        internal static void Command(string name)
         {
             foreach (string list in new[] { "CommandUI/ButtonParent", "CommandUI/ButtonParent2" })
             {

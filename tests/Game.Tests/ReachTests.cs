@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Xunit;
 
@@ -11,22 +10,12 @@ namespace Game.Tests
     {
         private static IItemManager Items => GameMgr.Get<IItemManager>();
 
-        /// <summary>Opens the map, right-clicks a map point (as the map camera shows it) and sets off.</summary>
+        /// <summary>Opens the map, plans a route to that map point and sets off.</summary>
         private static void DriveTo(float x, float y)
         {
             TestGame.Do("click Main_UI/Map");
-            UnityEngine.Vector3 screen = UnityEngine.Object.FindObjectOfType<MapCameraController>().ToScreenPoint(new UnityEngine.Vector2(x, y));
-            TestGame.Do($"mouse {screen.x} {screen.y}");
-            TestGame.Do("key Mouse1");
-            TestGame.Do("wait 0.1");
+            MapJobTests.PlanTo(x, y);
             TestGame.Do("click NewMapUI/GoButton");
-        }
-
-        /// <summary>Clicks the command bar's button that shows this name.</summary>
-        private static void Command(string name)
-        {
-            string line = Host.Scene.Describe().Split('\n').First(l => l.StartsWith("CommandUI/") && l.EndsWith("/Scroll/Text \"" + name + "\""));
-            TestGame.Do("click " + line.Substring(0, line.IndexOf("/Scroll/Text", StringComparison.Ordinal)));
         }
 
         [Fact]
@@ -39,7 +28,7 @@ namespace Game.Tests
             {
                 TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)"); // the first step arrives in Ironport
             }
-            Command("Leave Town");
+            MapJobTests.Command("Leave Town");
             DriveTo(-820, -280);
             TestGame.Do("wait 14"); // 255 km off the road, at 40 km/h in fair weather
 
@@ -51,7 +40,7 @@ namespace Game.Tests
             TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
             int[] creek = { 1018, 1016 }; // its wood and fruit
             int gathered = creek.Sum(Items.GetGoodsCout);
-            Command("Gather");
+            MapJobTests.Command("Gather");
             Assert.Contains("DialogWindowUI/Message \"You gathered: ", Host.Scene.Describe());
             Assert.True(creek.Sum(Items.GetGoodsCout) > gathered);
         }
