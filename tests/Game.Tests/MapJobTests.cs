@@ -32,7 +32,7 @@ namespace Game.Tests
         }
 
         /// <summary>Moves the mouse over a map point, as the map camera shows it (and clicks there).</summary>
-        private static void MouseAt(UnityEngine.Vector2 point, string click = "")
+        internal static void MouseAt(UnityEngine.Vector2 point, string click = "")
         {
             UnityEngine.Vector3 screen = UnityEngine.Object.FindObjectOfType<MapCameraController>().ToScreenPoint(point);
             TestGame.Do($"mouse {screen.x} {screen.y}");

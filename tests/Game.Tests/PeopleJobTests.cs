@@ -275,22 +275,51 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GatheringAndHuntingInTheWoodsFillTheGoods()
+        public void GatheringInTheWoodsFillsTheGoods()
         {
             StartGame();
             ParkAt(Woods);
             int[] collectable = { 1014, 1016, 1017, 1018, 1022 };
-            int gathered = collectable.Sum(Items.GetGoodsCout), venison = Items.GetGoodsCout(1027);
+            int gathered = collectable.Sum(Items.GetGoodsCout);
 
             Command("Gather");
             Assert.StartsWith("You gathered: ", Text("DialogWindowUI/Message"));
             Assert.True(collectable.Sum(Items.GetGoodsCout) > gathered);
+        }
 
-            for (int i = 0; i < 20 && Items.GetGoodsCout(1027) == venison; i++)
+        [Fact]
+        public void AHuntAtDriftwoodCreekShootsItsRabbitsWhichTheCreekThenNames()
+        {
+            StartGame();
+            Vector2 creek = new Vector2(-820, -280);
+            ParkAt(creek);
+            int rabbits = Items.GetGoodsCout(1028);
+            while (!TestGame.UI.FindUI("HuntUI"))
             {
-                Command("Hunt");
+                Command("Hunt"); // two hours, until the team finds tracks
             }
-            Assert.Equal(venison + 2, Items.GetGoodsCout(1027));
+            string clock = Text("Main_UI/_totaltimeText");
+            int alert = Number("HuntUI/Alert"), distance = Number("HuntUI/Distance");
+            TestGame.Do("click HuntUI/Approach");
+            Assert.NotEqual(clock, Text("Main_UI/_totaltimeText"));
+            Assert.True(Number("HuntUI/Alert") > alert && Number("HuntUI/Distance") < distance);
+
+            for (int i = 0; i < 100 && Items.GetGoodsCout(1028) == rabbits; i++)
+            {
+                if (TestGame.UI.FindUI("DialogWindowUI"))
+                    TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)"); // spotted, vanished or missed: the hunt is over
+                else if (!TestGame.UI.FindUI("HuntUI"))
+                    Command("Hunt");
+                else
+                    TestGame.Do(Number("HuntUI/ShootRate") >= 20 ? "click HuntUI/Shoot" : "click HuntUI/Approach");
+            }
+            Assert.StartsWith("You brought back: Rabbit x", Text("DialogWindowUI/Message"));
+            Assert.False(TestGame.UI.FindUI("HuntUI"));
+
+            TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
+            TestGame.Do("click Main_UI/Map");
+            MapJobTests.MouseAt(creek);
+            Assert.Contains("Hunting: Rabbit\\n", Host.Scene.Describe());
         }
     }
 }

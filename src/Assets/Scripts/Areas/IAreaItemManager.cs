@@ -2,6 +2,13 @@ using System;
 
 public interface IAreaItemManager
 {
+    HuntData HuntData { get; }
+    void StartHunt();
+    bool Approach();
+    float GetCurrentShootRate();
+    bool Shoot();
+    bool HoldBreath();
+    void EndHunt();
     bool TryTrackHunt();
     FishingData FishingData { get; }
     void InitFishingData(Action interruptAtion);
