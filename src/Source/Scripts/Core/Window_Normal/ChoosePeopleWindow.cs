@@ -17,6 +17,11 @@ public class ChoosePeopleWindow : UIBase
     {
         CurrentID = 0;
         CollectObject();
+        //预制体上的模式开关，确认时才读取
+        foreach (string mode in new[] { "DestineModeBtn", "EasyModeBtn", "InfectModeBtn", "PayModeBtn" })
+        {
+            Get<Toggle>(mode);
+        }
         _gos["ChangeModeText"].GetComponent<Text>().text = Singleton<Localization>.Instance.GetText("ChoosePeopleWindow_GotoCustom");
         StartCoroutine(Init());
         base.OnDisplay(args);
