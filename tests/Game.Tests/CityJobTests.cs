@@ -205,6 +205,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InPayModeTheLabourMarketHiresAHandWhoseWagePaydayPays()
+        {
+            // a new game on the steppe with Pay mode chosen in the character window, arrived in Kestrel
+            TestGame.NewGame(11);
+            TestGame.Do("click ChoosePeopleWindow/PayModeBtn");
+            TestGame.Do("click ChoosePeopleWindow/Confirm");
+            ArriveAt(101);
+            CloseDialogs();
+
+            Command("Tavern");
+            TestGame.Do("click PubWindow/PeopleShop");
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            CloseDialogs();
+            int wage = GameMgr.Get<IPeopleManager>().Getpeople().NowPeople[1].Pay, money = PeopleJobTests.Number("Main_UI/MoneyTxt");
+            TestGame.Do("click Main_UI/Hero/BG/Hero (1)/Hero_1");
+            Assert.Equal("Wage: " + wage + " gears a month (normal)", PeopleJobTests.Text("HeroWindow/CurrentPay"));
+
+            TestGame.DebugEvent(9711);
+            Assert.Equal(money - wage, PeopleJobTests.Number("Main_UI/MoneyTxt"));
+        }
+
+        [Fact]
         public void TheBankRefusesADepositAboveTheMoneyAndPaysDailyInterest()
         {
             NewGame();
