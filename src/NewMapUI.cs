@@ -391,6 +391,11 @@ public class NewMapUI : NewMapUIBase
             List<string> goodsName = new List<string>();
             Get<Button>("SearchButton").onClick.RemoveAllListeners();
             Get<Button>("SearchButton").onClick.AddListener(SearchCity);
+            //预制体上搜索栏里SearchMode组的搜索模式开关，查找时才读取
+            foreach (string mode in new[] { "Have", "Lack", "Special" })
+            {
+                Get<Transform>("FilterPanel").Find("SearchMode/" + mode).GetComponent<Toggle>().group = Get<ToggleGroup>("SearchMode");
+            }
             Get<Transform>("SearchResultHint").gameObject.SetActive(true);
             Get<Text>("SearchResultHint").text = Singleton<Localization>.Instance.GetText("NewMapUIScript_Serch");
             foreach (var item in MonoSingleton<Data>.Instance.TableAgent.CollectKey1("Shop"))
