@@ -52,7 +52,7 @@ namespace Game.Tests
             TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
         }
 
-        private static void CloseDialogs()
+        internal static void CloseDialogs()
         {
             while (TestGame.UI.FindUI("DialogWindowUI"))
             {

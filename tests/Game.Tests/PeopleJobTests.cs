@@ -104,6 +104,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnExhaustedDriverHandsTheWheelOnAndADismissedOneStopsTheCaravan()
+        {
+            StartGame();
+            TestGame.Do("click Main_UI/Map");
+            MapJobTests.PlanTo(-100, 250);
+            TestGame.Do("click NewMapUI/GoButton");
+            GameMgr.Get<IEventManager>().ForceEvent(9710);
+            CityJobTests.CloseDialogs();
+            Command("Drive");
+
+            // Auto change is on: the drifter takes the wheel from the worn-out driver
+            Driver.Fatigue = HardCode.Get_People_Fatigue_Max(Driver);
+            TestGame.Do("wait 1");
+            Assert.Equal(1, TestGame.Data.Get<PeopleData>().NowPeople[1].Identity);
+            Assert.False(GameMgr.Get<IGameTimer>().IsStop);
+
+            TestGame.Do("click Main_UI/Hero/BG/Hero (1)/Hero_1");
+            TestGame.Do("click HeroWindow/GetOffTheCarSet");
+            Confirm();
+            TestGame.Do("wait 1");
+            Assert.True(GameMgr.Get<IGameTimer>().IsStop);
+
+            // Drive hands the wheel to the leader, who is too tired, and nobody can take over
+            CityJobTests.CloseDialogs();
+            Command("Drive");
+            TestGame.Do("wait 1");
+            Assert.Equal("Everyone is too tired to drive. The caravan stops.", Text("DialogWindowUI/Message"));
+            Assert.True(GameMgr.Get<IGameTimer>().IsStop);
+        }
+
+        [Fact]
         public void RestingInCampMakesTheCrewHungryAndTheyEatFromTheFoodWindow()
         {
             StartGame();

@@ -14,6 +14,7 @@ public class PeopleEvent : LogicModuleBase, IPeopleEvent
         InitDics();
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(PeopleUpdate, GameDateTime.ByHours(1), GameTimerFuncTag.Default);
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(PeopleDrive, GameDateTime.ByHours(1), GameTimerFuncTag.Drive);
+        GameMgr.Get<IGameTimer>().RegisterTimeRepeat(time => { DriverUpdate(); return true; }, GameDateTime.ByHours(1), GameTimerFuncTag.Drive);
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(CalPeopleDeath, GameDateTime.ByHours(1));
         GameMgr.Get<IGameTimer>().RegisterTimeRepeat(PeoplePay, GameDateTime.ByHours(24));
     }
