@@ -104,18 +104,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnExhaustedDriverHandsTheWheelOnAndADismissedOneStopsTheCaravan()
+        public void ADrunkDriverHandsTheWheelOnAndADismissedOneStopsTheCaravan()
         {
+            // arrived in Ironport on the way to Dusthaven; in the tavern the driver drinks to meet a mate, who is hired
             StartGame();
             TestGame.Do("click Main_UI/Map");
             MapJobTests.PlanTo(-100, 250);
             TestGame.Do("click NewMapUI/GoButton");
-            GameMgr.Get<IEventManager>().ForceEvent(9710);
             CityJobTests.CloseDialogs();
-            Command("Drive");
+            Items.GetGoods(1006).GoodsCout = 1000;
+            Command("Tavern");
+            TestGame.Do("click PubWindow/Content/BarPeopleItem(Clone)/Button");
+            Confirm();
+            TestGame.Do("click DialogPeople2WindowUI/ButtonList/Item(Clone)[0]");
+            CityJobTests.CloseDialogs();
+            TestGame.Do("click EmployeeWindow1/RecruitBtn");
+            TestGame.Do("click PubWindow/Close");
+            Assert.True(Driver.PeopleDrunk > 0);
 
-            // Auto change is on: the drifter takes the wheel from the worn-out driver
-            Driver.Fatigue = HardCode.Get_People_Fatigue_Max(Driver);
+            // Auto change is on: the sober mate takes the wheel from the drunk driver
+            Command("Drive");
             TestGame.Do("wait 1");
             Assert.Equal(1, TestGame.Data.Get<PeopleData>().NowPeople[1].Identity);
             Assert.False(GameMgr.Get<IGameTimer>().IsStop);
@@ -126,11 +134,13 @@ namespace Game.Tests
             TestGame.Do("wait 1");
             Assert.True(GameMgr.Get<IGameTimer>().IsStop);
 
-            // Drive hands the wheel to the leader, who is too tired, and nobody can take over
+            // Drive puts the drunk driver at the wheel, who is taken off it with nobody to take over
             CityJobTests.CloseDialogs();
             Command("Drive");
             TestGame.Do("wait 1");
-            Assert.Equal("Everyone is too tired to drive. The caravan stops.", Text("DialogWindowUI/Message"));
+            Assert.Equal("The driver is drunk. The caravan stops.", Text("DialogWindowUI/Message"));
+            CityJobTests.CloseDialogs();
+            TestGame.Do("wait 1");
             Assert.True(GameMgr.Get<IGameTimer>().IsStop);
         }
 
