@@ -83,6 +83,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStrongAmbushIsWonByFightingSeveralRounds()
+        {
+            TestGame.NewGame();
+            TestGame.DebugEvent(9800);
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            TestGame.Do("click UnderAttackUI/FastBattle");
+            CurrentBattle battle = GameMgr.Get<IBattleManager>().GetCurrentBattle();
+            TestGame.Do("click BattleWindow/BattleBtnFight");
+            Press("DialogWindowUI", "OK");
+
+            int rounds = 0;
+            while (!battle.BattleWin && rounds++ < 10)
+            {
+                TestGame.Do("click BattleWindow/BattleBtnFight");
+                TestGame.Do("wait 0.5");
+            }
+
+            Assert.True(battle.BattleWin);
+            Assert.True(rounds >= 3, rounds + " rounds");
+        }
+
+        [Fact]
         public void FallingBackBehindBurningFuelAlwaysEscapesAtItsPrice()
         {
             Ambushed();
