@@ -142,8 +142,10 @@ namespace Game.Tests
             Press("CommandUI/ButtonParent", "Tavern");
             string row = Host.Scene.Describe().Split('\n').First(l => l.EndsWith("/Button/Text \"Buying bounties\""));
             TestGame.Do("click " + row.Substring(0, row.LastIndexOf("/Text", StringComparison.Ordinal)));
+            int gears = Items.GetGoodsCout(Gear);
             Press("DialogWindowUI", "OK");
             ConfirmUntil("You learned where the bounty target is hiding.");
+            Assert.Equal(gears - 100, Items.GetGoodsCout(Gear));
             TestGame.Do("click PubWindow/Close");
             TestGame.Do("wait 1");
 

@@ -999,6 +999,7 @@ public class BarWindow : UIBase
                 () =>
                 {
                     GameMgr.Get<ITaskManager>().AddTask(9177);
+                    GameMgr.Get<IItemManager>().AddGoods(1006, -100);
                     GameMgr.Get<IEventManager>().DelayEvent(9176, GameDateTime.ByMinutes(4000));
                 }));
         }));
