@@ -83,6 +83,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStrongAmbushIsWonByFightingSeveralRounds()
+        {
+            TestGame.NewGame();
+            TestGame.DebugEvent(9800);
+            TestGame.Do("click NewEventUI/SelectionList/Selection0");
+            TestGame.Do("click UnderAttackUI/FastBattle");
+            CurrentBattle battle = GameMgr.Get<IBattleManager>().GetCurrentBattle();
+            TestGame.Do("click BattleWindow/BattleBtnFight");
+            Press("DialogWindowUI", "OK");
+
+            int rounds = 0;
+            while (!battle.BattleWin && rounds++ < 10)
+            {
+                TestGame.Do("click BattleWindow/BattleBtnFight");
+                TestGame.Do("wait 0.5");
+            }
+
+            Assert.True(battle.BattleWin);
+            Assert.True(rounds >= 3, rounds + " rounds");
+        }
+
+        [Fact]
         public void FallingBackBehindBurningFuelAlwaysEscapesAtItsPrice()
         {
             Ambushed();
@@ -120,8 +142,10 @@ namespace Game.Tests
             Press("CommandUI/ButtonParent", "Tavern");
             string row = Host.Scene.Describe().Split('\n').First(l => l.EndsWith("/Button/Text \"Buying bounties\""));
             TestGame.Do("click " + row.Substring(0, row.LastIndexOf("/Text", StringComparison.Ordinal)));
+            int gears = Items.GetGoodsCout(Gear);
             Press("DialogWindowUI", "OK");
             ConfirmUntil("You learned where the bounty target is hiding.");
+            Assert.Equal(gears - 100, Items.GetGoodsCout(Gear));
             TestGame.Do("click PubWindow/Close");
             TestGame.Do("wait 1");
 
