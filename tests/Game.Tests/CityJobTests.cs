@@ -204,13 +204,19 @@ namespace Game.Tests
             Assert.Equal(team + 1, people.NowPeople.Count);
         }
 
-        [Fact]
-        public void InPayModeTheLabourMarketHiresAHandWhoseWagePaydayPays()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void InPayModeTheLabourMarketHiresAHandWhoseWagePaydayPays(bool ownCharacter)
         {
-            // a new game on the steppe with Pay mode chosen in the character window, arrived in Kestrel
+            // a new game on the steppe with Pay mode chosen in the character window, with a crew or an own character, arrived in Kestrel
             TestGame.NewGame(11);
             TestGame.Do("click ChoosePeopleWindow/PayModeBtn");
-            TestGame.Do("click ChoosePeopleWindow/Confirm");
+            TestGame.Do("click ChoosePeopleWindow/" + (ownCharacter ? "ChangeMode" : "Confirm"));
+            if (ownCharacter)
+            {
+                TestGame.Do("click MakeMainCharacter/Confirm");
+            }
             ArriveAt(101);
             CloseDialogs();
 
@@ -219,8 +225,9 @@ namespace Game.Tests
             TestGame.Do("click NewEventUI/SelectionList/Selection0");
             CloseDialogs();
             int wage = GameMgr.Get<IPeopleManager>().Getpeople().NowPeople[1].Pay, money = PeopleJobTests.Number("Main_UI/MoneyTxt");
+            Assert.NotEqual(0, wage);
             TestGame.Do("click Main_UI/Hero/BG/Hero (1)/Hero_1");
-            Assert.Equal("Wage: " + wage + " gears a month (normal)", PeopleJobTests.Text("HeroWindow/CurrentPay"));
+            Assert.Equal("Wage: " + wage + " credit a month (normal)", PeopleJobTests.Text("HeroWindow/CurrentPay"));
 
             TestGame.DebugEvent(9711);
             Assert.Equal(money - wage, PeopleJobTests.Number("Main_UI/MoneyTxt"));

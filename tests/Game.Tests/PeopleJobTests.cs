@@ -138,7 +138,7 @@ namespace Game.Tests
             CityJobTests.CloseDialogs();
             Command("Drive");
             TestGame.Do("wait 1");
-            Assert.Equal("The driver is drunk. The caravan stops.", Text("DialogWindowUI/Message"));
+            Assert.Equal("The driver is drunk and leaves the wheel.", Text("DialogWindowUI/Message"));
             CityJobTests.CloseDialogs();
             TestGame.Do("wait 1");
             Assert.True(GameMgr.Get<IGameTimer>().IsStop);
@@ -218,7 +218,7 @@ namespace Game.Tests
             TestGame.Do("click Main_UI/Hero/BG/Hero (1)/Hero_1");
             TestGame.Do("click HeroWindow/PayButton");
             Confirm();
-            Assert.Equal($"You paid {mate.Pay} gears.", Text("DialogWindowUI/Message"));
+            Assert.Equal($"You paid {mate.Pay} credit.", Text("DialogWindowUI/Message"));
             Assert.Equal(credit - mate.Pay, money.Money);
             Confirm();
 
@@ -228,7 +228,7 @@ namespace Game.Tests
             Assert.Equal($"Not enough credit to pay {mate.Name}.", Text("DialogWindowUI/Message"));
             Confirm();
             Assert.Equal($"{mate.Name} hasn't been paid for 1 months.", Text("DialogWindowUI/Message"));
-            Assert.Equal($"Wage: {mate.Pay} gears a month (1 months unpaid)", Text("HeroWindow/CurrentPay"));
+            Assert.Equal($"Wage: {mate.Pay} credit a month (1 months unpaid)", Text("HeroWindow/CurrentPay"));
         }
 
         [Fact]

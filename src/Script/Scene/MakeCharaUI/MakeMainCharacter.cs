@@ -588,6 +588,7 @@ public class MakeMainCharacter : UIBase
         Data.Instance.Get<MapDatas>().GameModes.DestineMode = choosePeopleWindow.Get<Toggle>("DestineModeBtn").isOn;
         Data.Instance.Get<MapDatas>().GameModes.EasyMode = choosePeopleWindow.Get<Toggle>("EasyModeBtn").isOn;
         Data.Instance.Get<MapDatas>().GameModes.InfectMode = choosePeopleWindow.Get<Toggle>("InfectModeBtn").isOn;
+        Data.Instance.Get<MapDatas>().GameModes.PayMode = choosePeopleWindow.Get<Toggle>("PayModeBtn").isOn;
         
         foreach (var pair in MainCharacter.Goods)
         {
