@@ -65,6 +65,7 @@ namespace EventLogicSystem
                             break;
                         }
                         tmpPeople = MonoSingleton<Data>.Instance.Get<PeopleData>().NowPeople[seatOrID];
+                        rand = seatOrID;
                     }
                 }
                 else
@@ -72,6 +73,11 @@ namespace EventLogicSystem
                     if (isRand)
                     {
                         rand = UnityEngine.Random.Range(0, MonoSingleton<Data>.Instance.Get<AutoData>()._autoMain.MaxPeople + MonoSingleton<Data>.Instance.Get<AutoData>()._autoMain.PeoplePlus);
+                        if (rand >= MonoSingleton<Data>.Instance.Get<PeopleData>().NowPeople.Count)
+                        {
+                            Debug.Log($"第{rand + 1}个人是多的");
+                            break;
+                        }
                         tmpPeople = MonoSingleton<Data>.Instance.Get<PeopleData>().NowPeople[rand];
                     }
                     else
@@ -82,6 +88,7 @@ namespace EventLogicSystem
                             if (p.PeopleID == seatOrID)
                             {
                                 tmpPeople = p;
+                                rand = j;
                                 break;
                             }
                             j++;
