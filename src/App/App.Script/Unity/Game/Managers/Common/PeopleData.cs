@@ -509,7 +509,7 @@ public class Personal
         get { return _mood; }
         set
         {
-            Mathf.Min(value, HardCode.Get_People_Mood_Max(this));
+            value = Mathf.Min(value, HardCode.Get_People_Mood_Max(this));
             _mood = value;
         }
     }
