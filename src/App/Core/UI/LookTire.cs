@@ -57,6 +57,9 @@ public class LookTire : UIBase{
 		//显示正确的轮胎耐久
 		foreach(KeyValuePair<Transform, int> kv in TirePosition)
 		{
+			kv.Key.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+			kv.Key.Find("Value").GetComponent<Text>().text = Singleton<Localization>.Instance.GetText("LookTireScript_NoTyre");
+			kv.Key.Find("Unins").gameObject.SetActive(false);
 			foreach(Tires tire in Utilities.MonoSingleton<Data>.Instance.Get<AutoData>("Default")._autoMain.AutoTires)
 			{
 				if (kv.Value == tire.Position){
