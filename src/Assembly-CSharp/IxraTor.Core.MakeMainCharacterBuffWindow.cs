@@ -57,10 +57,7 @@ public class MakeMainCharacterBuffWindow : UIBase
 
 				foreach (var t in cont)
 				{
-					if (!_conflictList.Contains(t))
-					{
-						_conflictList.Add(t);
-					}
+					_conflictList.Add(t);
 				}
 			}
 		}
