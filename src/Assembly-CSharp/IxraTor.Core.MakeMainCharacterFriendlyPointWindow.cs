@@ -72,7 +72,7 @@ public class MakeMainCharacterFriendlyPointWindow : UIBase{
             }
 
             _gos["Fraction_" + i].transform.Find("decrease (1)").GetComponent<Button>().onClick.RemoveAllListeners();
-            if (_person.Friendly[factionNumber] > -50)
+            if (_person.Friendly[factionNumber] > -46)
             {
                 _gos["Fraction_" + i].transform.Find("decrease (1)").GetComponent<Button>().onClick.AddListener(() =>
                                                                                                              {
@@ -105,7 +105,7 @@ public class MakeMainCharacterFriendlyPointWindow : UIBase{
                 _gos["Fraction_" + i].transform.Find("increase/Text").GetComponent<Text>().text = null;
             }
             _gos["Fraction_" + i].transform.Find("increase (1)").GetComponent<Button>().onClick.RemoveAllListeners();
-            if (_person.Friendly[factionNumber] < 50)
+            if (_person.Friendly[factionNumber] < 46)
             {
                 _gos["Fraction_" + i].transform.Find("increase (1)").GetComponent<Button>().onClick.AddListener(() =>
                                                                                                      {
