@@ -1445,6 +1445,7 @@ public class MapCalculation : MonoSingleton<MapCalculation>
     {
         Region region = new Region();
         region.IncidenceOfInfection = 0;
+        MonoSingleton<App.Common.Data>.Instance.setCurrentRegion(region);
     }
 
     //观察地图
@@ -1761,7 +1762,7 @@ public class MapCalculation : MonoSingleton<MapCalculation>
                 Debug.Log("毒圈外");
                 this.SetDangerCircle();
             }
-            if (this.isincity)
+            else if (this.isincity)
             {
                 foreach(var item in this.allsafepoint){
                     if(this.currentcityid ==int.Parse(item.name.Split('_')[0])){
@@ -1840,7 +1841,7 @@ public class MapCalculation : MonoSingleton<MapCalculation>
             }
         }
         List<int> temp1 = new List<int>();
-        for(int i = 2;i < 8;i++)
+        for(int i = Mathf.Max(0, Mathf.Min(2, citygets.Count - 1));i < 8 && i < citygets.Count;i++)
         {
             temp1.Add(citygets[i].ID);
         }
