@@ -48,7 +48,7 @@ public class WeatherEffectMono : MonoBehaviour
 		}
 		else
 		{
-			if (_active)
+			if (_active || coroutine != null)
 			{
 				Stop();
 			}
