@@ -816,7 +816,7 @@ public class HeroWindow : UIBase
         Get<Transform>("ConfirmAndCancel").gameObject.SetActive(true);
 
         Get<InputField>("RealNameInput").gameObject.SetActive(true);
-        Get<InputField>("RealNameInput").text = Get<Text>("RealName").text;
+        Get<InputField>("RealNameInput").text = Utilities.MonoSingleton<Data>.Instance.Get<PeopleData>("Default").NowPeople[hero].RealName;
         Get<Text>("RealName").gameObject.SetActive(false);
 
         Get<Button>("NameChangeConfrim").onClick.SetListener(ChangeRealName);
