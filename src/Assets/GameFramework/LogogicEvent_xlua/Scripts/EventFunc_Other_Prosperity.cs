@@ -19,8 +19,7 @@ namespace EventLogicSystem
 
         public override bool Run(EventContext context, List<ParamInfo> list)
         {
-            GameMgr.Get<ICityManager>().TryGetCurrent(out var curCity);
-            if (GameMgr.Get<ISelfCityManager>()
+            if (!GameMgr.Get<ICityManager>().TryGetCurrent(out var curCity) || GameMgr.Get<ISelfCityManager>()
                     .GetCityData(curCity.CityId, MonoSingleton<App.Common.Data>.Instance.CurrentMap) == null)
             {
                 return false;
