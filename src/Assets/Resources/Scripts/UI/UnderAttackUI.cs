@@ -131,7 +131,7 @@ public class UnderAttackUI : UIBase
         }
         else
         {
-            return int.Parse(args.ToString().Split('_')[0]) == 1 || int.Parse(args.ToString().Split('_')[0]) == 2 || int.Parse(args.ToString().Split('_')[0]) == 3;
+            return false;
         }
     }
 
