@@ -51,6 +51,14 @@ namespace Game.Tests
             Assert.False(TestGame.UI.FindUI("ChoosePeopleWindow"));
             Assert.True(TestGame.UI.FindUI("Main_UI"));
             Assert.StartsWith("Ada", TestGame.Data.Get<PeopleData>().NowPeople.Single().Name);
+
+            // the own character is told she cannot be dismissed, and stays
+            CityJobTests.CloseDialogs();
+            TestGame.Do("click Main_UI/Hero/BG/Hero (0)/Hero_1");
+            TestGame.Do("click HeroWindow/GetOffTheCarSet");
+            PeopleJobTests.Confirm();
+            Assert.Equal("You can't fire your last member.", PeopleJobTests.Text("DialogWindowUI/Message"));
+            Assert.Single(TestGame.Data.Get<PeopleData>().NowPeople);
         }
 
         [Fact]

@@ -141,6 +141,7 @@ public class PeopleEvent : LogicModuleBase, IPeopleEvent
                     {
 
                     }));
+            return;
         }
         if (par[0] == 1 && Pro0 > UnityEngine.Random.Range(0, 100))
         {
