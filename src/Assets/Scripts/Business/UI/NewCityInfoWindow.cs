@@ -1072,7 +1072,7 @@ public class NewCityInfoWindow : UIBase
          {
              int index = 0;
              List<string> data= new List<string>();
-             if (job.craftId != -1)
+             if (!string.IsNullOrEmpty(craft))
              {
                  StockInfo need = job.GetRawMaterial(int.Parse(craft));
                  if (need.items.Count == 0)
