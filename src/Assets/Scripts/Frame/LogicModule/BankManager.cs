@@ -117,7 +117,7 @@ public class BankManager : LogicModuleBase, IBankManager
              cancelText: "Common_Cancel",
             onConfirm: () => {
                 _bankData.AllOrders._depositOrder.InterestGear -= principalGear;//利息 
-                _bankData.AllOrders._depositOrder.PrincipalGear += _bankData.AllOrders._depositOrder.InterestGear;
+                _bankData.AllOrders._depositOrder.PrincipalGear += Math.Min(0, _bankData.AllOrders._depositOrder.InterestGear);
                 if (_bankData.AllOrders._depositOrder.InterestGear < 0)
                 {
                     _bankData.AllOrders._depositOrder.InterestGear = 0;
