@@ -43,6 +43,7 @@ public class LocalizedText : MonoBehaviour
         {
             if (string.IsNullOrEmpty(value))
             {
+                text = value;
                 if (TextCom)
                 {
                     TextCom.text = "";
