@@ -68,8 +68,10 @@ public partial class ArchivementMono
                 LoadArchiveData();
                 InitArchive(false);
             }     
-            catch
+            catch (Exception e)
             {
+                Debug.LogException(e);
+                InitArchive(true);
                 
                 SaveArchiveData();
             }
