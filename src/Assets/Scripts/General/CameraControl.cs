@@ -27,6 +27,7 @@ public class CameraControl : UIBase
 
         mapcamera = GameObject.Find("Map Camera");//获得相机对象
         Mapcanva = GameObject.Find("Map Layer");//获得背景对象
+        InitView();
 
     }
 
