@@ -128,7 +128,7 @@ public class SmallObjsMono : MonoBehaviour
     }
     public void ClearMonos()
     {
-        foreach (Transform Mono in transform)
+        foreach (Transform Mono in transform.Find("Mono"))
         {
             Destroy(Mono.gameObject);
         }
