@@ -59,6 +59,7 @@ namespace Game.Tests
 
             Assert.Equal(0, GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint);
             Assert.Equal(influence + 50, Fractions.GetInfluencePoint(city, 4));
+            Assert.Equal("Political points: 0", Host.Scene.Find("CityFractionPanel/PoliticTotal").GetComponent<Text>().text);
         }
 
         [Fact]

@@ -90,6 +90,7 @@ public class CityFractionPanel : UIBase {
                                 return;
                             }
                             GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint -= 50;
+                            BeforeInflu = this.GetInflu(ID) * 100f;
                             GameMgr.Get<IFractionManager>().ChangeFractionInfection(this.cityData, ID, -50, false);
                             int num = (int)(this.GetInflu(ID) * 100f - BeforeInflu);
                             UIManager.Instance.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", string.Format(Singleton<Localization>.Instance.GetText("CityFractionPanelScript_DepressEffect"), GameMgr.Get<IFractionManager>().GetFractionName(ID), -num, "%"), null, "Common_Confirm", "Common_Cancel", delegate
@@ -97,6 +98,7 @@ public class CityFractionPanel : UIBase {
                             }));
                             num = Mathf.Clamp(num, -10, -1);
                             GameMgr.Get<IFractionManager>().ChangeFractionFriendly(ID, num, true);
+                            this.InitPannel();
                         }));
             }
         );
@@ -119,6 +121,7 @@ public class CityFractionPanel : UIBase {
                             else
                             {
                                 GameMgr.Get<ITeamManager>().GetPoliticPoint().CurrentPoliticPoint -= 50;
+                                BeforeInflu = this.GetInflu(ID) * 100f;
                                 GameMgr.Get<IFractionManager>().ChangeFractionInfection(this.cityData, ID, 50, false);
                                 int num = (int)(this.GetInflu(ID) * 100f - BeforeInflu);
                                 UIManager.Instance.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", string.Format(Singleton<Localization>.Instance.GetText("CityFractionPanelScript_SupportEffect"), GameMgr.Get<IFractionManager>().GetFractionName(ID), num, "%"), null, "Common_Confirm", "Common_Cancel", delegate
@@ -126,6 +129,7 @@ public class CityFractionPanel : UIBase {
                                 }));
                                 num = Mathf.Clamp(num, 1, 3);
                                 GameMgr.Get<IFractionManager>().ChangeFractionFriendly(ID, num, true);
+                                this.InitPannel();
                             }
                         }));
             }
