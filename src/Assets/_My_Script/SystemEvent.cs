@@ -785,6 +785,10 @@ public class SystemEvent : MonoSingleton<SystemEvent>
             }
             AllNumber += item.Rarity;
         }
+        if (RandomSeed.Count == 0)
+        {
+            return Selected;
+        }
         //随机得到的稀有度
         int SelectedRarity = Random.Range(0, AllNumber);
 
@@ -880,10 +884,10 @@ public class SystemEvent : MonoSingleton<SystemEvent>
 
         UIManager.Instance.Open(UIType.DialogWindowUI, 2, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople[temp].Name + "死亡了",  null, "Confirm_WoZhiDaoLe", () =>
             {
-                App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.RemoveAt(temp);
                 return;
             })
         );
+        App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.RemoveAt(temp);
 
         //检测是不是现在已经死了，没人来开汽车
         if (App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.Count != 0)
@@ -1015,6 +1019,10 @@ public class SystemEvent : MonoSingleton<SystemEvent>
                 RandomSeed.Add(item.PeopleID);
             }
             AllNumber += item.Rarity;
+        }
+        if (RandomSeed.Count == 0)
+        {
+            return Selected;
         }
         //随机得到的稀有度
         int SelectedRarity = Random.Range(0, AllNumber);
@@ -1541,10 +1549,10 @@ public class SystemEvent : MonoSingleton<SystemEvent>
         int temp = Random.Range(0, App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.Count);
         UIManager.Instance.Open(UIType.DialogWindowUI, 2, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople[temp].Name + "离开了", null, "Confirm_WoZhiDaoLe", () =>
             {
-                App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.RemoveAt(temp);
                 return;
             })
         );
+        App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.RemoveAt(temp);
         if (App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.Count != 0)
         {
             Logic.SetDriver();//如果还能活人，就会转移驾驶
@@ -1748,7 +1756,7 @@ public class SystemEvent : MonoSingleton<SystemEvent>
         );
 
         int i = par[0];
-        GameMgr.Get<IPeopleManager>().Getpeople().NowPeople.Add(App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople[i]);
+        GameMgr.Get<IPeopleManager>().Getpeople().AllPeople.Add(App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople[i]);
         App.Common.Data.Instance.Get<PeopleData>("Default").NowPeople.RemoveAt(i);
 
         return 1;
