@@ -604,7 +604,11 @@ public class PeopleManager : LogicModuleBase, IPeopleManager
 			{
 				if (Getpeople().NowPeople[j].PeopleID != Getpeople().NowPeople[i].PeopleID && Getpeople().NowPeople[i].HateExperience.MeetPeople.Contains(Getpeople().NowPeople[j].PeopleID))
 				{
-					TopicID = j;
+					int meetIndex = Getpeople().NowPeople[i].Experience.MeetPeople.IndexOf(Getpeople().NowPeople[j].PeopleID);
+					if (meetIndex >= 0)
+					{
+						TopicID = meetIndex;
+					}
 				}
 			}
 
