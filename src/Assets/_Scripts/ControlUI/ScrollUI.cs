@@ -38,7 +38,7 @@ public class ScrollUI : ScrollRect
     {
         if (content != null)
         {
-            if ((transform as RectTransform).rect.width < content.rect.width)
+            if (m_VerticalAxis ? ((transform as RectTransform).rect.height < content.rect.height) : ((transform as RectTransform).rect.width < content.rect.width))
             {
                 if (running)
                 {
