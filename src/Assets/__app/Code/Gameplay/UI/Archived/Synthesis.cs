@@ -6,6 +6,7 @@ using IxraTor.Utilities;
 using UnityEngine.Events;
 using System;
 using System.Text;
+using System.Linq;
 using App.Common;
 
 public class Synthesis : UIBase {
@@ -178,16 +179,22 @@ public class Synthesis : UIBase {
                             {
                                 SetChooseList(enumtype);
                                 int _p = -1;
+                                int _n = 0;
                                 foreach (var model in SynthesisModel)
                                 {
+                                    if (GameMgr.Get<ISynthesisController>().HaveSynsMenu(model.YourGoods.ID.ToString()) == 0 && !ShowAll())
+                                    {
+                                        continue;
+                                    }
                                     if (model.YourGoods.ID == b.ID)
                                     {
-                                            _p = model.Position;
+                                            _p = _n;
                                     }
+                                    _n++;
                                 }
                                 if (_p != -1)
                                 {
-                                      _Scrollbar.value = GameMgr.Get<ISynthesisController>().JumpOverSector(Get<GridLayoutGroup>("Content").cellSize.y, SynthesisModel.Count, Get<RectTransform>("Scroll View").rect.height, _p);
+                                      _Scrollbar.value = GameMgr.Get<ISynthesisController>().JumpOverSector(Get<GridLayoutGroup>("Content").cellSize.y, Items.Count, Get<RectTransform>("Scroll View").rect.height, _p);
                                     _flashNode = Items[_p].gameObject;
                                     _flashlock = false;
                                 }
@@ -195,8 +202,9 @@ public class Synthesis : UIBase {
                         }
                         else
                         {
-                            _Scrollbar.value = GameMgr.Get<ISynthesisController>().JumpTo(_Scrollbar, b.JumpPosition, _AllSlider);
-                            _flashNode = Items[b.JumpPosition].gameObject;
+                            int _j = SynthesisModel.Take(b.JumpPosition).Count(m => GameMgr.Get<ISynthesisController>().HaveSynsMenu(m.YourGoods.ID.ToString()) != 0 || ShowAll());
+                            _Scrollbar.value = GameMgr.Get<ISynthesisController>().JumpTo(_Scrollbar, _j, _AllSlider);
+                            _flashNode = Items[_j].gameObject;
                             _flashlock = false;
                         }
                     }
