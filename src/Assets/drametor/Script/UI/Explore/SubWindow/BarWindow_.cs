@@ -356,8 +356,8 @@ public class BarWindow : UIBase
             return;
         }
         GameMgr.Get<IGameTimer>().StepMinute(60f, GameTimerFuncTag.OnlyNoDrive, true);
-        int elu = (ShouldCheckEloquence || ShouldCheckFriendly) ? MonoSingleton<App.Common.Data>.Instance.TableAgent.GetInt("People", peopleID.ToString(), "Eloquence") : 0;
-        if (CheckEloquence(elu))
+        int elu = ShouldCheckEloquence ? MonoSingleton<App.Common.Data>.Instance.TableAgent.GetInt("People", peopleID.ToString(), "Eloquence") : 0;
+        if (!ShouldCheckEloquence || CheckEloquence(elu))
         {
             CheckFriendly(peopleID, () =>
             {
