@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using App.Common;
 using IxraTor.Core;
@@ -372,7 +373,7 @@ namespace EventLogicSystem
                 {
                     if (random)
                     {
-                        if (MonoSingleton<Data>.Instance.Get<PeopleData>("Default").AllPeople.Count<= 0)
+                        if (MonoSingleton<Data>.Instance.Get<PeopleData>("Default").AllPeople.Count<= 0 || !MonoSingleton<Data>.Instance.Get<PeopleData>("Default").AllPeople.Any(x => x.Rarity != 0))
                         {
                             return false;
                         }
