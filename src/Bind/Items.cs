@@ -446,7 +446,7 @@ public class Equip : Items
         GoodsPersonalId.PartsPersonalId++;
         this.ID             = origin.ID;
         this.Characteristic = origin.Characteristic;
-        this.synthesisMaterial = origin.synthesisMaterial;
+        this.synthesisMaterial = new List<SynthesisMaterial>();
         this.SyType         = origin.SyType;
         this.tags           = origin.tags;
         this.Weight         = origin.Weight;
