@@ -91,7 +91,7 @@ namespace EventLogicSystem
         {
             var id = (int)list[0].Value;
             var eventTemplate = context.EventCreator.GetAllEventTemplate().Find(e=>e.TemplateId==id);
-            return $"获得任务[{eventTemplate.Name}]";
+            return $"获得任务[{eventTemplate?.Name}]";
         }
     }
 
@@ -124,7 +124,7 @@ namespace EventLogicSystem
         {
             var id = (int)list[0].Value;
             var eventTemplate = context.EventCreator.GetAllEventTemplate().Find(e=>e.TemplateId==id);
-            return $"在id为{(int)list[1].Value}的地图获得任务[{eventTemplate.Name}]";
+            return $"在id为{(int)list[1].Value}的地图获得任务[{eventTemplate?.Name}]";
         }
     }
 
@@ -156,7 +156,7 @@ namespace EventLogicSystem
         {
             var id = (int)list[0].Value;
             var eventTemplate = context.EventCreator.GetAllEventTemplate().Find(e=>e.TemplateId==id);
-            return $"结束任务[{eventTemplate.Name}]";
+            return $"结束任务[{eventTemplate?.Name}]";
         }
     }
 
@@ -188,7 +188,7 @@ namespace EventLogicSystem
         {
             var id = (int)list[0].Value;
             var eventTemplate = context.EventCreator.GetAllEventTemplate().Find(e=>e.TemplateId==id);
-            return $"结束任务[{eventTemplate.Name}](无论地图)";
+            return $"结束任务[{eventTemplate?.Name}](无论地图)";
         }
     }
 
@@ -221,7 +221,7 @@ namespace EventLogicSystem
         {
             var id = (int)list[0].Value;
             var eventTemplate = context.EventCreator.GetAllEventTemplate().Find(e=>e.TemplateId==id);
-            return $"当前城市存在任务{eventTemplate.Name}";
+            return $"当前城市存在任务{eventTemplate?.Name}";
         }
     }
 
@@ -250,7 +250,7 @@ namespace EventLogicSystem
         {
             var id = (int) list[0].Value;
             var eventTemplate = context.EventCreator.GetAllEventTemplate().Find(e => e.TemplateId == id);
-            return $"当前存在任务{eventTemplate.Name}";
+            return $"当前存在任务{eventTemplate?.Name}";
         }
     }
 
@@ -279,7 +279,7 @@ namespace EventLogicSystem
         {
             var id = (int) list[0].Value;
             var eventTemplate = context.EventCreator.GetAllEventTemplate().Find(e => e.TemplateId == id);
-            return $"当前存在任务{eventTemplate.Name}(无视地图)";
+            return $"当前存在任务{eventTemplate?.Name}(无视地图)";
         }
     }
 
@@ -330,7 +330,7 @@ namespace EventLogicSystem
                     else return Singleton<Localization>.Instance.Format("EventFunc_ContainsEventHistory3",count.ToString(), eventName, selectionName);
                 }
             }
-            var eventName1 = context.EventCreator.GetAllEventTemplate().Find(e=>e.TemplateId==tId).Name;
+            var eventName1 = context.EventCreator.GetAllEventTemplate().Find(e=>e.TemplateId==tId)?.Name;
             return $"触发过{(count.Equals(1)?"":$"{count}次")}[{eventName1}]{(string.IsNullOrEmpty(selectionName)?"":$"并选择[{selectionName}]")}";
         }
     }
