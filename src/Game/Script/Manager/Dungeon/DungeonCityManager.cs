@@ -419,7 +419,7 @@ public class DungeonCityManager : LogicModuleBase,IDungeonCityManager
                     else
                     {
                         UIManager.Instance.Open("DialogWindowUI",0,"",new DialogWindowUI.DialogWindowUIArg("Common_Inform",
-                            string.Format(Localization.Instance.GetText("DungeonCityManager_CureConfirm"),person.Name,item.Name,Mathf.RoundToInt(item.Characteristic["CureSuccess"])),null,"Common_Confirm","Common_Cancel",()=>
+                            string.Format(Localization.Instance.GetText("DungeonCityManager_CureConfirm"),person.Name,item.Name,Mathf.RoundToInt(item.Characteristic.ContainsKey("CureSuccess") ? item.Characteristic["CureSuccess"] : 0)),null,"Common_Confirm","Common_Cancel",()=>
                             {
                                 TryCureMember(memberId,item);
                                 MessageManager.Instance.Get<DungeonMsg>().DispatchMessage(DungeonMsg.UpdateUI);
@@ -1494,7 +1494,7 @@ public class DungeonCityManager : LogicModuleBase,IDungeonCityManager
                                                         {
                                                             if (GameMgr.Get<IDungeonCityManager>().TryRemoveMemberById(target.PeopleID,out bool needNewTeam1,out Team newTeam1))
                                                             {
-                                                                GameMgr.Get<IPeopleManager>().TryDeletePeople(target.PeopleState, 1);
+                                                                GameMgr.Get<IPeopleManager>().TryDeletePeople(target.PeopleID, 1);
                                                                 MessageManager.Instance.Get<DungeonMsg>().DispatchMessage(DungeonMsg.UpdateUI);
                                                             }
                                                         }));
@@ -1524,7 +1524,7 @@ public class DungeonCityManager : LogicModuleBase,IDungeonCityManager
                                                     {
                                                         if (GameMgr.Get<IDungeonCityManager>().TryRemoveMemberById(target.PeopleID,out bool needNewTeam1,out Team newTeam1))
                                                         {
-                                                            GameMgr.Get<IPeopleManager>().TryDeletePeople(target.PeopleState, 1);
+                                                            GameMgr.Get<IPeopleManager>().TryDeletePeople(target.PeopleID, 1);
                                                             MessageManager.Instance.Get<DungeonMsg>().DispatchMessage(DungeonMsg.UpdateUI);
                                                         }
                                                     }));
