@@ -156,7 +156,10 @@ public static class Logic
       foreach (AAEvent people in GameMgr.Get<ITravel>().PersonnelEventList)
       {
         if (Logic.alleventlist[index].EventID == people.EventID)
+        {
           Logic.alleventlist.RemoveAt(index);
+          break;
+        }
       }
     }
     for (int index = Logic.alleventlist.Count - 1; index >= 0; --index)
@@ -164,7 +167,10 @@ public static class Logic
       foreach (AAEvent tireEvent in GameMgr.Get<ITravel>().AutoTireEventList)
       {
         if (Logic.alleventlist[index].EventID == tireEvent.EventID)
+        {
           Logic.alleventlist.RemoveAt(index);
+          break;
+        }
       }
     }
     for (int index = Logic.alleventlist.Count - 1; index >= 0; --index)
@@ -172,7 +178,10 @@ public static class Logic
       foreach (AAEvent engineEvent in GameMgr.Get<ITravel>().AutoEngineEventList)
       {
         if (Logic.alleventlist[index].EventID == engineEvent.EventID)
+        {
           Logic.alleventlist.RemoveAt(index);
+          break;
+        }
       }
     }
     foreach (RandomPro.RandomDistance takeAwayNumber in GameMgr.Get<IRandomPro>().TakeAwayNumbers)
