@@ -494,6 +494,7 @@ public class BattleManager : LogicModuleBase, IBattleManager
         Text = "";
         if (battleData.ExtraShootID.Contains(currentBattle.CurBattlePersonal[BattlePersonID].Pos))
         {
+            battleData.ExtraShootID = new List<int>(battleData.ExtraShootID);
             battleData.ExtraShootID.Remove(currentBattle.CurBattlePersonal[BattlePersonID].Pos);
         }
         else
@@ -724,7 +725,7 @@ public class BattleManager : LogicModuleBase, IBattleManager
                         {
                             MonoSingleton<UIManager>.Instance.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", string.Format(Localization.Instance.GetText("BattleManager_Death"), personal.Name), null, "Common_Confirm", () =>
                             {
-                                GameMgr.Get<IPeopleManager>().Deletepeople(j, 0);
+                                GameMgr.Get<IPeopleManager>().Deletepeople(Data.Instance.Get<PeopleData>("Default").NowPeople.IndexOf(personal), 0);
                             }, -1));
                             break;
                         }
@@ -972,6 +973,7 @@ public class BattleManager : LogicModuleBase, IBattleManager
                         if (Data.Instance.Get<CurrentSelfCityData>("Default").SelfCities[battleData.currentBattle.SelfCity].cityHealth <= 0)
                         {
                             this.BattleLost();
+                            break;
                         }
                     }
                 }
