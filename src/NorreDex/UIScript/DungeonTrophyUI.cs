@@ -392,7 +392,7 @@ public class DungeonTrophyUI : UIBase
 		int num3 = Mathf.RoundToInt(this.slider.value * (float)this._totalCount);
 		int num4 = 0;
 		bool flag = true;
-		for (int j = 0; j < num3; j++)
+		for (int j = 0; list.Count > 0 && j < num3; j++)
 		{
 			int personIDTo = list[num4];
 			if (!GameMgr.Get<IDungeonCityManager>().CheckOverload(this.currentSelectItem.Weight, personIDTo))
