@@ -108,6 +108,11 @@ public class Dungeon
         CellsInfo = new Dictionary<string, Cell_Info>(origin.CellsInfo);
         exploredCells = new List<string>(origin.exploredCells);
         isFinished = origin.isFinished;
+        SpecialBlocks = new Dictionary<string, Cell_Info.PassBlockEnum>(origin.SpecialBlocks);
+        FinishExplorerRate = new List<bool>(origin.FinishExplorerRate);
+        CampExplored = new Dictionary<string, bool>(origin.CampExplored);
+        HumanRate = origin.HumanRate;
+        DungeonType = origin.DungeonType;
     }
     /// <summary>
     /// 清空连接
