@@ -56,6 +56,10 @@ public class EdgeLightSprite : MonoBehaviour
                 _spriteRenderer.material.SetVector("_FlipScale", flipScale);
                 _spriteRenderer.material.EnableKeyword("ENABLE_ROTATION");
             }
+            else
+            {
+                _spriteRenderer.material.DisableKeyword("ENABLE_ROTATION");
+            }
         }
     }
 
