@@ -57,6 +57,7 @@ public class DungeonItemPanel : UIBase
 
         Init();
 		
+		Singleton<MessageManager>.Instance.Get<DungeonMsg>().RemoveAbout(this);
 		Singleton<MessageManager>.Instance.Get<DungeonMsg>().RegisterHandler(DungeonMsg.UpdateUI,delegate(object sender, System.EventArgs e)
         {
             Close();
