@@ -61,7 +61,7 @@ namespace EventLogicSystem
             int time = (int)list[2].Value;
             ConditionEventTemplate cet =
                 context.EventCreator.GetAllEventTemplate().Find(e => e.TemplateId == tmplID);
-            return (time > 0 ? GameDateTime.ByMinutes(time).ToDurationString() + "后" : "") + "触发事件[" + cet.Name + "]";
+            return (time > 0 ? GameDateTime.ByMinutes(time).ToDurationString() + "后" : "") + "触发事件[" + (cet != null ? cet.Name : tmplID.ToString()) + "]";
         }
     }
 }
