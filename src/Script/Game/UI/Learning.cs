@@ -29,7 +29,7 @@ public class LearningPanel : UIBase
         _gos["Confrim"].GetComponent<Button>().onClick.AddListener(Confrim);
         _gos["Cancle"].GetComponent<Button>().onClick.AddListener(Cancle);
         slider                  =   _gos["Slider"].GetComponent<Slider>();
-        slider.maxValue         =   Mathf.Min(100,GameMgr.Get<ISynthesisController>().IsAllSynsMenu()?0:GameMgr.Get<IItemManager>().GetGoods(1008).GoodsCout);
+        slider.maxValue         =   Mathf.Min(100,((int)args == 1 && GameMgr.Get<ISynthesisController>().IsAllSynsMenu())?0:GameMgr.Get<IItemManager>().GetGoods(1008).GoodsCout);
         slider.minValue         =   0;
         slider.value            =   0;
         type                    =   (int)args;
@@ -39,7 +39,7 @@ public class LearningPanel : UIBase
     void Update()
     {
         
-        if (!GameMgr.Get<ISynthesisController>().IsAllSynsMenu())
+        if (type != 1 || !GameMgr.Get<ISynthesisController>().IsAllSynsMenu())
         {
             BookUse                 =   (int)slider.value;
             TimeUse                 =   (int)slider.value + 30;
