@@ -28,10 +28,8 @@ public abstract class CollideShapes
             && Vector3.Dot(Vector3.Cross(start - from, other), Vector3.Cross(other, end - from)) > 0)
         {
             var inOrOut1 = Vector2.Dot(to - from, self.GetPerpendicularVector()) > 0;
-            var a = self.y / self.x;
-            var b = other.y / other.x;
-            var x = (a * end.x - b * to.x - end.y + to.y) / (a - b);
-            info = new KeyValuePair<bool, Vector2>(inOrOut1, new Vector2(x, end.y - a * (end.x - x)));
+            var t = ((from.x - start.x) * other.y - (from.y - start.y) * other.x) / (self.x * other.y - self.y * other.x);
+            info = new KeyValuePair<bool, Vector2>(inOrOut1, start + self * t);
             return true;
         }
 
@@ -75,8 +73,8 @@ public abstract class CollideShapes
             }
             else
             {
-                if (Vector2.SignedAngle(from - center, crossPoint - center) <= 0
-                    || Vector2.SignedAngle(crossPoint - center, to - center) <= 0)
+                if (Vector2.SignedAngle(from - center, crossPoint - center) > 0
+                    || Vector2.SignedAngle(crossPoint - center, to - center) > 0)
                 {
                     points.Add(new KeyValuePair<bool, Vector2>(inOrOut, crossPoint));
                 }
@@ -95,8 +93,8 @@ public abstract class CollideShapes
             }
             else
             {
-                if (Vector2.SignedAngle(from - center, crossPoint - center) <= 0
-                    || Vector2.SignedAngle(crossPoint - center, to - center) <= 0)
+                if (Vector2.SignedAngle(from - center, crossPoint - center) > 0
+                    || Vector2.SignedAngle(crossPoint - center, to - center) > 0)
                 {
                     points.Add(new KeyValuePair<bool, Vector2>(!inOrOut, crossPoint));
 
