@@ -35,6 +35,7 @@ public class PathCollide : TriggerCollide
 
     public void ProcessData()
     {
+        processedDatas = new List<CollideShapes>();
         //消除重复点
         if (pathData != null && pathData.Count > 1)
         {
@@ -463,7 +464,9 @@ public class PathCollide : TriggerCollide
                             data2.Add(points.Count - 2);
                             data2.Add(points.Count - 3);
                             data2.Add(points.Count - 4);
+                            calcAngle = angle;
                         }
+                        if (calcAngle < angle) continue;
                         break;
                     }
                     else if (calcAngle + arcDivide >= angle)
@@ -494,6 +497,7 @@ public class PathCollide : TriggerCollide
                     }
                 }
 
+                if (calcAngle >= angle) continue;
                 float angle1 = angle - calcAngle;
                 calcUVStart += 2 * arc.radius * 3.1415926f * (angle1 / 360) / meshSize;
                 points.Add(arc.center + lt.Rotate((arc.reversed ? -1 : 1) * angle));
