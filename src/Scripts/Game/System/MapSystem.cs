@@ -469,6 +469,8 @@ public class MapSystem : LogicModuleBase, IMapSystem
         MapTrigger minTrigger = null;
         do
         {
+            minDis = float.MaxValue;
+            minTrigger = null;
             hasReachEnd = mapRunner.GetNextRunPoint(ref leftDis, ref mapRunner.Index, newPosition, out var nextPoint);
             if (useCollide)
             {
@@ -1704,6 +1706,8 @@ public class MapSystem : LogicModuleBase, IMapSystem
                                 if (region.Order > order) //优先级低的地形不统计
                                 {
                                     order = region.Order;
+                                    ter = "Default";
+                                    beBlock = false;
                                 }
                                 else if (region.Order < order)
                                 {
@@ -1842,7 +1846,7 @@ public class MapSystem : LogicModuleBase, IMapSystem
         //最后一个建造点,起到补足总需求的作用
         if(roadController.buildPoints.Count == 0)
         {
-            roadController.buildPoints.Add(new TriggerRoad.BuildPoint(1 - costProcession / totalDistance, totalCost));
+            roadController.buildPoints.Add(new TriggerRoad.BuildPoint(1 - costProcession / totalDistance, new StockInfo()));
         }
 
         var tmpCost = (totalCost - combineDis);
@@ -2095,6 +2099,8 @@ public class MapSystem : LogicModuleBase, IMapSystem
                 HashSet<int> cityChain = new HashSet<int>();
                 CalRoad(road, roadChain, cityChain);
                 mapID = road.mapID;
+                HashSet<TriggerRoad> otherRoadChain = new HashSet<TriggerRoad>(roadChain);
+                HashSet<int> otherCityChain = new HashSet<int>(cityChain);
 
                 //维护缓存道路的链接关系
                 List<HashSet<TriggerRoad>> removeChain = new List<HashSet<TriggerRoad>>();
@@ -2118,10 +2124,10 @@ public class MapSystem : LogicModuleBase, IMapSystem
                 {
                     foreach (var chainElement in otherLink)
                     {
-                        if (roadChain.Overlaps(chainElement.Key))
+                        if (otherRoadChain.Overlaps(chainElement.Key))
                         {
-                            roadChain.UnionWith(chainElement.Key);
-                            cityChain.UnionWith(chainElement.Value);
+                            otherRoadChain.UnionWith(chainElement.Key);
+                            otherCityChain.UnionWith(chainElement.Value);
                             removeChain.Add(chainElement.Key);
                         }
                     }
@@ -2129,7 +2135,7 @@ public class MapSystem : LogicModuleBase, IMapSystem
                     {
                         otherLink.Remove(removeItem);
                     }
-                    otherLink.Add(roadChain, cityChain);
+                    otherLink.Add(otherRoadChain, otherCityChain);
                 }
 
                 
