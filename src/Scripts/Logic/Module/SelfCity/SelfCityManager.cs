@@ -153,7 +153,7 @@ public class SelfCityManager:LogicModuleBase,ISelfCityManager
                                         {
                                             GameMgr.Get<IPeopleUpgradeManager>().GetExp(work.personal,
                                                 Mathf.RoundToInt(MonoSingleton<Data>.Instance.TableAgent.GetInt("SelfCityCraft",
-                                                                     work.craftId.ToString(), "Time") / 1440 *
+                                                                     work.craftId.ToString(), "Time") / 1440f *
                                                                  MonoSingleton<Data>.Instance.TableAgent.GetFloat("Base", "JobExpMul", "Value")),
                                                 false);
                                             work.nextOutputTime += GameDateTime.ByMinutes(MonoSingleton<Data>.Instance.TableAgent.GetInt("SelfCityCraft",
