@@ -662,6 +662,10 @@ public class MainUI : UIBase
             _increment += Time.deltaTime * 0.1f;
             _gos["TireCheckText"].GetComponent<Text>().color = new UnityEngine.Color(color.r, color.g, color.b, color.a - _increment);
         }
+        else
+        {
+            _increment = 0f;
+        }
     }
     private void OpenParts()
     {
