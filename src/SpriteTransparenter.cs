@@ -26,7 +26,7 @@ public class SpriteTransparenter : MonoBehaviour
       return;
     this.Tempsize = this.MapCamera.orthographicSize;
     if ((double) this.Tempsize > (double) this.Startsize)
-      this.SetSprite((this.Tempsize - this.Startsize) / (this.Endsize - this.Startsize));
+      this.SetSprite(Mathf.Clamp01(1f - (this.Tempsize - this.Startsize) / (this.Endsize - this.Startsize)));
     else
       this.SetSprite(1f);
   }
