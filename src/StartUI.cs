@@ -236,7 +236,7 @@ public class StartUI : UIBase
         MaxResolutionWidth = Display.displays[0].systemWidth;
         MaxResolutionHeight = Display.displays[0].systemHeight;
         scmode = ForceWindowed() ? FullScreenMode.Windowed : FullScreenMode.MaximizedWindow;
-        IsFullScerren = (ForceWindowed() ? 0 : 1) == 1;
+        IsFullScerren = !ForceWindowed() && (!PlayerPrefs.HasKey("Width") || PlayerPrefs.GetInt("IsFullScerren", 0) == 1);
         if (Display.displays.Length > 1)
             Display.displays[0].Activate();
         if (PlayerPrefs.HasKey("Width")) {
