@@ -31,10 +31,12 @@ namespace EventLogicSystem
             {
                 int hungry = (int)list[1].Value;
                 int fatigue = (int)list[3].Value;
-                if (Data.Instance.Get<PeopleData>("Default").NowPeople[i].Hungry >
-                    HardCode.Get_People_Hungry_Max(Data.Instance.Get<PeopleData>("Default").NowPeople[i]) * (hungry / 100f)
-                    || Data.Instance.Get<PeopleData>("Default").NowPeople[i].Fatigue >
-                    HardCode.Get_People_Fatigue_Max(Data.Instance.Get<PeopleData>("Default").NowPeople[i]) * (fatigue / 100f))
+                bool hungryGreater = (bool)list[0].Value;
+                bool fatigueGreater = (bool)list[2].Value;
+                if ((Data.Instance.Get<PeopleData>("Default").NowPeople[i].Hungry >
+                    HardCode.Get_People_Hungry_Max(Data.Instance.Get<PeopleData>("Default").NowPeople[i]) * (hungry / 100f)) != hungryGreater
+                    || (Data.Instance.Get<PeopleData>("Default").NowPeople[i].Fatigue >
+                    HardCode.Get_People_Fatigue_Max(Data.Instance.Get<PeopleData>("Default").NowPeople[i]) * (fatigue / 100f)) != fatigueGreater)
                 {
                     return false;
                 }
