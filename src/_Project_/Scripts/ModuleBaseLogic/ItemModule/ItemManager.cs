@@ -750,6 +750,7 @@ public class ItemManager : LogicModuleBase, IItemManager
                 return;
             }
         }
+        food.GoodsCout = count;
         AllItems.foods.Add(food);
     }
 
@@ -956,7 +957,7 @@ public class ItemManager : LogicModuleBase, IItemManager
             while (Amount > 0 & GoodsNotNullOrNoNeed)
             {
                 GoodsNotNullOrNoNeed = false;
-                for (int i2 = 0; i2 < 3; i2++)
+                for (int i2 = 0; i2 < 1; i2++)
                 {
                     for (int i = 0; i < AllItems.sparesparts.Count; i++)
                     {
@@ -1018,9 +1019,11 @@ public class ItemManager : LogicModuleBase, IItemManager
         {
             foreach (Food s in AllItems.foods)
             {
-                if (ID == s.ID)
+                if (ID == s.ID && Amount > 0)
                 {
-                    s.GoodsCout -= Amount;
+                    int d = Mathf.Min(Amount, s.GoodsCout);
+                    s.GoodsCout -= d;
+                    Amount -= d;
                 }
             }
         }
