@@ -149,7 +149,7 @@ public class MakeMainCharacterSource : UIBase
             string itemValue = listValue;
             T goods = new T();
             goods.ID = Convert.ToInt32(itemValue);
-            goods.Name = Data.Instance.TableAgent.GetString("Objects", itemValue, "Name");
+            goods.Name = Data.Instance.TableAgent.GetString(GetPrice(goods.ID), itemValue, "Name");
 
             //增加缓存
             if (!isSell && !_reserveDictionary.ContainsKey(goods.ID))
