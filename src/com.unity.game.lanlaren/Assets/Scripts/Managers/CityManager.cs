@@ -170,7 +170,7 @@ public class CityManager : LogicModuleBase, ICityManager
     {
         List<MapTrigger> list = new List<MapTrigger>();
         cityId = 0;
-        if (!GameMgr.Get<IMapSystem>().FindTrigger(t => (t.TriggerController as TriggerCity) != null, dis, list))
+        if (!GameMgr.Get<IMapSystem>().FindTrigger(t => (t.TriggerController as TriggerCity) != null && func((t.TriggerController as TriggerCity).City), dis, list))
         {
             return false;
         }
