@@ -55,7 +55,7 @@ namespace EventLogicSystem
             {  
                 if ((bool)list[0].Value == true)
                 {
-                    if (Data.Instance.Get<PeopleData>("Default").NowPeople[0] !=null)
+                    if (Data.Instance.Get<PeopleData>("Default").NowPeople.Count > 0 && Data.Instance.Get<PeopleData>("Default").NowPeople[0] !=null)
                     {
                         Data.Instance.Get<PeopleData>("Default").NowPeople[0].SetOrientation((int)list[1].Value);
                         return true;
