@@ -680,7 +680,7 @@ public class DungeonPrepareUI : UIBase
         int number = Mathf.RoundToInt(slider.value * _totalCount);
         int pos = 0;
         bool isOverLoad = true;
-        for (int i = 0; i < number; i++) {
+        for (int i = 0; i < number && personList.Count > 0; i++) {
             int _PeopleID = personList[pos];
             if (!GameMgr.Get<IDungeonCityManager>().CheckOverload(currentSelectItem.Weight, _PeopleID)) {
                 GameMgr.Get<IItemManager>().AddPersonalGoods(currentSelectItem, 1, _PeopleID);
