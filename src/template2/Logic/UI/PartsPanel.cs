@@ -170,7 +170,7 @@ public class PartsPanel : UIBase
 
         for (int i = Data.Instance.Get<ItemData>("Default").parts.Count - 1; i >= 0; i--) 
         {
-            if (Data.Instance.Get<ItemData>("Default").parts[i].ID == part.ID)
+            if (object.ReferenceEquals(Data.Instance.Get<ItemData>("Default").parts[i], part))
             {
                 Data.Instance.Get<ItemData>("Default").parts.RemoveAt(i);
                 var b = false;
