@@ -68,9 +68,17 @@ namespace Game.Tests
             Choose("DialogWindowUI", "OK");
             Assert.True(TestGame.UI.FindUI("Start_UI"));
             Assert.Contains("Start_UI/VersionUI(Clone) \" v.1.0.0\"", Host.Scene.Describe());
+            // a save of the old format (no team or version in its name) lies beside it
+            string save = Directory.GetFiles(Application.persistentDataPath, "0_*.json").Single();
+            File.Copy(save, Path.Combine(Application.persistentDataPath, "0_1A0.json"));
             TestGame.Do("click Start_UI/StartPannel/Load");
-            Assert.Contains("SaveDataItem(Clone)/SaveData/Time \"Day 1, 0:00\"", Host.Scene.Describe());
-            TestGame.Do("click SavedataPanelUI/ItemContent/SaveDataItem(Clone)/LoadBtn");
+            Assert.Contains("/SaveData/Time \"Day 1, 0:00\"", Host.Scene.Describe());
+            var items = TestGame.UI.GetUI("SavedataPanelUI").GetComponentsInChildren<Transform>().Where(t => t.name == "SaveDataItem(Clone)").ToList();
+            items.Single(t => t.Find("Version").GetComponent<Text>().text == "Different version").Find("LoadBtn").GetComponent<Button>().onClick.Invoke();
+            Assert.Contains("This save is from another version", Host.Scene.Describe());
+            Choose("DialogWindowUI", "Cancel");
+            items.Single(t => t.Find("Version").GetComponent<Text>().text != "Different version").Find("LoadBtn").GetComponent<Button>().onClick.Invoke();
+            Assert.Contains("Load this save?", Host.Scene.Describe());
             Choose("DialogWindowUI", "OK");
 
             Assert.Contains("Main_UI/Gear \"1234\"", Host.Scene.Describe());

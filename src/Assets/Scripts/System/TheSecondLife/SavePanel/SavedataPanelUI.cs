@@ -68,7 +68,6 @@ public class SavedataPanelUI : UIBase
         {
             Destroy(item.gameObject);
         }
-        bool Compatibility = false;
         if(names.Count > 0)
         {
             AutoLoadCompatibility = true;
@@ -80,6 +79,7 @@ public class SavedataPanelUI : UIBase
         for (int i = 0; i < names.Count; i++)
         {
             var TextName = names[i];
+            bool Compatibility = false;
             
             if (!showAuto || TextName.Contains("Auto"))
             {
