@@ -289,6 +289,22 @@ namespace Game.Tests
             ClickItem("EatFoodUI/Food", grilled.FullName);
             Assert.Equal(0, grilled.GoodsCout);
             Assert.Equal(0, Number("HeroWindow/HungerValue"));
+
+            // two dishes at once of what no recipe knows: both come out as poor as one alone
+            Items.AddGoods(1016, 2);
+            Items.AddGoods(1020, 2);
+            Items.AddGoods(1026, 2);
+            Command("Cook");
+            ClickItem("CookUI/Package", "Fruit", "Slot");
+            ClickItem("CookUI/Package", "Spices", "Slot");
+            ClickItem("CookUI/Package", "Chicken", "Slot");
+            TestGame.Do("click CookUI/CookAll");
+            TestGame.Do("set ChooseAmountPanel/Slider 1");
+            Assert.Equal("Choose amount 2", Text("ChooseAmountPanel/TitleText"));
+            TestGame.Do("click ChooseAmountPanel/Confirm");
+            Food dish = TestGame.Data.Get<ItemData>().foods.Single(f => f.ID == 16000);
+            Assert.Equal(2, dish.GoodsCout);
+            Assert.Equal(3, (int)dish.Characteristic["Quality"]);
         }
 
         [Fact]

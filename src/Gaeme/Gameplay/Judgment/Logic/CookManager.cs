@@ -108,10 +108,9 @@ public class CookManager : LogicModuleBase, ICookManager
                         for (int i = 0; i < _rc; i++)
                         {
                             cookResult = new Food(16000, 1);
-                            food_quality /= 3;
                             cookResult.Characteristic["Plus"] = 0;
                             cookResult.Characteristic["Mass"] = food_weigh;
-                            cookResult.Characteristic["Quality"] = food_quality;
+                            cookResult.Characteristic["Quality"] = food_quality / 3;
                             cookResult.Characteristic["Count"] = count_varieties;
 
                             MonoSingleton<ArchivementMono>.Instance.archivementGlobalData.PlayerStatus.FoodFail++;
