@@ -35,6 +35,9 @@ namespace Game.Tests
         {
             TestGame.Boot();
             TestGame.Do("click Start_UI/StartPannel/Start");
+            // the map choice opens in the layer the title asks for, over the title
+            string shown = Host.Scene.Describe();
+            Assert.True(shown.IndexOf("ScreenUI/") > shown.LastIndexOf("Start_UI/"));
             TestGame.Do("click ScreenUI/Screen_1");
             TestGame.Do("click DialogWindowUI/ButtonList/Item(Clone)");
             TestGame.Do("wait 0.2");

@@ -128,7 +128,7 @@ namespace IxraTor.Core
                 ui = (UIBase)go.GetComponent(type);
                 ui.UIName = name;
                 ui.UITag = tag ?? "";
-                go.transform.SetParent(LayerRoot(ui.UILayer >= 0 ? ui.UILayer : layer), false);
+                go.transform.SetParent(LayerRoot(ui.UILayer > 0 ? ui.UILayer : layer), false);
                 _opened.Add(ui);
                 // 收集子物体并绑定标记了ChildComponentBind的字段
                 ui.CollectObject();
