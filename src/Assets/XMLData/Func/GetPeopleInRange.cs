@@ -71,6 +71,7 @@ namespace EventLogicSystem
                         MonoSingleton<Data>.Instance.Get<PeopleData>("Default").NowPeople.Add(tmpPeopleInfo);
                         MonoSingleton<Data>.Instance.Get<PeopleData>("Default").AllPeople.RemoveAt(tmpRandom);
                         GameMgr.Get<IPeopleUpgradeManager>().CheckPeopleInCar();
+                        MonoSingleton<UIManager>.Instance.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", "EventFunc_GetPeople", null, "Common_Confirm", (Action)(() => { return; })));
                     };
 
                     if (MonoSingleton<Data>.Instance.Get<MapDatas>("Default").GameModes.PayMode)
@@ -108,8 +109,6 @@ namespace EventLogicSystem
                     MonoSingleton<UIManager>.Instance.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", "EventFunc_MaxPeople", null, "Common_Confirm", (Action)(() => { return; })));
                     return false;
                 }
-
-                MonoSingleton<UIManager>.Instance.Open("DialogWindowUI", 0, "", new DialogWindowUI.DialogWindowUIArg("Common_Inform", "EventFunc_GetPeople", null, "Common_Confirm", (Action)(() => { return; })));
             }
 
             return true;
