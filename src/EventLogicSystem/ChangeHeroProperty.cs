@@ -108,7 +108,7 @@ namespace EventLogicSystem
                         {
                             if (tmpPeople.characterEffect.SpecialEffect.status.Contains(12))
                             {
-                                tmpPeople.Fatigue -= num/2;
+                                tmpPeople.Fatigue += num/2;
                             }
                             else
                             {
