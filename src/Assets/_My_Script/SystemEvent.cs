@@ -1463,7 +1463,7 @@ public class SystemEvent : MonoSingleton<SystemEvent>
             //不能在山里
             for (int i = 1; i <= MapCalculation.Instance.GetAllMountain().Count; i++)
             {
-                if (Vector3.Distance(TempPosXY, MapCalculation.Instance.getCurrentPos()) < App.Common.Data.Instance.TableAgent.GetInt("Mountain", i.ToString(), "Radius"))
+                if (Vector3.Distance(TempPosXY, MapCalculation.Instance.GetAllMountain()[i - 1].transform.position) < App.Common.Data.Instance.TableAgent.GetInt("Mountain", i.ToString(), "Radius"))
                 {
                     jundge = false;
                     break;
