@@ -101,6 +101,11 @@ public class WeatherEffectMono : MonoBehaviour
 		Stop();
 	}
 
+	void OnDestroy()
+	{
+		Singleton<MessageManager>.Instance.Get<WeatherMsg>().RemoveAbout(this);
+	}
+
 	private void Stop()
 	{
 		if (coroutine != null)
