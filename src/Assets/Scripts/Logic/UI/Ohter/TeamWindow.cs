@@ -117,8 +117,8 @@ public class TeamWindow : UIBase
             trans.Find("Name/Name").GetComponent<Text>().text = people1.Name;
             trans.Find("Image").GetComponent<Image>().sprite = Singleton<ResourceManager>.Instance.Load<Sprite>("Pic/Hero/" + people1.ImageId);
             Toggle toggle = trans.Find("Layout/AutoPay").GetComponent<Toggle>();
-            toggle.isOn = people1.payData.autoPay;
             toggle.onValueChanged.RemoveAllListeners();
+            toggle.isOn = people1.payData.autoPay;
             toggle.onValueChanged.AddListener((v) =>
             {
                 people1.payData.autoPay = v;
