@@ -141,7 +141,7 @@ public class LocalizedText : MonoBehaviour
 
             foreach (var p in languageFontTypePairs)
             {
-                if (p.language.Contains(language))
+                if (p.language.Contains(language) && !String.IsNullOrEmpty(p.fontTMP))
                 {
                     TMPCom.font = Singleton<ResourceManager>.Instance.Load<TMP_FontAsset>("Fonts/" + p.fontTMP);
                     break;
